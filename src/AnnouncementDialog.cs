@@ -100,7 +100,7 @@ public class AnnouncementDialog : BaseDialog {
     }
 
     private void ShowTapToContinue() {
-        if (UIManager.instance.uiType == UIManager.UIType.DESKTOP) {
+        if (UIManager.instance.uiType == UIType.Web) {
             clickToContinueLabel.text = LocalizationManager.instance.GetText("click_to_continue");
         } else {
             clickToContinueLabel.text = LocalizationManager.instance.GetText("tap_to_continue");

@@ -283,7 +283,7 @@ public class AudioManager : MonoBehaviourSingleton<AudioManager>
 	#region Public Interface
 
 
-	public void Play(string clipName, bool loop)
+	public void Play(string clipName, bool loop = false)
 	{
 		AudioClipConfig config = GetAudioClipConfig(clipName);
 		if (config != null)

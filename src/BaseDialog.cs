@@ -41,7 +41,7 @@ public class BaseDialog : MonoBehaviour {
     }
 
     protected virtual void Start() {
-        if (UIManager.instance.uiType == UIManager.UIType.DESKTOP) {
+        if (UIManager.instance.uiType == UIType.Web) {
             SetScrollSensitivity(WEB_SCROLL_SENSITIVITY);
         }
     }

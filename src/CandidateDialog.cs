@@ -629,6 +629,7 @@ private IEnumerator AnimateCandidateGettingReady()
     // Background is refreshed before the next election starts so it matches the new level's
     // milestone.
     PopulateCandidateBackground();
+    PopulateSpells();
     CandidateManager.instance.StartNextElection();
 
     yield return null;

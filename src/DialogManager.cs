@@ -82,7 +82,7 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
 
     string GetScreenType()
     {
-        if (UIManager.instance.uiType == UserInterfaceType.WEB)
+        if (UIManager.instance.uiType == UIType.Web)
         {
             return SCREEN_WEB;
         }
@@ -270,7 +270,7 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
             m_dialogStack.RemoveAt(stackIndex);
             
             // show the window's content and frame
-            dialog.Show(forceShow: true);
+            dialog.Show(isUnstacking: true);
             // The panel is turned back on because closing the previous current dialog may have
             // hidden it.
             SetDialogPanelActive(true);

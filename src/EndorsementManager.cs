@@ -1,5 +1,4 @@
 using Alvedex;
-using Alvedex.RestKit;
 
 using System;
 using System.Collections;

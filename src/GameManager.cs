@@ -102,6 +102,7 @@ public class GameManager : MonoBehaviourSingleton<GameManager>
 			}
 
 			StartCoroutine(Initialize());
+			MonoBehaviourSingleton<AssetBundleManager>.instance.Init(OnContentDownloaded);
 		}
 	}
 
@@ -275,6 +276,7 @@ public class GameManager : MonoBehaviourSingleton<GameManager>
 				new ManagerAction(typeof(InvestmentManager), ManagerMethodName.PreInitialize),
 				new ManagerAction(typeof(UpgradeManager), ManagerMethodName.PreInitialize),
 				new ManagerAction(typeof(EndorsementManager), ManagerMethodName.PreInitialize),
+				new ManagerAction(typeof(TraitsManager), ManagerMethodName.PreInitialize),
 				new ManagerAction(typeof(SpellManager), ManagerMethodName.PreInitialize),
 				new ManagerAction(typeof(CandidateManager), ManagerMethodName.PreInitialize),
 				new ManagerAction(typeof(TrophyManager), ManagerMethodName.PreInitialize),
@@ -288,6 +290,7 @@ public class GameManager : MonoBehaviourSingleton<GameManager>
 				new ManagerAction(typeof(InvestmentManager), ManagerMethodName.Initialize),
 				new ManagerAction(typeof(UpgradeManager), ManagerMethodName.Initialize),
 				new ManagerAction(typeof(EndorsementManager), ManagerMethodName.Initialize),
+				new ManagerAction(typeof(TraitsManager), ManagerMethodName.Initialize),
 				new ManagerAction(typeof(SpellManager), ManagerMethodName.Initialize),
 				new ManagerAction(typeof(CandidateManager), ManagerMethodName.Initialize),
 				new ManagerAction(typeof(RetirementManager), ManagerMethodName.Initialize),
@@ -396,6 +399,7 @@ public class GameManager : MonoBehaviourSingleton<GameManager>
 			new ManagerAction(typeof(InvestmentManager), ManagerMethodName.Reset),
 			new ManagerAction(typeof(UpgradeManager), ManagerMethodName.Reset),
 			new ManagerAction(typeof(EndorsementManager), ManagerMethodName.Reset),
+			new ManagerAction(typeof(TraitsManager), ManagerMethodName.Reset),
 			new ManagerAction(typeof(SpellManager), ManagerMethodName.Reset),
 			new ManagerAction(typeof(CandidateManager), ManagerMethodName.Reset),
 			new ManagerAction(typeof(ItemManager), ManagerMethodName.Reset),

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using SimpleJSON;
+using Kongregate.Api;
 
 /// <summary>
 /// Sets up the Kongregate SDK, including Swrve and Adjust settings, and tracks the player's login

@@ -165,7 +165,7 @@ public class ResourceManager : MonoBehaviourSingleton<ResourceManager>
         }
     }
 
-    public void ModifyResource( string resourceType, BigInteger delta, List<string> statsSuffixes )
+    public void ModifyResource( string resourceType, BigInteger delta, List<string> statsSuffixes = null )
     {
         BigInteger resourceValue = GetResource( resourceType );
         BigInteger newResourceValue = resourceValue + delta;

@@ -137,7 +137,6 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
 
         GameObject LoadingPanel = DisplayLoaderWidget();
         DontDestroyOnLoad(LoadingPanel);
-        Debug.LogError("Scene Loader widged needed");
 
         while (pending.Contains(sceneName))
         {
@@ -192,7 +191,6 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
         string[] resources = (args.Length > 2) ? args[2] as string[] : null;
 
         GameObject LoadingPanel = DisplayLoaderWidget();
-        Debug.LogError("Scene Loader widged needed");
 
         while (pending.Contains(sceneName))
         {
@@ -341,8 +339,10 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
 
 	public void NotifyDownloadInProgress( bool isCached )
 	{
-        Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
-
+		if( !isCached )
+		{
+			DisplayLoaderWidget();
+		}
     }
 
 	public void ShowDownloadProgressBar()
@@ -390,7 +390,6 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
 		LoadingPanel = DisplayLoaderWidget();
 		if( !background && ( LoadingPanel != null ) )
 		{
-			Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
 			progressBar = LoadingPanel.GetComponentInChildren<ProgressBarBehaviour>();
 			if( progressBar != null )
 			{
@@ -461,22 +460,24 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
 	{
 		GameObject sceneLoader = MonoBehaviourSingleton<UltraLoadManager>.instance.sceneLoader;
 		sceneLoader.SetActive( true );
-
-        Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
+		UpdateSceneInitializationProgress( 0, 1 );
     }
 	
 	
 	public void UpdateSceneInitializationProgress(int amountLoaded, int totalAmount )
 	{
-        Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
-        return;
+		ProgressBarBehaviour progressBar = sceneLoader.GetComponentInChildren<ProgressBarBehaviour>();
+		if( progressBar != null && totalAmount > 0 )
+		{
+			progressBar.currentValue = GetLoadPercentage( (float)amountLoaded / totalAmount, 1, 1 );
+		}
 	}
 	
 	
 	public void EndSceneInitialization( UnityAction callback )
 	{
 		callback();
-        Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
+		UpdateSceneInitializationProgress( 1, 1 );
     }
 
 	
@@ -490,7 +491,7 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
         GameObject loadingPanel = DisplayLoaderWidget();
 		if( loadingPanel != null )
 		{
-            Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
+			loadingPanel.GetComponent<SceneLoaderWidget>().SetIndeterminate( true );
 		}
 	}
 
@@ -560,12 +561,23 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
 	
 	public void BlockApplication( string message, string url = null, bool showActionButton = true, bool showGuestScreen = false)
 	{
-        Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
+		GameObject loadingPanel = DisplayLoaderWidget();
+		if( loadingPanel != null )
+		{
+			loadingPanel.GetComponent<SceneLoaderWidget>().ShowBlockMessage( message, url, showActionButton );
+		}
+		else
+		{
+			Debug.LogError( message );
+		}
 	}
 	
 	public void HideBlockMessagePanel()
 	{
-        Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
+		if( m_sceneLoader != null )
+		{
+			m_sceneLoader.GetComponent<SceneLoaderWidget>().HideBlockMessage();
+		}
 	}
 
 	
@@ -582,12 +594,19 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
 
 	public void DisableLoaderWidget()
     {
-        Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
+		if( m_sceneLoader != null )
+		{
+			m_sceneLoader.GetComponent<SceneLoaderWidget>().Hide();
+		}
     }
 
 	public void DestroyLoaderWidget()
 	{
-        Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
+		if( m_sceneLoader != null )
+		{
+			Destroy( m_sceneLoader );
+			m_sceneLoader = null;
+		}
 	}
 	
 	public IEnumerator LaunchApplication( UltraLoadManagerApplicationCallback callback = null )

@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class AudioConfig
+{
+	public List<AudioClipConfig> clips;
+}

@@ -1,0 +1,17 @@
+using System.Globalization;
+using UnityEngine;
+
+// Color helpers.
+public static class ColorUtil
+{
+	// "RRGGBB" or "RRGGBBAA" (an optional leading '#') to a Color.
+	public static Color HexToColor(string hex)
+	{
+		hex = hex.TrimStart('#');
+		byte r = byte.Parse(hex.Substring(0, 2), NumberStyles.HexNumber);
+		byte g = byte.Parse(hex.Substring(2, 2), NumberStyles.HexNumber);
+		byte b = byte.Parse(hex.Substring(4, 2), NumberStyles.HexNumber);
+		byte a = hex.Length >= 8 ? byte.Parse(hex.Substring(6, 2), NumberStyles.HexNumber) : (byte)255;
+		return new Color32(r, g, b, a);
+	}
+}

@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class GameHelpConfig
+{
+	public List<string> pages;
+}

@@ -1,0 +1,7 @@
+using System.Collections;
+
+// A dialog whose content is filled in by a coroutine (run by DialogGridItem).
+public interface IEnumeratorPopulate
+{
+	IEnumerator Populate();
+}

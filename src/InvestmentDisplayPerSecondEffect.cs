@@ -1,0 +1,7 @@
+/// <summary>
+/// While applied, investment rows also show their Points per second (InvestmentGridItem asks
+/// EffectManager.HasEffectByType).
+/// </summary>
+public class InvestmentDisplayPerSecondEffect : BaseEffect
+{
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+// Main-thread dispatcher: one Loom on its own GameObject, made on first use.
+public class Loom : MonoBehaviour
+{
+	private static Loom m_current = null;
+
+	public static Loom Current
+	{
+		get
+		{
+			if (m_current == null)
+			{
+				m_current = new GameObject("Loom").AddComponent<Loom>();
+			}
+			return m_current;
+		}
+	}
+}

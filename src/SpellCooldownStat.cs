@@ -1,0 +1,14 @@
+using Alvedex;
+
+/// <summary>
+/// Seconds spellName needs after its effect ends before it can be cast again.
+/// </summary>
+public class SpellCooldownStat : GameplayStat
+{
+	public string spellName { get; private set; }
+
+	public SpellCooldownStat(string spellName, string statName, int seconds) : base(statName, new BigInteger(seconds))
+	{
+		this.spellName = spellName;
+	}
+}

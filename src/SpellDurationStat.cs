@@ -1,0 +1,14 @@
+using Alvedex;
+
+/// <summary>
+/// Seconds a cast of spellName lasts.
+/// </summary>
+public class SpellDurationStat : GameplayStat
+{
+	public string spellName { get; private set; }
+
+	public SpellDurationStat(string spellName, string statName, int seconds) : base(statName, new BigInteger(seconds))
+	{
+		this.spellName = spellName;
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Kinds of toaster message.
+/// </summary>
+public enum ToasterType
+{
+	InvestmentBonus
+}

@@ -1,0 +1,6 @@
+// The kind of UI layout in use: Web (desktop browser) or Mobile.
+public enum UIType
+{
+	Web,
+	Mobile
+}

@@ -1,0 +1,11 @@
+// Stand-in for the LeanTween tweening library's LeanTweenType (easing curves and loop kinds).
+public enum LeanTweenType
+{
+	notUsed,
+	linear,
+	easeOutExpo,
+	easeOutBounce,
+	once,
+	clamp,
+	pingPong
+}

@@ -1,0 +1,42 @@
+// Stand-in for Unity's Animator (headless): keeps its parameters (triggers, bools, ints, floats) by name hash; no animation runs.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Animator : Behaviour
+	{
+		private readonly Dictionary<int, object> m_parameters = new Dictionary<int, object>();
+
+		public bool isInitialized
+		{
+			get { return isActiveAndEnabled; }
+		}
+
+		// FNV-1a: the same name always gives the same id
+		public static int StringToHash(string name)
+		{
+			unchecked
+			{
+				uint hash = 2166136261;
+				foreach(char c in name)
+				{
+					hash = (hash ^ c) * 16777619;
+				}
+				return (int)hash;
+			}
+		}
+
+		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+		public void SetTrigger(int id) { m_parameters[id] = true; }
+		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+		public void ResetTrigger(int id) { m_parameters[id] = false; }
+		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
+		public void SetBool(int id, bool value) { m_parameters[id] = value; }
+		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+		public bool GetBool(int id) { object v; return m_parameters.TryGetValue(id, out v) && v is bool && (bool)v; }
+		public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
+		public void SetInteger(int id, int value) { m_parameters[id] = value; }
+		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
+		public int GetInteger(int id) { object v; return m_parameters.TryGetValue(id, out v) && v is int ? (int)v : 0; }
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for Unity's AudioMixerGroup (headless).
+namespace UnityEngine.Audio
+{
+	public class AudioMixerGroup : Object
+	{
+		public AudioMixer audioMixer { get; set; }
+	}
+}

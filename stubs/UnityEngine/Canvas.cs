@@ -1,0 +1,8 @@
+// Stand-in for Unity's Canvas (headless): the root of a UI.
+namespace UnityEngine
+{
+	public class Canvas : Behaviour
+	{
+		public int sortingOrder { get; set; }
+	}
+}

@@ -1,0 +1,13 @@
+// Stand-in for Unity's UnityEvent (headless).
+using System;
+
+namespace UnityEngine.Events
+{
+	[Serializable]
+	public class UnityEvent : UnityEventBase
+	{
+		public void AddListener(UnityAction call) { Add(call); }
+		public void RemoveListener(UnityAction call) { Remove(call); }
+		public void Invoke() { InvokeAll(); }
+	}
+}

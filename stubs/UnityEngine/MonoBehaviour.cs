@@ -1,0 +1,94 @@
+// Stand-in for Unity's MonoBehaviour (headless): coroutines, Invoke, by-name calls; messages are run by Player.
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+	public class MonoBehaviour : Behaviour
+	{
+		[NonSerialized]
+		internal bool m_awoken;
+		[NonSerialized]
+		internal bool m_started;
+		// OnEnable ran and OnDisable has not yet
+		[NonSerialized]
+		internal bool m_onEnableCalled;
+
+		public bool useGUILayout { get; set; } = true;
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			if(routine == null)
+			{
+				throw new NullReferenceException("routine is null");
+			}
+			return Coroutines.Start(this, routine, null);
+		}
+
+		public Coroutine StartCoroutine(string methodName)
+		{
+			return StartCoroutine(methodName, null);
+		}
+
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			IEnumerator routine = Messages.CallForEnumerator(this, methodName, value);
+			if(routine == null)
+			{
+				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+				return null;
+			}
+			return Coroutines.Start(this, routine, methodName);
+		}
+
+		public void StopCoroutine(IEnumerator routine)
+		{
+			Coroutines.Stop(this, routine);
+		}
+
+		public void StopCoroutine(Coroutine routine)
+		{
+			Coroutines.Stop(this, routine);
+		}
+
+		public void StopCoroutine(string methodName)
+		{
+			Coroutines.Stop(this, methodName);
+		}
+
+		public void StopAllCoroutines()
+		{
+			Coroutines.StopAll(this);
+		}
+
+		public void Invoke(string methodName, float time)
+		{
+			Coroutines.Invoke(this, methodName, time, -1f);
+		}
+
+		public void InvokeRepeating(string methodName, float time, float repeatRate)
+		{
+			Coroutines.Invoke(this, methodName, time, repeatRate);
+		}
+
+		public void CancelInvoke()
+		{
+			Coroutines.CancelInvoke(this, null);
+		}
+
+		public void CancelInvoke(string methodName)
+		{
+			Coroutines.CancelInvoke(this, methodName);
+		}
+
+		public bool IsInvoking(string methodName)
+		{
+			return Coroutines.IsInvoking(this, methodName);
+		}
+
+		public static void print(object message)
+		{
+			Debug.Log(message);
+		}
+	}
+}

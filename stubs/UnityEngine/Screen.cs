@@ -1,0 +1,11 @@
+// Stand-in for Unity's Screen (headless): a fixed-size virtual screen.
+namespace UnityEngine
+{
+	public static class Screen
+	{
+		public static int width { get; internal set; } = 1280;
+		public static int height { get; internal set; } = 720;
+		public static float dpi { get { return 96f; } }
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+	}
+}

@@ -1,0 +1,218 @@
+// Stand-in for Unity's Transform (headless): parent/children, sibling order, Find, plain position/rotation/scale values.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Transform : Component, IEnumerable
+	{
+		[NonSerialized]
+		internal Transform m_parent;
+		[NonSerialized]
+		internal List<Transform> m_children = new List<Transform>();
+
+		public Vector3 localPosition { get; set; }
+		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		public Vector3 localScale { get; set; } = Vector3.one;
+
+		// world values are plain sums along the parent chain (no scale or rotation applied)
+		public Vector3 position
+		{
+			get { return m_parent != null ? m_parent.position + localPosition : localPosition; }
+			set { localPosition = m_parent != null ? value - m_parent.position : value; }
+		}
+
+		public Quaternion rotation
+		{
+			get { return m_parent != null ? m_parent.rotation * localRotation : localRotation; }
+			set { localRotation = value; }
+		}
+
+		public Vector3 eulerAngles
+		{
+			get { return rotation.eulerAngles; }
+			set { rotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 localEulerAngles
+		{
+			get { return localRotation.eulerAngles; }
+			set { localRotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 lossyScale
+		{
+			get { return m_parent != null ? Vector3.Scale(m_parent.lossyScale, localScale) : localScale; }
+		}
+
+		public Transform parent
+		{
+			get { return m_parent; }
+			set { SetParent(value, true); }
+		}
+
+		public Transform root
+		{
+			get
+			{
+				Transform t = this;
+				while(t.m_parent != null)
+				{
+					t = t.m_parent;
+				}
+				return t;
+			}
+		}
+
+		public int childCount
+		{
+			get { return m_children.Count; }
+		}
+
+		public void SetParent(Transform parent)
+		{
+			SetParent(parent, true);
+		}
+
+		public void SetParent(Transform newParent, bool worldPositionStays)
+		{
+			if(newParent == m_parent)
+			{
+				return;
+			}
+			for(Transform t = newParent; t != null; t = t.m_parent)
+			{
+				if(t == this)
+				{
+					Debug.LogError("Cannot make a transform its own parent or child.");
+					return;
+				}
+			}
+			Vector3 worldPosition = position;
+			bool wasActive = gameObject.activeInHierarchy;
+			if(m_parent != null)
+			{
+				m_parent.m_children.Remove(this);
+			}
+			m_parent = newParent;
+			if(newParent != null)
+			{
+				newParent.m_children.Add(this);
+			}
+			if(worldPositionStays)
+			{
+				position = worldPosition;
+			}
+			bool isActive = gameObject.activeInHierarchy;
+			if(wasActive != isActive)
+			{
+				Lifecycle.OnHierarchyActiveChanged(gameObject, isActive);
+			}
+		}
+
+		public Transform GetChild(int index)
+		{
+			if(index < 0 || index >= m_children.Count)
+			{
+				throw new UnityException("Transform child out of bounds");
+			}
+			return m_children[index];
+		}
+
+		public int GetSiblingIndex()
+		{
+			return m_parent != null ? m_parent.m_children.IndexOf(this) : SceneRegistry.RootIndex(this);
+		}
+
+		public void SetSiblingIndex(int index)
+		{
+			if(m_parent == null)
+			{
+				return;
+			}
+			List<Transform> siblings = m_parent.m_children;
+			siblings.Remove(this);
+			siblings.Insert(Math.Max(0, Math.Min(index, siblings.Count)), this);
+		}
+
+		public void SetAsFirstSibling()
+		{
+			SetSiblingIndex(0);
+		}
+
+		public void SetAsLastSibling()
+		{
+			SetSiblingIndex(int.MaxValue);
+		}
+
+		public void DetachChildren()
+		{
+			foreach(Transform child in m_children.ToArray())
+			{
+				child.SetParent(null, true);
+			}
+		}
+
+		public bool IsChildOf(Transform parent)
+		{
+			for(Transform t = this; t != null; t = t.m_parent)
+			{
+				if(t == parent)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		// Find by child name; a path "a/b" walks down the children.
+		public Transform Find(string name)
+		{
+			Transform current = this;
+			foreach(string part in name.Split('/'))
+			{
+				Transform next = null;
+				foreach(Transform child in current.m_children)
+				{
+					if(child.name == part)
+					{
+						next = child;
+						break;
+					}
+				}
+				if(next == null)
+				{
+					return null;
+				}
+				current = next;
+			}
+			return current;
+		}
+
+		public Transform FindChild(string name)
+		{
+			return Find(name);
+		}
+
+		public void Rotate(Vector3 eulerAngles)
+		{
+			localRotation = localRotation * Quaternion.Euler(eulerAngles);
+		}
+
+		public void Rotate(Vector3 axis, float angle)
+		{
+			localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
+		}
+
+		public void Translate(Vector3 translation)
+		{
+			localPosition = localPosition + translation;
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return m_children.ToArray().GetEnumerator();
+		}
+	}
+}

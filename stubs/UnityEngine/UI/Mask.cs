@@ -1,0 +1,10 @@
+// Stand-in for Unity's UI Mask (headless).
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class Mask : UIBehaviour
+	{
+		public bool showMaskGraphic { get; set; } = true;
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for Unity's MaskableGraphic (headless).
+namespace UnityEngine.UI
+{
+	public abstract class MaskableGraphic : Graphic
+	{
+		public bool maskable { get; set; } = true;
+	}
+}

@@ -1,0 +1,13 @@
+// Stand-in for Unity's WaitForSeconds (headless): resumes after that many scaled simulated seconds.
+namespace UnityEngine
+{
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal float m_Seconds;
+
+		public WaitForSeconds(float seconds)
+		{
+			m_Seconds = seconds;
+		}
+	}
+}
