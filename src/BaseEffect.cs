@@ -18,7 +18,8 @@ using Alvedex;
 // - StafferEffect: "amount" (staffers hired; staffers pay click_bonus per second each).
 // - InvestmentDisplayPerSecondEffect, MultiplyAdInvestmentBonusEffect (ad bonus x3 instead of x2),
 //   CandidateAutoElectEffect (elect at 100% up to the best level reached): no options.
-// Description: localization key "effect_<effectType>" with the placeholders each type fills.
+// Description: localization key "effect_<effectType>" with the placeholders each type fills
+// (a negative multiplier percent reads effect_GameplayStatMultiplierEffect_decrease).
 
 /// <summary>
 /// An effect built from an effect type name and options. CreateEffect only builds it; Apply and
@@ -62,7 +63,12 @@ public class BaseEffect
 
 	public string GetLocalizedDescription()
 	{
-		return LocalizationManager.instance.GetText("effect_" + effectType, GetDescriptionReplacements());
+		return LocalizationManager.instance.GetText(GetDescriptionKey(), GetDescriptionReplacements());
+	}
+
+	protected virtual string GetDescriptionKey()
+	{
+		return "effect_" + effectType;
 	}
 
 	protected virtual Dictionary<string, string> GetDescriptionReplacements()
@@ -152,7 +158,8 @@ public class BaseEffect
 	/// </summary>
 	protected string GetLocalizedInvestmentName()
 	{
-		return InvestmentManager.instance.GetLocalizedName(GetOptionString("investment"));
+		string investment = GetOptionString("investment");
+		return InvestmentManager.instance.GetLocalizedName(investment == "all" ? "investment_all" : investment);
 	}
 
 	/// <summary>

@@ -60,8 +60,8 @@ public class DownloadManager : MonoBehaviourSingleton<DownloadManager>
 	}
 
 	/// <summary>
-	/// Fetches the manifest; needsUpdate is true when a bundle's version differs from the manifest
-	/// read before. Downloaded bundles stay usable until StartDownload fetches their new version.
+	/// Fetches the manifest; needsUpdate is true when a downloaded bundle has a newer version. Downloaded
+	/// bundles stay usable until StartDownload fetches their new version.
 	/// </summary>
 	public IEnumerator RefreshDLC(Action<bool, bool> callback)
 	{
@@ -78,12 +78,12 @@ public class DownloadManager : MonoBehaviourSingleton<DownloadManager>
 			try
 			{
 				ContentManifest manifest = JsonConvert.DeserializeObject<ContentManifest>(www.text);
-				if (m_manifest != null && manifest.bundles != null)
+				if (manifest.bundles != null)
 				{
 					foreach (KeyValuePair<string, int> bundle in manifest.bundles)
 					{
 						int version;
-						needsUpdate |= !m_manifest.bundles.TryGetValue(bundle.Key, out version) || version != bundle.Value;
+						needsUpdate |= m_downloadedVersions.TryGetValue(bundle.Key, out version) && version != bundle.Value;
 					}
 				}
 				m_manifest = manifest;

@@ -55,6 +55,6 @@ public static class MonoBehaviourSingletons
 	/// </summary>
 	public static bool ComesWithPrefab(Type type)
 	{
-		return Resources.IsPrefabComponent(type);
+		return Prefabs.IsListedComponent(type);
 	}
 }

@@ -5,10 +5,11 @@ using UnityEngine;
 /// </summary>
 public class NavigationPanel : MonoBehaviour
 {
-	[SerializeField] private NavigationGridItem m_shopNav;
-	[SerializeField] private NavigationGridItem m_lobbiesNav;
+	// in the order of the DialogGrid's pages: a tab's index is its sibling index
 	[SerializeField] private NavigationGridItem m_candidateNav;
+	[SerializeField] private NavigationGridItem m_lobbiesNav;
 	[SerializeField] private NavigationGridItem m_upgradesNav;
+	[SerializeField] private NavigationGridItem m_shopNav;
 	[SerializeField] private NavigationGridItem m_moreNav;
 
 	public static NavigationPanel instance { get; private set; }

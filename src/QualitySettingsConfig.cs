@@ -2,15 +2,16 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Device quality per platform; DeviceQuality values are the engine's quality level indices.
+/// Device quality per platform and device model; DeviceQuality values are the engine's quality level
+/// indices (Fastest, Good, Fantastic).
 /// </summary>
 public class QualitySettingsConfig
 {
 	public enum DeviceQuality
 	{
-		Low,
-		Medium,
-		High
+		Low = 0,
+		Medium = 3,
+		High = 5
 	}
 
 	public DeviceQuality defaultQuality = DeviceQuality.High;

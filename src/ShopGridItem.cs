@@ -36,7 +36,7 @@ public class ShopGridItem : MonoBehaviour
 		{
 			if (m_icon != null)
 			{
-				m_icon.sprite = SpriteManager.instance.GetSprite(itemConfig.name);
+				m_icon.sprite = SpriteManager.instance.GetSprite("shop_" + itemConfig.name);
 			}
 
 			if (m_nameText != null)

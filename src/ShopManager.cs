@@ -68,6 +68,21 @@ public class ShopManager : MonoBehaviourSingleton<ShopManager>
 			active = bundleConfig != null && MonoBehaviourSingleton<IAPManager>.instance.IsBundleActive(bundleConfig);
 		}
 
+		// An item reward the player cannot hold more of is sold out.
+		if (active && itemConfig.rewards != null)
+		{
+			foreach (RewardConfig reward in itemConfig.rewards)
+			{
+				if (reward != null && reward.type == RewardType.Item)
+				{
+					string itemName = RewardHelper.GetItemRewardName(reward);
+					int itemLimit = MonoBehaviourSingleton<ItemManager>.instance.GetItemLimit(itemName);
+					int itemCount = MonoBehaviourSingleton<ItemManager>.instance.GetItemCount(itemName);
+					active = active && (itemLimit == 0 || itemCount + RewardHelper.GetItemRewardCount(reward) <= itemLimit);
+				}
+			}
+		}
+
 		return active;
 	}
 

@@ -12,10 +12,20 @@ public static class TimeUtil
 		return UNIX_EPOCH;
 	}
 
-	// The device clock in Unix seconds.
+	private static double s_deviceTimeAtStartup = -1;
+	private static float s_lastRealtimeSinceStartup;
+
+	// The device clock in Unix seconds: the clock read when the player started, advanced by the
+	// player's own clock (Time.realtimeSinceStartup), so it moves with the frames the player runs.
 	public static int GetDeviceTime()
 	{
-		return (int)(DateTime.UtcNow - UNIX_EPOCH).TotalSeconds;
+		float realtime = UnityEngine.Time.realtimeSinceStartup;
+		if (s_deviceTimeAtStartup < 0 || realtime < s_lastRealtimeSinceStartup)
+		{
+			s_deviceTimeAtStartup = (DateTime.UtcNow - UNIX_EPOCH).TotalSeconds - realtime;
+		}
+		s_lastRealtimeSinceStartup = realtime;
+		return (int)(s_deviceTimeAtStartup + realtime);
 	}
 
 	// Duration text. Clock form: "5:07", "1:05:07", "2d 1:05:07". Short form: the largest

@@ -5,33 +5,24 @@ using UnityEngine.UI;
 using Alvedex;
 
 /// <summary>
-/// Root of the UI prefab GameManager instantiates: the loading screen, the main DialogGrid and the
-/// candidate tap panel. instance stays null until that prefab exists, so nothing creates it on access.
+/// Root of the UI prefab GameManager instantiates: the loading screen, the main DialogGrid with its
+/// tabs and the candidate tap panel. As it comes with that prefab, instance stays null until the
+/// prefab is instantiated.
 /// </summary>
 public class UIManager : MonoBehaviourSingleton<UIManager>
 {
 	[SerializeField] private GameObject m_loadingPanel;
 	[SerializeField] private Text m_loadingText;
-	[SerializeField] private DialogGrid m_dialogGrid;
+	/// <summary>
+	/// The bottom tabs; their order is the order of the DialogGrid's pages.
+	/// </summary>
+	[SerializeField] private NavigationPanel m_navigationPanel;
 
 	public GameObject candidateTapPanel;
 
-	public static new UIManager instance { get; private set; }
-
-	public UIType uiType { get; private set; }
-
-	private void Awake()
+	public UIType uiType
 	{
-		instance = this;
-		uiType = PlatformUtil.isWeb ? UIType.Web : UIType.Mobile;
-	}
-
-	private void OnDestroy()
-	{
-		if (instance == this)
-		{
-			instance = null;
-		}
+		get { return PlatformUtil.isWeb ? UIType.Web : UIType.Mobile; }
 	}
 
 	public IEnumerator PreInitialize()
@@ -74,15 +65,15 @@ public class UIManager : MonoBehaviourSingleton<UIManager>
 
 	public bool IsDialogDisplayedInGrid(BaseDialog dialog)
 	{
-		UIScrollRectSnap snap = (m_dialogGrid != null) ? m_dialogGrid.GetScrollRectSnap() : null;
+		UIScrollRectSnap snap = (DialogGrid.instance != null) ? DialogGrid.instance.GetScrollRectSnap() : null;
 		return dialog != null && snap != null && snap.selectedDialog == dialog;
 	}
 
 	private IEnumerator PopulateDialogGrid()
 	{
-		if (m_dialogGrid != null)
+		if (DialogGrid.instance != null)
 		{
-			yield return StartCoroutine(m_dialogGrid.Populate());
+			yield return StartCoroutine(DialogGrid.instance.Populate());
 		}
 		else
 		{

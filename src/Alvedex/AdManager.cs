@@ -93,9 +93,9 @@ namespace Alvedex
 		/// </summary>
 		public int NumRemainingStackableAds()
 		{
-			int remaining = Mathf.Max(GetBonusTimeRemaining(), 0);
+			int remaining = Math.Max(GetBonusTimeRemaining(), 0);
 			int usedAds = (remaining + AD_BONUS_DURATION - 1) / AD_BONUS_DURATION;
-			return Mathf.Max(MAX_STACKABLE_ADS - usedAds, 0);
+			return Math.Max(MAX_STACKABLE_ADS - usedAds, 0);
 		}
 
 		public bool IsVideoAdAvailable()
@@ -124,7 +124,7 @@ namespace Alvedex
 				playingAd = false;
 				if (completed)
 				{
-					int start = Mathf.Max(GetBonusExpirationTime(), MonoBehaviourSingleton<TimeManager>.instance.serverTime);
+					int start = Math.Max(GetBonusExpirationTime(), MonoBehaviourSingleton<TimeManager>.instance.serverTime);
 					MonoBehaviourSingleton<UserManager>.instance.SetTimer(TIMER_BONUS_EXPIRATION, start + AD_BONUS_DURATION);
 					ApplyEffects(false);
 					MonoBehaviourSingleton<SessionManager>.instance.SaveUser();

@@ -1,8 +1,13 @@
 // Stand-in for the platform stores' billing (Google Play on Android, the App Store on iPhone) and
 // for the Kongregate Kreds checkout on web. Every purchase is refused as UNPAID; only a test's own
-// call (setting approveNextPurchase) makes the next purchase pay.
+// call (setting approveNextPurchase) makes the next purchase pay; a paid product is also recorded
+// with the PlayFab server stand-in, whose receipt checks then accept it once.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Kongregate.Api;
 
 public static class StoreStandIn
 {
@@ -43,6 +48,7 @@ public static class StoreStandIn
 
 		string receipt = "{\"productId\":\"" + productId + "\",\"orderId\":\"" + Guid.NewGuid().ToString("N") + "\"}";
 		string signature = Guid.NewGuid().ToString("N");
+		PlayFab.PlayFabServer.paidProductIds.Add(productId);
 		s_unconsumed[receipt] = productId;
 		s_signatures[receipt] = signature;
 		onPaid(signature, receipt);
@@ -67,12 +73,39 @@ public static class StoreStandIn
 		return s_unconsumed.Remove(receipt ?? string.Empty);
 	}
 
-	/// <summary>
-	/// The Kreds checkout page (kongregate.mtx.purchaseItems): answers "SUCCESS" or "FAIL".
-	/// </summary>
-	public static string KredsPurchaseItems(string identifier)
+	[ModuleInitializer]
+	internal static void ListenToPage()
 	{
-		return TakeApproval() ? "SUCCESS" : "FAIL";
+		Application.externalEvalListeners += OnPageScript;
+	}
+
+	/// <summary>
+	/// The Kreds checkout page: a kongregate.mtx.purchaseItems script is answered, on a later frame,
+	/// with SendMessage('KongregateKredsManager', 'OnPurchaseProductResult', 'SUCCESS' | 'FAIL').
+	/// </summary>
+	private static void OnPageScript(string script)
+	{
+		if (!script.Contains("kongregate.mtx.purchaseItems("))
+		{
+			return;
+		}
+
+		string status = "FAIL";
+		Match identifier = Regex.Match(script, @"purchaseItems\(\['([^']*)'\]");
+		if (identifier.Success && TakeApproval())
+		{
+			// The Kongregate server now holds the paid item until it is provisioned.
+			PlayFab.PlayFabServer.paidProductIds.Add(identifier.Groups[1].Value);
+			status = "SUCCESS";
+		}
+		KongregateDispatcher.Post(() =>
+		{
+			GameObject kredsManager = GameObject.Find("KongregateKredsManager");
+			if (kredsManager != null)
+			{
+				kredsManager.SendMessage("OnPurchaseProductResult", status);
+			}
+		});
 	}
 
 	private static bool TakeApproval()

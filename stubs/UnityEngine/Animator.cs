@@ -32,11 +32,7 @@ namespace UnityEngine
 		public void ResetTrigger(int id) { m_parameters[id] = false; }
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { m_parameters[id] = value; }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-		public bool GetBool(int id) { object v; return m_parameters.TryGetValue(id, out v) && v is bool && (bool)v; }
 		public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
 		public void SetInteger(int id, int value) { m_parameters[id] = value; }
-		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-		public int GetInteger(int id) { object v; return m_parameters.TryGetValue(id, out v) && v is int ? (int)v : 0; }
 	}
 }

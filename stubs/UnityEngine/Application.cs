@@ -20,11 +20,6 @@ namespace UnityEngine
 
 		public static bool isPlaying { get; internal set; }
 
-		public static bool isMobilePlatform
-		{
-			get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
-		}
-
 		// GAME_PLATFORM: desktop (default), web, android, iphone
 		public static RuntimePlatform platform
 		{
@@ -73,11 +68,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static string dataPath
-		{
-			get { return DataFolder.path; }
-		}
-
 		public static SystemLanguage systemLanguage
 		{
 			get
@@ -97,18 +87,23 @@ namespace UnityEngine
 			get { return "1.0"; }
 		}
 
-		public static bool runInBackground { get; set; }
-
 		public static void OpenURL(string url)
 		{
 			openedURLs.Add(url);
 			Debug.Log("Application.OpenURL: " + url);
 		}
 
+		// the page's scripts (stand-ins of page services, e.g. the Kreds checkout) run each evaluated script
+		public static event Action<string> externalEvalListeners;
+
 		public static void ExternalEval(string script)
 		{
 			externalEvals.Add(script);
 			Debug.Log("Application.ExternalEval: " + script);
+			if(externalEvalListeners != null)
+			{
+				externalEvalListeners(script);
+			}
 		}
 
 		// the host stops the loop when asked to quit

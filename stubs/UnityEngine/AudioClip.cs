@@ -3,9 +3,5 @@ namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
-		public float length
-		{
-			get { return 1f; }
-		}
 	}
 }

@@ -8,18 +8,12 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public AudioMixerGroup outputAudioMixerGroup { get; set; }
 		public bool isPlaying { get; private set; }
 
 		public void Play()
 		{
 			isPlaying = clip != null && enabled;
-		}
-
-		public void Stop()
-		{
-			isPlaying = false;
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace UnityEngine
 			{
 				foreach(Camera camera in FindObjectsOfType<Camera>())
 				{
-					if(camera.CompareTag("MainCamera"))
+					if(camera.gameObject.CompareTag("MainCamera"))
 					{
 						return camera;
 					}

@@ -34,17 +34,6 @@ namespace UnityEngine
 			}
 		}
 
-		public string tag
-		{
-			get { return m_gameObject.tag; }
-			set { m_gameObject.tag = value; }
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return m_gameObject.CompareTag(tag);
-		}
-
 		public T GetComponent<T>()
 		{
 			return m_gameObject.GetComponent<T>();

@@ -6,9 +6,11 @@ namespace UnityEngine
 {
 	public static class Debug
 	{
+		private const int MAX_MESSAGES = 100000;
+
 		private static readonly object s_lock = new object();
 
-		// every message logged since the last Player.Shutdown, as "<LogType>: <text>"
+		// the messages logged since the last Player.Shutdown (the latest 50000 to 100000), as "<LogType>: <text>"
 		public static readonly List<string> messages = new List<string>();
 
 		// raised for every message (type, text)
@@ -65,6 +67,10 @@ namespace UnityEngine
 			lock(s_lock)
 			{
 				messages.Add(line);
+				if(messages.Count > MAX_MESSAGES)
+				{
+					messages.RemoveRange(0, MAX_MESSAGES / 2);
+				}
 				if(writeToConsole)
 				{
 					Console.Out.WriteLine("[frame " + Time.frameCount + "] " + line);

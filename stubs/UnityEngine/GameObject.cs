@@ -73,16 +73,7 @@ namespace UnityEngine
 			}
 		}
 
-		// legacy name kept by Unity
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
-
 		public string tag { get; set; } = "Untagged";
-
-		public int layer { get; set; }
 
 		public void SetActive(bool value)
 		{
@@ -285,7 +276,8 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
-			foreach(Component c in m_components.ToArray())
+			// inactive objects get no messages
+			foreach(Component c in activeInHierarchy ? m_components.ToArray() : new Component[0])
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
 				if(mb == null || mb.m_destroyed)

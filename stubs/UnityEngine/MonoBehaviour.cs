@@ -14,8 +14,6 @@ namespace UnityEngine
 		[NonSerialized]
 		internal bool m_onEnableCalled;
 
-		public bool useGUILayout { get; set; } = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if(routine == null)
@@ -66,11 +64,6 @@ namespace UnityEngine
 			Coroutines.Invoke(this, methodName, time, -1f);
 		}
 
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Coroutines.Invoke(this, methodName, time, repeatRate);
-		}
-
 		public void CancelInvoke()
 		{
 			Coroutines.CancelInvoke(this, null);
@@ -79,16 +72,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName)
 		{
 			Coroutines.CancelInvoke(this, methodName);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Coroutines.IsInvoking(this, methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 }

@@ -23,11 +23,6 @@ namespace UnityEngine
 			set { m_name = value; }
 		}
 
-		public int GetInstanceID()
-		{
-			return m_instanceId;
-		}
-
 		public override string ToString()
 		{
 			return (name ?? "") + " (" + GetType().FullName + ")";

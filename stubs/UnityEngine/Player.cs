@@ -20,13 +20,13 @@ namespace UnityEngine
 			}
 			booted = true;
 			Application.isPlaying = true;
+			Debug.Log("Player: platform " + Application.platform + ", data path " + Application.persistentDataPath);
 			PlayerPrefs.Load();
 			LoadScene0();
 		}
 
 		internal static void LoadScene0()
 		{
-			Time.OnSceneLoaded();
 			GameObject go = new GameObject("GameManager");
 			Type type = TypeFinder.FindComponentType("GameManager");
 			if(type != null)

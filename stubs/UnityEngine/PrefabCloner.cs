@@ -44,7 +44,6 @@ namespace UnityEngine
 			GameObject clone = new GameObject(source.name, false);
 			clone.m_activeSelf = source.m_activeSelf;
 			clone.tag = source.tag;
-			clone.layer = source.layer;
 			map[source] = clone;
 			if(source.transform is RectTransform)
 			{

@@ -33,7 +33,7 @@ namespace UnityEngine
 			else
 			{
 				Type type = TypeFinder.FindComponentType(name);
-				if(type == null || !typeof(MonoBehaviour).IsAssignableFrom(type) || type.IsAbstract)
+				if(type == null || !typeof(MonoBehaviour).IsAssignableFrom(type) || type.IsAbstract || SerializedFields.IsEngineType(type))
 				{
 					return null;
 				}

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Quaternion (headless): identity, Euler, AngleAxis, product.
+// Stand-in for Unity's Quaternion (headless): identity, AngleAxis, product (for Transform.Rotate).
 using System;
 
 namespace UnityEngine
@@ -26,35 +26,6 @@ namespace UnityEngine
 			double half = angle * Math.PI / 360.0;
 			float s = (float)Math.Sin(half);
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
-		}
-
-		// Unity order: z, then x, then y
-		public static Quaternion Euler(Vector3 euler)
-		{
-			return AngleAxis(euler.y, Vector3.up) * AngleAxis(euler.x, Vector3.right) * AngleAxis(euler.z, Vector3.forward);
-		}
-
-		public static Quaternion Euler(float x, float y, float z)
-		{
-			return Euler(new Vector3(x, y, z));
-		}
-
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				double sinX = 2.0 * (w * x - y * z);
-				double ex = Math.Abs(sinX) >= 1.0 ? Math.PI / 2 * Math.Sign(sinX) : Math.Asin(sinX);
-				double ey = Math.Atan2(2.0 * (w * y + x * z), 1.0 - 2.0 * (x * x + y * y));
-				double ez = Math.Atan2(2.0 * (w * z + x * y), 1.0 - 2.0 * (x * x + z * z));
-				return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
-			}
-		}
-
-		private static float Wrap(double radians)
-		{
-			double degrees = radians * 180.0 / Math.PI;
-			return (float)((degrees % 360.0 + 360.0) % 360.0);
 		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)

@@ -19,10 +19,5 @@ namespace UnityEngine
 		{
 			return max <= min ? min : s_random.Next(min, max);
 		}
-
-		public static void InitState(int seed)
-		{
-			s_random = new System.Random(seed);
-		}
 	}
 }

@@ -68,17 +68,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static AsyncOperation UnloadUnusedAssets()
-		{
-			return new AsyncOperation { isDone = true };
-		}
-
-		// true when data/prefabs.json lists the type as a component of a prefab (not part of Unity's API; used by MonoBehaviourSingleton)
-		public static bool IsPrefabComponent(Type type)
-		{
-			return Prefabs.IsListedComponent(type);
-		}
-
 		internal static void Clear()
 		{
 			s_assets.Clear();

@@ -56,8 +56,8 @@ namespace UnityEngine
 			return fields;
 		}
 
-		// Before Awake, as Unity deserializes a scene or prefab: null fields get their wiring from data/prefabs.json,
-		// else object fields get a placeholder child; strings become "", lists/arrays empty, [Serializable] classes new.
+		// Before Awake, as Unity deserializes a scene or prefab: fields named in data/prefabs.json get that wiring;
+		// other null fields: object fields get a placeholder child; strings become "", lists/arrays empty, [Serializable] classes new.
 		internal static void Fill(Component component)
 		{
 			if(s_depth >= MAX_DEPTH)

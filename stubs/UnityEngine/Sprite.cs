@@ -3,6 +3,5 @@ namespace UnityEngine
 {
 	public class Sprite : Object
 	{
-		public Rect rect { get; internal set; } = new Rect(0f, 0f, 100f, 100f);
 	}
 }

@@ -32,12 +32,12 @@ namespace UnityEngine
 
 		public static string deviceModel
 		{
-			get { return Application.isMobilePlatform ? "Headless " + Application.platform : RuntimeInformation.OSArchitecture + " PC"; }
+			get { return IsMobile ? "Headless " + Application.platform : RuntimeInformation.OSArchitecture + " PC"; }
 		}
 
 		public static DeviceType deviceType
 		{
-			get { return Application.isMobilePlatform ? DeviceType.Handheld : DeviceType.Desktop; }
+			get { return IsMobile ? DeviceType.Handheld : DeviceType.Desktop; }
 		}
 
 		public static string operatingSystem
@@ -45,9 +45,9 @@ namespace UnityEngine
 			get { return RuntimeInformation.OSDescription; }
 		}
 
-		public static int systemMemorySize
+		private static bool IsMobile
 		{
-			get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); }
+			get { return Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer; }
 		}
 
 		internal static void Reset()

@@ -14,9 +14,6 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)s_unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return (float)(s_time - s_levelLoadTime); } }
-
-		private static double s_levelLoadTime;
 		public static int frameCount { get; private set; }
 
 		public static float timeScale
@@ -34,17 +31,11 @@ namespace UnityEngine
 			s_unscaledTime += frameDelta;
 		}
 
-		internal static void OnSceneLoaded()
-		{
-			s_levelLoadTime = s_time;
-		}
-
 		internal static void Reset()
 		{
 			s_timeScale = 1f;
 			s_time = 0.0;
 			s_unscaledTime = 0.0;
-			s_levelLoadTime = 0.0;
 			deltaTime = 0f;
 			unscaledDeltaTime = 0f;
 			frameCount = 0;

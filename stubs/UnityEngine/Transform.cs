@@ -29,23 +29,6 @@ namespace UnityEngine
 			set { localRotation = value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles
-		{
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 lossyScale
-		{
-			get { return m_parent != null ? Vector3.Scale(m_parent.lossyScale, localScale) : localScale; }
-		}
-
 		public Transform parent
 		{
 			get { return m_parent; }
@@ -111,15 +94,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Transform GetChild(int index)
-		{
-			if(index < 0 || index >= m_children.Count)
-			{
-				throw new UnityException("Transform child out of bounds");
-			}
-			return m_children[index];
-		}
-
 		public int GetSiblingIndex()
 		{
 			return m_parent != null ? m_parent.m_children.IndexOf(this) : SceneRegistry.RootIndex(this);
@@ -146,26 +120,6 @@ namespace UnityEngine
 			SetSiblingIndex(int.MaxValue);
 		}
 
-		public void DetachChildren()
-		{
-			foreach(Transform child in m_children.ToArray())
-			{
-				child.SetParent(null, true);
-			}
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for(Transform t = this; t != null; t = t.m_parent)
-			{
-				if(t == parent)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
 		// Find by child name; a path "a/b" walks down the children.
 		public Transform Find(string name)
 		{
@@ -190,24 +144,9 @@ namespace UnityEngine
 			return current;
 		}
 
-		public Transform FindChild(string name)
-		{
-			return Find(name);
-		}
-
-		public void Rotate(Vector3 eulerAngles)
-		{
-			localRotation = localRotation * Quaternion.Euler(eulerAngles);
-		}
-
 		public void Rotate(Vector3 axis, float angle)
 		{
 			localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			localPosition = localPosition + translation;
 		}
 
 		public IEnumerator GetEnumerator()

@@ -3,6 +3,5 @@ namespace UnityEngine.Audio
 {
 	public class AudioMixerGroup : Object
 	{
-		public AudioMixer audioMixer { get; set; }
 	}
 }

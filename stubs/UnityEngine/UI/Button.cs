@@ -18,14 +18,5 @@ namespace UnityEngine.UI
 			get { return m_OnClick; }
 			set { m_OnClick = value; }
 		}
-
-		// what a click does in Unity (OnPointerClick/Press)
-		public void Press()
-		{
-			if(IsInteractable())
-			{
-				m_OnClick.Invoke();
-			}
-		}
 	}
 }

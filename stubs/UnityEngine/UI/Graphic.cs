@@ -13,15 +13,9 @@ namespace UnityEngine.UI
 			set { m_color = value; }
 		}
 
-		public bool raycastTarget { get; set; } = true;
-
 		public RectTransform rectTransform
 		{
 			get { return transform as RectTransform; }
-		}
-
-		public virtual void SetAllDirty()
-		{
 		}
 	}
 }

@@ -14,9 +14,7 @@ namespace UnityEngine.UI
 		private float m_fillAmount = 1f;
 
 		public Sprite sprite { get; set; }
-		public Sprite overrideSprite { get { return sprite; } set { sprite = value; } }
 		public Type type { get; set; }
-		public bool preserveAspect { get; set; }
 
 		public float fillAmount
 		{
@@ -24,12 +22,5 @@ namespace UnityEngine.UI
 			set { m_fillAmount = Mathf.Clamp01(value); }
 		}
 
-		public void SetNativeSize()
-		{
-			if(sprite != null && rectTransform != null)
-			{
-				rectTransform.sizeDelta = sprite.rect.size;
-			}
-		}
 	}
 }

@@ -10,7 +10,5 @@ namespace UnityEngine.UI
 			get { return m_value; }
 			set { m_value = Mathf.Clamp01(value); }
 		}
-
-		public float size { get; set; } = 1f;
 	}
 }

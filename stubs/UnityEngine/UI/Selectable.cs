@@ -1,24 +1,19 @@
-// Stand-in for Unity's Selectable (headless): interactable and the target graphic.
+// Stand-in for Unity's Selectable (headless): interactable and the Image it tints.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
 	public class Selectable : UIBehaviour
 	{
+		private Image m_image;
+
 		public bool interactable { get; set; } = true;
 
-		public Graphic targetGraphic { get; set; }
-
-		// the Image on this object, like Unity's Button.image
+		// the target Image, by default the one on this object
 		public Image image
 		{
-			get { return targetGraphic as Image ?? GetComponent<Image>(); }
-			set { targetGraphic = value; }
-		}
-
-		public virtual bool IsInteractable()
-		{
-			return interactable && isActiveAndEnabled;
+			get { return m_image != null ? m_image : GetComponent<Image>(); }
+			set { m_image = value; }
 		}
 	}
 }

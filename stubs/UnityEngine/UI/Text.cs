@@ -13,8 +13,5 @@ namespace UnityEngine.UI
 
 		public int fontSize { get; set; } = 14;
 		public TextAnchor alignment { get; set; }
-		public bool supportRichText { get; set; } = true;
-		public float preferredWidth { get { return m_text.Length * fontSize * 0.5f; } }
-		public float preferredHeight { get { return fontSize * 1.2f * (m_text.Split('\n').Length); } }
 	}
 }

@@ -12,11 +12,6 @@ namespace UnityEngine.UI
 			get { return m_vertices.Count; }
 		}
 
-		public void AddVert(UIVertex v)
-		{
-			m_vertices.Add(v);
-		}
-
 		public void PopulateUIVertex(ref UIVertex vertex, int i)
 		{
 			vertex = m_vertices[i];

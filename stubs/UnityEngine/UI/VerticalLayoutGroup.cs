@@ -1,7 +1,0 @@
-// Stand-in for Unity's UI VerticalLayoutGroup (headless).
-namespace UnityEngine.UI
-{
-	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-	{
-	}
-}

@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Base of the tests that run the game: each test boots scene 0 through GameManager's own start, as the
+// README's start command does, in a fresh data folder of its own.
+public abstract class GameTest : IDisposable
+{
+	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+	protected void StartGame(string platform = "desktop")
+	{
+		Environment.SetEnvironmentVariable("GAME_PLATFORM", platform);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+		Player.Boot();
+		Assert.True(Player.RunUntil(() => GameManager.IsReady(), 3000), "the game did not finish its start");
+	}
+
+	// Quits and starts again on the same data, as a player closing and reopening the game.
+	protected void Restart()
+	{
+		Player.Shutdown();
+		Player.Boot();
+		Assert.True(Player.RunUntil(() => GameManager.IsReady(), 3000), "the game did not finish its restart");
+	}
+
+	// Runs the player loop for this many simulated seconds.
+	protected static void Run(float seconds)
+	{
+		Player.Step(Mathf.CeilToInt(seconds / Player.frameDelta));
+	}
+
+	protected static void RunUntil(Func<bool> condition, string what, int maxFrames = 3000)
+	{
+		Assert.True(Player.RunUntil(condition, maxFrames), what);
+	}
+
+	public void Dispose()
+	{
+		Player.Shutdown();
+		Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+		if(Directory.Exists(dataPath))
+		{
+			Directory.Delete(dataPath, true);
+		}
+	}
+}
