@@ -410,7 +410,7 @@ public class CandidateDialog : BaseDialog
             // Reconciles existing spell items with the unlocked list: kept items are removed from
             // the list so only missing spells get new items, and items for no-longer-unlocked
             // spells are destroyed.
-            SpellGridItem[] dirtySpells = spellsGridLayoutGroup.gameObject.GetComponentsInChildren<SpellGridItem>();
+            SpellGridItem[] dirtySpells = spellsGridLayoutGroup.gameObject.GetComponentsInChildren<SpellGridItem>(true);
             if(dirtySpells != null)
             {
                 foreach(SpellGridItem spellGridItem in dirtySpells)

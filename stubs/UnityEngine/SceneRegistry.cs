@@ -181,8 +181,11 @@ namespace UnityEngine
 			// objects created while others are torn down (a manager used in OnDestroy) go in a later pass
 			for(int pass = 0; pass < 10 && s_objects.Count > 0; pass++)
 			{
-				foreach(GameObject go in s_objects.ToArray())
+				// newest first, so what was built on top of a manager goes before it
+				GameObject[] all = s_objects.ToArray();
+				for(int i = all.Length - 1; i >= 0; i--)
 				{
+					GameObject go = all[i];
 					if(!go.m_destroyed && go.transform.parent == null)
 					{
 						DestroyNow(go);
