@@ -25,6 +25,13 @@ public abstract class GameTest : IDisposable
 		Assert.True(Player.RunUntil(() => GameManager.IsReady(), 3000), "the game did not finish its restart");
 	}
 
+	// Ends the running tutorials and keeps the others from starting, through FTUEManager's own switch.
+	protected static void SkipTutorials()
+	{
+		FTUEManager.instance.skipAllFTUEs = true;
+		Player.Step();
+	}
+
 	// Runs the player loop for this many simulated seconds.
 	protected static void Run(float seconds)
 	{
