@@ -14,6 +14,7 @@ public class DownloadManager : MonoBehaviourSingleton<DownloadManager>
 {
 	private const string MANIFEST_FILE = "manifest.json";
 	private const string BUNDLE_FOLDER = "bundles/";
+	private const float RETRY_DELAY = 5f;
 
 	private ContentManifest m_manifest;
 	private Dictionary<string, WWW> m_downloaded = new Dictionary<string, WWW>();
@@ -127,7 +128,7 @@ public class DownloadManager : MonoBehaviourSingleton<DownloadManager>
 	}
 
 	/// <summary>
-	/// Average progress of the bundles from 0 to 1; failed bundles count as finished.
+	/// Average progress of the bundles from 0 to 1; bundles missing from the manifest count as finished.
 	/// </summary>
 	public float ProgressOfBundles(string[] bundleNames)
 	{
@@ -214,10 +215,10 @@ public class DownloadManager : MonoBehaviourSingleton<DownloadManager>
 		{
 			yield return null;
 		}
-		m_downloading.Remove(bundleName);
 
 		if (string.IsNullOrEmpty(www.error) && www.assetBundle != null)
 		{
+			m_downloading.Remove(bundleName);
 			m_downloaded[bundleName] = www;
 			m_downloadedVersions[bundleName] = version;
 			if (background)
@@ -227,8 +228,20 @@ public class DownloadManager : MonoBehaviourSingleton<DownloadManager>
 		}
 		else
 		{
+			// Stays downloading, short of done, and is tried again: a bundle counts as loaded only once
+			// its assets are there.
 			Debug.LogError("bundle " + bundleName + " could not be downloaded: " + www.error);
-			m_failed.Add(bundleName);
+			StartCoroutine(RetryDownload(bundleName, background));
+		}
+	}
+
+	private IEnumerator RetryDownload(string bundleName, bool background)
+	{
+		yield return new WaitForSeconds(RETRY_DELAY);
+		m_downloading.Remove(bundleName);
+		if (m_manifest.bundles != null && m_manifest.bundles.ContainsKey(bundleName) && !IsCurrent(bundleName))
+		{
+			StartCoroutine(Download(bundleName, background));
 		}
 	}
 

@@ -48,6 +48,12 @@ public class EnvironmentManager : MonoBehaviourSingleton<EnvironmentManager>
 		{
 			return null;
 		}
+		// the player's setting GAME_ASSET_BUNDLES (true or false) overrides the build's EnableAssetBundles
+		string assetBundles = Environment.GetEnvironmentVariable("GAME_ASSET_BUNDLES");
+		if (key == "EnableAssetBundles" && !string.IsNullOrEmpty(assetBundles))
+		{
+			return JSONNode.Parse(assetBundles.Trim().ToLowerInvariant());
+		}
 		return m_environment[key];
 	}
 }

@@ -50,7 +50,8 @@ public class SessionManager : MonoBehaviourSingleton<SessionManager>
 		{
 			PlayFabManager playFab = PlayFabManager.instance;
 			KongregateManager kongregate = KongregateManager.instance;
-			if (kongregate.initialized && !kongregate.isGuest)
+			// After a timeout the Kongregate user fields were never read.
+			if (kongregate.initialized && !kongregate.timedOut && !kongregate.isGuest)
 			{
 				yield return playFab.StartCoroutine(playFab.LoginWithKongregate(kongregate.userId.ToString(), kongregate.authToken));
 			}

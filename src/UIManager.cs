@@ -35,6 +35,8 @@ public class UIManager : MonoBehaviourSingleton<UIManager>
 	{
 		yield return StartCoroutine(PopulateDialogGrid());
 		SetLoadingPanelActive(false);
+		// the main screen is up, so the scene is ready: the loading screen of a bundle or level load goes away
+		MonoBehaviourSingleton<UltraLoadManager>.instance.NotifySceneReady();
 	}
 
 	/// <summary>

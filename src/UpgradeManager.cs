@@ -14,6 +14,12 @@ public class UpgradeManager : MonoBehaviourSingleton<UpgradeManager>
 
 	public bool initialized { get; private set; }
 
+	/// <summary>
+	/// Seconds between checks for upgrades newly unlocked by play (elections, investments).
+	/// </summary>
+	private const float UNLOCK_CHECK_INTERVAL = 1f;
+
+	private float m_unlockCheckTimer;
 	private List<UpgradeItemConfig> m_upgradeItemConfigs = new List<UpgradeItemConfig>();
 	private Dictionary<string, UpgradeItemConfig> m_upgradeItemConfigsByName = new Dictionary<string, UpgradeItemConfig>();
 	/// <summary>
@@ -83,6 +89,19 @@ public class UpgradeManager : MonoBehaviourSingleton<UpgradeManager>
 		m_appliedEffects.Clear();
 
 		yield return StartCoroutine(Initialize());
+	}
+
+	private void Update()
+	{
+		if (initialized && GameManager.IsReady())
+		{
+			m_unlockCheckTimer += Time.deltaTime;
+			if (m_unlockCheckTimer >= UNLOCK_CHECK_INTERVAL)
+			{
+				m_unlockCheckTimer = 0f;
+				PushUnlockedUpgrades();
+			}
+		}
 	}
 
 	/// <summary>
@@ -171,15 +190,23 @@ public class UpgradeManager : MonoBehaviourSingleton<UpgradeManager>
 
 		MonoBehaviourSingleton<AchievementManager>.instance.NotifyUpgradePurchased(GetCurrentUpgradesCount());
 
-		if (UpgradesDialog.instance)
+		PushUnlockedUpgrades();
+
+		return true;
+	}
+
+	/// <summary>
+	/// Shows upgrades whose prerequisites now pass in the upgrades dialog, which skips those it lists.
+	/// </summary>
+	private void PushUnlockedUpgrades()
+	{
+		if (UpgradesDialog.instance && UpgradesDialog.instance.populated)
 		{
 			foreach (UpgradeItemConfig unlockedConfig in GetPurchasableUpgradeItemConfigs())
 			{
 				UpgradesDialog.instance.PushNewUpgrade(unlockedConfig);
 			}
 		}
-
-		return true;
 	}
 
 	private UpgradeItemConfig GetUpgradeItemConfig(string upgradeName)

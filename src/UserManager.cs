@@ -27,12 +27,13 @@ public class UserManager : MonoBehaviourSingleton<UserManager>
 	{
 		if (!initialized)
 		{
-			// Set once, on the first start of this user.
+			// Set once, on the first start of this user, and saved so the next start keeps them.
 			foreach (string timerName in new string[] { "ApplicationInstall", "createdAt" })
 			{
 				if (GetTimer(timerName) == 0)
 				{
 					SetTimer(timerName, TimeManager.instance.serverTime);
+					SessionManager.instance.SaveUser();
 				}
 			}
 

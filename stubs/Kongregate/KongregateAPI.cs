@@ -23,6 +23,9 @@ namespace Kongregate.Api
 			public static string PanelOrientationOverride;
 		}
 
+		// False: the SDK never gets ready, as when its service cannot be reached; a test may set it.
+		public static bool reachable = true;
+
 		private static KongregateAPI s_api;
 
 		private bool m_ready;
@@ -52,7 +55,10 @@ namespace Kongregate.Api
 		{
 			KongregateAPI api = new KongregateAPI();
 			s_api = api;
-			api.SendEvent("KONG_API_EVENT_READY", () => api.m_ready = true);
+			if (reachable)
+			{
+				api.SendEvent("KONG_API_EVENT_READY", () => api.m_ready = true);
+			}
 			return api;
 		}
 

@@ -55,10 +55,11 @@ namespace PlayFab
 			}
 		}
 
-		// <path>/<name>, or the fallback when the file is missing
+		// <path>/<name>, else the server's shipped state data/server/<name> (the Kreds catalog), else the fallback
 		private static T Read<T>(string name, T fallback)
 		{
 			string file = Path.Combine(path, name);
+			file = File.Exists(file) ? file : Path.Combine(DataFolder.path, "server", name);
 			return File.Exists(file) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(file)) : fallback;
 		}
 

@@ -1,7 +1,7 @@
 // Stand-in for the platform stores' billing (Google Play on Android, the App Store on iPhone) and
 // for the Kongregate Kreds checkout on web. Every purchase is refused as UNPAID; only a test's own
-// call (setting approveNextPurchase) makes the next purchase pay; a paid product is also recorded
-// with the PlayFab server stand-in, whose receipt checks then accept it once.
+// call (setting approveNextPurchase) makes the next purchase pay; a paid Google Play or Kreds product is
+// also recorded with the PlayFab server stand-in, whose receipt checks then accept it once.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -48,7 +48,11 @@ public static class StoreStandIn
 
 		string receipt = "{\"productId\":\"" + productId + "\",\"orderId\":\"" + Guid.NewGuid().ToString("N") + "\"}";
 		string signature = Guid.NewGuid().ToString("N");
-		PlayFab.PlayFabServer.paidProductIds.Add(productId);
+		// Only Google Play receipts are checked by the server; App Store receipts are checked on the device.
+		if (Application.platform == RuntimePlatform.Android)
+		{
+			PlayFab.PlayFabServer.paidProductIds.Add(productId);
+		}
 		s_unconsumed[receipt] = productId;
 		s_signatures[receipt] = signature;
 		onPaid(signature, receipt);

@@ -1,5 +1,5 @@
 // Stand-in for Unity's serialized prefab/asset references (headless): reads data/prefabs.json.
-// Format: { "fields": { "<DeclaringType>.<field>": "<prefab name or Resources path>" | ["<name>", ...] },
+// Format: { "fields": { "<DeclaringType or a subclass (most derived wins)>.<field>": "<prefab name or Resources path>" | ["<name>", ...] },
 //           "prefabs": { "<prefab name>": ["<ComponentType>", ...] },
 //           "art": { "<Resources folder>": "Sprite" | "AudioClip" } }
 using System;

@@ -70,7 +70,7 @@ namespace UnityEngine
 				foreach(FieldInfo field in Of(component.GetType()))
 				{
 					// wiring wins over a field initializer, as serialized data does in Unity
-					List<string> wired = PrefabManifest.FieldValues(field.DeclaringType.Name, field.Name);
+					List<string> wired = WiredValues(component.GetType(), field);
 					if(wired == null && field.GetValue(component) != null)
 					{
 						continue;
@@ -86,6 +86,21 @@ namespace UnityEngine
 			{
 				s_depth--;
 			}
+		}
+
+		// the wiring named for the most derived type from the component's own up to the field's declaring type
+		// (e.g. "FancyConfirmDialog.framePrefab": [] gives that dialog family no frame while other dialogs keep BaseDialog's)
+		private static List<string> WiredValues(Type type, FieldInfo field)
+		{
+			for(Type t = type; t != null && t != field.DeclaringType; t = t.BaseType)
+			{
+				List<string> wired = PrefabManifest.FieldValues(t.Name, field.Name);
+				if(wired != null)
+				{
+					return wired;
+				}
+			}
+			return PrefabManifest.FieldValues(field.DeclaringType.Name, field.Name);
 		}
 
 		private static Type ElementType(Type type)

@@ -1,18 +1,16 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using Alvedex;
 using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 using BigInteger = Alvedex.BigInteger;
 
-// Core library rules: BigInteger, abbreviation, config loading, localization.
-public class CoreTests : IDisposable
+// Core library rules: BigInteger, abbreviation, config loading, localization; and, in the running game,
+// LocalStorage, TimeScaleManager, PrerequisiteHelper and RewardHelper.
+public class CoreTests : GameTest
 {
-	public void Dispose()
-	{
-		Player.Shutdown();
-	}
 
 	[Fact]
 	public void BigIntegerArithmeticAndComparison()
@@ -92,17 +90,13 @@ public class CoreTests : IDisposable
 	[Fact]
 	public void ConfigLoadsAndMissingConfigIsNull()
 	{
-		Assert.NotNull(ConfigManager.instance.GetConfig<Dictionary<string, object>>("config", "game"));
-		Assert.Null(ConfigManager.instance.GetConfig<Dictionary<string, object>>("config", "no_such_config"));
-	}
+		Assert.Equal(new BigInteger(1000000), ConfigManager.instance.GetConfig<GameConfig>("config", "game").prestigeGainRate);
+		Assert.Null(ConfigManager.instance.GetConfig<GameConfig>("config", "no_such_config"));
+		Assert.Contains("Error: config config/no_such_config not found.", Debug.messages);
 
-	[Fact]
-	public void EnvironmentValues()
-	{
 		EnvironmentManager.instance.Initialize();
-		Assert.True(EnvironmentManager.instance.initialized);
 		Assert.False(EnvironmentManager.instance.GetConfigValue("EnableAssetBundles").AsBool);
-		Assert.False(EnvironmentManager.instance.GetConfigValue("playfab")["titleId"] == null);
+		Assert.Equal("LOCAL", (string)EnvironmentManager.instance.GetConfigValue("playfab")["titleId"]);
 		Assert.True(EnvironmentManager.instance.GetConfigValue("no_such_key") == null);
 	}
 
@@ -130,23 +124,134 @@ public class CoreTests : IDisposable
 		Localization.language = "English";
 	}
 
+	// Settings kept with LocalStorage survive closing the game: the FPS counter setting GameManager reads at start.
 	[Fact]
-	public void LeanTweenRunsAndCompletes()
+	public void LocalStorageIsKeptAcrossARestart()
 	{
-		Player.Boot();
-		GameObject target = new GameObject("TweenTarget");
-		UnityEngine.Object.DontDestroyOnLoad(target);
-		float last = -1f;
-		bool done = false;
-		LeanTween.value(target, v => last = v, 0f, 1f, 0.5f).setOnComplete(() => done = true);
-		Assert.True(Player.RunUntil(() => done, 100));
-		Assert.Equal(1f, last);
+		StartGame();
+		Assert.Null(GameManager.instance.GetComponent<Alvedex.FPSCounter>());
+		LocalStorage.Set(LocalStorageConstants.FPS_COUNTER, true);
+		LocalStorage.Set("name", "Sam");
+		LocalStorage.Set("volume", 0.5f);
+		LocalStorage.SetInt("count", 2);
 
-		bool cancelledDone = false;
-		LeanTween.scale(target, Vector3.one * 2f, 0.5f).setOnComplete(() => cancelledDone = true);
-		Player.Step(2);
-		LeanTween.cancel(target);
-		Player.Step(30);
-		Assert.False(cancelledDone);
+		Restart();
+		Assert.NotNull(GameManager.instance.GetComponent<Alvedex.FPSCounter>());
+		Assert.Equal("Sam", LocalStorage.Get("name", ""));
+		Assert.Equal(0.5f, LocalStorage.Get("volume", 0f));
+		Assert.True(LocalStorage.Get("count", false));
+		Assert.True(LocalStorage.Get("missing", true));
+
+		LocalStorage.DeleteAll();
+		Restart();
+		Assert.Null(GameManager.instance.GetComponent<Alvedex.FPSCounter>());
+	}
+
+	// An announcement that pauses the game sets time scale 0 under its id until it closes; the newest id wins.
+	[Fact]
+	public void TimeScaleManagerPausesAndResumesById()
+	{
+		StartGame();
+		SkipTutorials();
+		TimeScaleManager scales = TimeScaleManager.instance;
+		AnnouncementDialog dialog = DialogManager.instance.StackDialog<AnnouncementDialog>(true);
+		dialog.Populate(UncleSamState.Neutral_Idle, "Paused", true);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.False(scales.AddGameTimeScale(TimeScaleID.ANNOUNCEMENT_PAUSE, 0.5f));
+		Assert.True(scales.AddGameTimeScale("slow", 0.5f));
+		Assert.Equal(0.5f, Time.timeScale);
+
+		RunUntil(() => { dialog.OnClick(); return !dialog; }, "the announcement did not close");
+		Assert.False(scales.HasGameTimeScale(TimeScaleID.ANNOUNCEMENT_PAUSE));
+		Assert.Equal("slow", scales.activeGameMutex);
+		Assert.Equal(0.5f, Time.timeScale);
+		Assert.True(scales.RemoveGameTimeScale("slow"));
+		Assert.False(scales.RemoveGameTimeScale("slow"));
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	private static bool Met(string prereqsJson)
+	{
+		return PrerequisiteHelper.CheckPrerequisites(JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(prereqsJson.Replace('\'', '"')));
+	}
+
+	// Each prerequisite type the configs use, against the running game's state as the player changes it.
+	[Fact]
+	public void PrerequisitesFollowTheGame()
+	{
+		StartGame();
+		SkipTutorials();
+		Assert.False(Met("[{'type':'disabled','value':true}]"));
+		Assert.True(Met("[{'type':'disabled','value':false}]"));
+
+		ResourceManager.instance.ModifyResource("Points", new BigInteger(100000));
+		Assert.False(Met("[{'type':'investmentAmount','investment':'investment_default_1','amount':10}]"));
+		Assert.True(InvestmentManager.instance.PurchaseInvestment("investment_default_1", 10));
+		Assert.True(Met("[{'type':'investmentAmount','investment':'investment_default_1','amount':10}]"));
+		Assert.False(Met("[{'type':'investmentAmount','investment':'investment_default_1','amount':11}]"));
+
+		Assert.False(Met("[{'type':'hasUpgrade','id':'campaign_buttons'}]"));
+		Assert.True(UpgradeManager.instance.PurchaseUpgrade("campaign_buttons"));
+		Assert.True(Met("[{'type':'hasUpgrade','id':'campaign_buttons'}]"));
+
+		Assert.False(Met("[{'type':'hasAlignment','id':'any'}]"));
+		CandidateManager.instance.SelectCandidate(CandidateManager.instance.config.candidates.First(c => c.name == "liberal_female"));
+		Assert.True(Met("[{'type':'hasAlignment','id':'any'},{'type':'hasAlignment','id':'liberal'},{'type':'candidateGender','id':'female'}]"));
+		Assert.False(Met("[{'type':'hasAlignment','id':'conservative'}]"));
+		Assert.False(Met("[{'type':'candidateGender','id':'male'}]"));
+		int level = CandidateManager.instance.GetCandidateLevel();
+		Assert.True(Met("[{'type':'candidateLevel','amount':" + level + "}]"));
+		Assert.False(Met("[{'type':'candidateLevel','amount':" + (level + 1) + "}]"));
+
+		ResourceManager.instance.ModifyResource("Prestige", new BigInteger(10));
+		EndorsementManager.instance.ComputeTotalPoints();
+		Assert.False(Met("[{'type':'endorsementAmount','id':'labor_unions','amount':1}]"));
+		Assert.True(EndorsementManager.instance.SkillUpEndorsementSkill(EndorsementManager.instance.GetEndorsementItemConfig("labor_unions").skills[0]));
+		Assert.True(Met("[{'type':'endorsementAmount','id':'labor_unions','amount':1}]"));
+		Assert.False(Met("[{'type':'endorsementAmount','id':'labor_unions','amount':2}]"));
+
+		Assert.False(Met("[{'type':'no_such_type'}]"));
+		Assert.Contains("Error: Unknown prerequisite type no_such_type", Debug.messages);
+	}
+
+	// Trophy (Resource), shop (Item, TimeWarp) and retirement claim (BankedPrestige) rewards; invalid ones are refused.
+	[Fact]
+	public void RewardsOfEachType()
+	{
+		StartGame();
+		SkipTutorials();
+		ResourceManager resources = ResourceManager.instance;
+		resources.ModifyResource("Points", new BigInteger(2000));
+		Assert.True(InvestmentManager.instance.PurchaseInvestment("investment_default_1", 1));
+		TrophyEntry trophy = TrophyManager.instance.GetAllTrophyEntries()["points"];
+		RunUntil(() => trophy.GetCurrentTier() == 1, "the points trophy was not reached");
+		TrophyManager.instance.ClaimTrophy(trophy);
+		Assert.Equal(new BigInteger(5), resources.GetResource("Premium"));
+
+		resources.ModifyResource("Premium", new BigInteger(95));
+		ShopManager.instance.PurchaseShopItem(ShopManager.instance.GetShopItemConfig("megaphone"), null);
+		Assert.Equal(1, ItemManager.instance.GetItemCount("megaphone"));
+		BigInteger points = resources.GetResource("Points");
+		ShopManager.instance.PurchaseShopItem(ShopManager.instance.GetShopItemConfig("time_warp_1h"), null);
+		Assert.True(resources.GetResource("Points") - points >= 3600);
+		Assert.Equal(new BigInteger(50), resources.GetResource("Premium"));
+
+		resources.ModifyResource("Points", new BigInteger(2000000));
+		Run(1f);
+		Object.FindObjectOfType<MoreDialog>().OnRetireButtonClick();
+		Object.FindObjectOfType<FancyConfirmDialog>().OnAcceptButtonClick();
+		Assert.Equal(new BigInteger(1), resources.GetResource("Prestige"));
+		Assert.Equal(new BigInteger(0), resources.GetResource("Premium"));
+		Assert.True(GameManager.IsReady());
+
+		RewardHelper.ApplyRewards(JsonConvert.DeserializeObject<List<RewardConfig>>(@"[
+			{ 'type': 'Resource', 'parameters': { 'resourceType': 'Premium', 'resourceAmount': '0' } },
+			{ 'type': 'Item', 'parameters': { 'name': 'megaphone', 'count': 0 } },
+			{ 'type': 'TimeWarp', 'parameters': {} },
+			{ 'type': 'Item', 'parameters': { 'name': 'campaign_bus' } }]"));
+		Assert.Equal(new BigInteger(0), resources.GetResource("Premium"));
+		Assert.Equal(1, ItemManager.instance.GetItemCount("megaphone"));
+		Assert.Equal(1, ItemManager.instance.GetItemCount("campaign_bus"));
+		Assert.Contains("Warning: Invalid TimeWarp period 0", Debug.messages);
 	}
 }
