@@ -46,6 +46,12 @@ public abstract class GameTest : IDisposable
 	public void Dispose()
 	{
 		Player.Shutdown();
+		// what a test set on the server, sign-in and store stand-ins does not reach the next test
+		PlayFab.PlayFabServer.clockOffsetSeconds = 0;
+		PlayFab.PlayFabServer.reachable = true;
+		PlayFab.PlayFabServer.paidProductIds.Clear();
+		Kongregate.Api.KongregateAPI.reachable = true;
+		StoreStandIn.approveNextPurchase = false;
 		Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
 		if(Directory.Exists(dataPath))
