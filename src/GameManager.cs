@@ -101,6 +101,7 @@ public class GameManager : MonoBehaviourSingleton<GameManager>
 				gameObject.AddComponent<FPSCounter>();
 			}
 
+			StartCoroutine(MonoBehaviourSingleton<UltraLoadManager>.instance.LaunchApplication());
 			StartCoroutine(Initialize());
 			MonoBehaviourSingleton<AssetBundleManager>.instance.Init(OnContentDownloaded);
 		}

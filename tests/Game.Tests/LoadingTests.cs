@@ -52,8 +52,7 @@ public class LoadingTests : GameTest, IDisposable
 		ServeContent();
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
 		Player.Boot();
-		RunUntil(() => GameObject.Find("SceneLoader") != null, "the loading screen shows the download");
-		Assert.Contains(Texts(SceneLoader()), t => t.EndsWith("%"));
+		RunUntil(() => GameObject.Find("SceneLoader") != null && Texts(SceneLoader()).Any(t => t.EndsWith("%")), "the loading screen shows the download");
 		RunUntil(() => GameManager.IsReady() && AssetBundleManager.instance.BackgroundDLCComplete, "the game starts with its bundles");
 		Assert.False(SceneLoader().activeSelf);
 		Assert.True(AssetBundleManager.instance.GameDataInitialized);
@@ -110,14 +109,13 @@ public class LoadingTests : GameTest, IDisposable
 		{
 			System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
 			StartGame();
-			Launch();
 			Assert.True(UltraLoadManager.instance.ApplicationIsFirstLaunch);
 			Assert.Equal(1, PlayerPrefs.GetInt("Version" + Alvedex.SystemInfoHelper.bundleVersion));
 			Assert.Equal("English", PlayerPrefs.GetString("Language"));
 			Assert.Equal("English", Localization.language);
+			Assert.False(SceneLoader().activeSelf);
 
 			Restart();
-			Launch();
 			Assert.False(UltraLoadManager.instance.ApplicationIsFirstLaunch || UltraLoadManager.instance.ApplicationLaunchIsUpgrade);
 			Assert.Equal("English", Localization.language);
 		}
@@ -125,13 +123,6 @@ public class LoadingTests : GameTest, IDisposable
 		{
 			System.Globalization.CultureInfo.CurrentUICulture = culture;
 		}
-	}
-
-	private static void Launch()
-	{
-		bool launched = false;
-		GameManager.instance.StartCoroutine(UltraLoadManager.instance.LaunchApplication(() => launched = true));
-		RunUntil(() => launched, "the application launches");
 	}
 
 	[Fact]

@@ -139,7 +139,8 @@ public class SessionTests : GameTest
 	{
 		StartGame();
 		var loads = AnalyticsServices.events.Where(e => e.name == "loading_ends").Select(e => (string)e.fields["loading_type"]).ToList();
-		Assert.Equal("sessionmanager_initialize", loads.First());
+		// the launch's events wait for the session and then go out first, in order
+		Assert.Equal(new[] { "requesting_application_config", "application_config_received", "sessionmanager_initialize" }, loads.Take(3));
 		Assert.Contains("uimanager_initialize", loads);
 		Assert.Contains(("loaded", 1L), StatisticServices.submitted);
 		SkipTutorials();
