@@ -145,7 +145,7 @@ public class AudioManager : MonoBehaviourSingleton<AudioManager>
 		{
 			if (musicSource != null)
 			{
-				musicSource.clip = musicSource.clip ?? GetAudioClip(musicSource.name);
+				musicSource.clip = GetAudioClip(musicSource.name);
 				musicSource.outputAudioMixerGroup = m_bgmGroup;
 				musicSource.loop = true;
 				musicSource.volume = 0f;

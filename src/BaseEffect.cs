@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Alvedex;
 
@@ -86,19 +85,12 @@ public class BaseEffect
 
 	protected object GetOption(string key)
 	{
-		object value;
-		if (!effectOptions.TryGetValue(key, out value))
-		{
-			return null;
-		}
-		JValue jvalue = value as JValue;
-		return (jvalue != null) ? jvalue.Value : value;
+		return DictParserUtil.Get(effectOptions, key);
 	}
 
 	protected string GetOptionString(string key)
 	{
-		object value = GetOption(key);
-		return (value == null) ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
+		return DictParserUtil.GetString(effectOptions, key);
 	}
 
 	protected float GetOptionFloat(string key)

@@ -56,20 +56,7 @@ public static class DictParserUtil
 	// Never null: 0 when the amount is absent.
 	public static BigInteger ParseBigInt(Dictionary<string, object> dict)
 	{
-		object value = Get(dict, KEY_AMOUNT);
-		if (value == null)
-		{
-			return new BigInteger(0);
-		}
-		if (value is BigInteger)
-		{
-			return (BigInteger)value;
-		}
-		if (value is double || value is float || value is decimal)
-		{
-			return new BigInteger(new System.Numerics.BigInteger(Convert.ToDouble(value, CultureInfo.InvariantCulture)));
-		}
-		return new BigInteger(Convert.ToString(value, CultureInfo.InvariantCulture));
+		return new BigInteger(GetString(dict, KEY_AMOUNT));
 	}
 
 	public static bool ParseBool(Dictionary<string, object> dict)
@@ -81,26 +68,11 @@ public static class DictParserUtil
 	public static int ParseDate(Dictionary<string, object> dict)
 	{
 		object value = Get(dict, KEY_DATE);
-		if (value == null)
-		{
-			return 0;
-		}
 		if (value is DateTime)
 		{
 			return (int)(((DateTime)value).ToUniversalTime() - TimeUtil.GetUnixDateTime()).TotalSeconds;
 		}
-		string text = value as string;
-		if (text != null)
-		{
-			int seconds;
-			if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out seconds))
-			{
-				return seconds;
-			}
-			DateTime date = DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
-			return (int)(date - TimeUtil.GetUnixDateTime()).TotalSeconds;
-		}
-		return Convert.ToInt32(value, CultureInfo.InvariantCulture);
+		return value == null ? 0 : Convert.ToInt32(value, CultureInfo.InvariantCulture);
 	}
 
 	public static List<T> ParseList<T>(Dictionary<string, object> dict)
@@ -124,7 +96,8 @@ public static class DictParserUtil
 		return list;
 	}
 
-	private static object Get(Dictionary<string, object> dict, string key)
+	// The value under key (a JSON value unwrapped), or null; effects read their options with it too.
+	public static object Get(Dictionary<string, object> dict, string key)
 	{
 		object value;
 		if (dict == null || !dict.TryGetValue(key, out value))
@@ -135,7 +108,7 @@ public static class DictParserUtil
 		return jvalue != null ? jvalue.Value : value;
 	}
 
-	private static string GetString(Dictionary<string, object> dict, string key)
+	public static string GetString(Dictionary<string, object> dict, string key)
 	{
 		object value = Get(dict, key);
 		return value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture);

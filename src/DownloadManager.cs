@@ -47,11 +47,6 @@ public class DownloadManager : MonoBehaviourSingleton<DownloadManager>
 		get { return m_manifest != null && m_manifest.patchedClientVersions != null && m_manifest.patchedClientVersions.Contains(SystemInfoHelper.bundleVersion); }
 	}
 
-	private void Awake()
-	{
-		DontDestroyOnLoad(gameObject);
-	}
-
 	private void Start()
 	{
 		if (MonoBehaviourSingleton<EnvironmentManager>.instance.GetConfigValue("EnableAssetBundles").AsBool)

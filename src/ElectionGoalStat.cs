@@ -6,32 +6,25 @@ using Alvedex;
 /// </summary>
 public class ElectionGoalStat : GameplayStat
 {
-	private int m_goalLevel = -1;
-	private BigInteger m_goal;
-
 	public ElectionGoalStat(string statName) : base(statName, new BigInteger(0))
 	{
 	}
 
 	protected override void ApplyBase()
 	{
-		int level = CandidateManager.instance.GetCandidateLevel();
-		if (level != m_goalLevel)
+		BigInteger goal = new BigInteger(0);
+		GameConfig config = GameManager.GetConfig();
+		if (config != null)
 		{
-			m_goal = new BigInteger(0);
-			GameConfig config = GameManager.GetConfig();
-			if (config != null)
+			BigInteger denominator = GetDenominator();
+			int level = CandidateManager.instance.GetCandidateLevel();
+			goal = config.electionGoalBase;
+			for (int i = 0; i < level; i++)
 			{
-				BigInteger denominator = GetDenominator();
-				m_goal = config.electionGoalBase;
-				for (int i = 0; i < level; i++)
-				{
-					m_goal = m_goal * config.electionGoalGrowth / denominator;
-				}
+				goal = goal * config.electionGoalGrowth / denominator;
 			}
-			m_goalLevel = level;
 		}
 
-		m_statValue = m_statBase + m_goal;
+		m_statValue = m_statBase + goal;
 	}
 }

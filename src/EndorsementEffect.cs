@@ -11,7 +11,6 @@ public class EndorsementEffect
 	public Dictionary<string, object> effectOptions { get; private set; }
 	public string effectId { get; private set; }
 	public int level { get; private set; }
-	public int maxLevel { get; private set; }
 
 	private BaseEffect m_effect;
 
@@ -21,7 +20,6 @@ public class EndorsementEffect
 		effect.effectType = effectType;
 		effect.effectOptions = effectOptions;
 		effect.effectId = effectId;
-		effect.maxLevel = maxLevel;
 		effect.level = Mathf.Clamp(level, 1, System.Math.Max(1, maxLevel));
 		return effect;
 	}

@@ -8,10 +8,6 @@ public class IAPProduct
 	public string productId;
 	public string price;
 
-	public IAPProduct()
-	{
-	}
-
 	/// <summary>
 	/// Builds a product from store fields; "identifier" is the product id and "price" its price.
 	/// </summary>

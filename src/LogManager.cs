@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
 
-// Crash log: keeps the latest breadcrumbs (the player's recent steps) and the logs sent, each with
-// the breadcrumbs at the time. Kept across restarts.
+// Crash log: keeps the latest breadcrumbs (the player's recent steps); each log sent carries the
+// breadcrumbs at the time. Kept across restarts.
 public class LogManager : MonoBehaviourSingleton<LogManager>
 {
 	public const int MAX_BREADCRUMBS = 50;
@@ -13,17 +13,6 @@ public class LogManager : MonoBehaviourSingleton<LogManager>
 	public string browserAgent { get; private set; }
 
 	private List<string> m_breadcrumbs = new List<string>();
-	private List<string> m_sentLogs = new List<string>();
-
-	public IList<string> breadcrumbs
-	{
-		get { return m_breadcrumbs.AsReadOnly(); }
-	}
-
-	public IList<string> sentLogs
-	{
-		get { return m_sentLogs.AsReadOnly(); }
-	}
 
 	public void Initialize()
 	{
@@ -64,7 +53,6 @@ public class LogManager : MonoBehaviourSingleton<LogManager>
 			log.Append("  ").Append(breadcrumb).Append('\n');
 		}
 		log.Append("StackTrace:\n").Append(stackTrace);
-		m_sentLogs.Add(log.ToString());
 		Debug.Log(log.ToString());
 	}
 

@@ -13,13 +13,13 @@ public static class MathBigInteger
 
 	public static BigInteger Pow(BigInteger value, int exponent)
 	{
-		return new BigInteger(System.Numerics.BigInteger.Pow(value == null ? System.Numerics.BigInteger.Zero : value.value, exponent));
+		return new BigInteger(System.Numerics.BigInteger.Pow(value.value, exponent));
 	}
 
 	// Floor of the square root (0 for zero or negative values).
 	public static BigInteger Sqrt(BigInteger value)
 	{
-		System.Numerics.BigInteger n = value == null ? System.Numerics.BigInteger.Zero : value.value;
+		System.Numerics.BigInteger n = value.value;
 		if (n.Sign <= 0)
 		{
 			return new BigInteger(0);

@@ -16,7 +16,7 @@ public abstract class MonoBehaviourSingleton<T> : MonoBehaviour where T : MonoBe
 			if(m_instance == null)
 			{
 				m_instance = FindObjectOfType<T>();
-				if(m_instance == null && !MonoBehaviourSingletons.ComesWithPrefab(typeof(T)))
+				if(m_instance == null && !PrefabManifest.ListsComponent(typeof(T)))
 				{
 					GameObject go = new GameObject(typeof(T).Name);
 					DontDestroyOnLoad(go);

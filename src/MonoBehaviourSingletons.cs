@@ -14,21 +14,14 @@ public static class MonoBehaviourSingletons
 	{
 		foreach(MonoBehaviour behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
 		{
-			if(!IsSingleton(behaviour.GetType()) || (exceptions != null && exceptions.Contains(behaviour)))
+			if(!IsSingleton(behaviour.GetType()) || exceptions.Contains(behaviour))
 			{
 				continue;
 			}
 			if(destroyGameObjects)
 			{
 				// a GameObject that also carries an exception stays; only this component goes
-				bool keepsException = false;
-				if(exceptions != null)
-				{
-					foreach(MonoBehaviour exception in exceptions)
-					{
-						keepsException |= exception != null && exception.gameObject == behaviour.gameObject;
-					}
-				}
+				bool keepsException = exceptions.Exists(exception => exception.gameObject == behaviour.gameObject);
 				UnityEngine.Object.Destroy(keepsException ? (UnityEngine.Object)behaviour : behaviour.gameObject);
 			}
 			else
@@ -48,13 +41,5 @@ public static class MonoBehaviourSingletons
 			}
 		}
 		return false;
-	}
-
-	/// <summary>
-	/// True for a type listed as a component of a prefab in data/prefabs.json.
-	/// </summary>
-	public static bool ComesWithPrefab(Type type)
-	{
-		return Prefabs.IsListedComponent(type);
 	}
 }

@@ -15,8 +15,6 @@ public class SceneLoaderWidget : MonoBehaviour
 
 	private string m_actionUrl;
 
-	public bool isBlocking { get { return m_blockPanel.activeSelf; } }
-
 	private void Awake()
 	{
 		m_blockPanel.SetActive(false);
@@ -39,12 +37,6 @@ public class SceneLoaderWidget : MonoBehaviour
 		m_blockMessageText.text = message;
 		m_actionButton.SetActive(showActionButton);
 		m_blockPanel.SetActive(true);
-		gameObject.SetActive(true);
-	}
-
-	public void HideBlockMessage()
-	{
-		m_blockPanel.SetActive(false);
 	}
 
 	/// <summary>
@@ -52,7 +44,7 @@ public class SceneLoaderWidget : MonoBehaviour
 	/// </summary>
 	public void Hide()
 	{
-		if (!isBlocking)
+		if (!m_blockPanel.activeSelf)
 		{
 			gameObject.SetActive(false);
 		}

@@ -11,12 +11,13 @@ using Alvedex;
 public class ShopManager : MonoBehaviourSingleton<ShopManager>
 {
 	public bool initialized { get; private set; }
-	public ShopConfig config { get; private set; }
+
+	private ShopConfig m_config;
 
 	public IEnumerator PreInitialize()
 	{
-		config = MonoBehaviourSingleton<ConfigManager>.instance.GetConfig<ShopConfig>("config", "shop");
-		if (config == null)
+		m_config = MonoBehaviourSingleton<ConfigManager>.instance.GetConfig<ShopConfig>("config", "shop");
+		if (m_config == null)
 		{
 			Debug.LogError("Shop config not found.");
 		}
@@ -43,9 +44,9 @@ public class ShopManager : MonoBehaviourSingleton<ShopManager>
 
 	public ShopItemConfig GetShopItemConfig(string name)
 	{
-		if (config != null && config.items != null)
+		if (m_config != null && m_config.items != null)
 		{
-			foreach (ShopItemConfig itemConfig in config.items)
+			foreach (ShopItemConfig itemConfig in m_config.items)
 			{
 				if (itemConfig != null && itemConfig.name == name)
 				{
@@ -90,9 +91,9 @@ public class ShopManager : MonoBehaviourSingleton<ShopManager>
 	{
 		List<ShopItemConfig> activeConfigs = new List<ShopItemConfig>();
 
-		if (config != null && config.items != null)
+		if (m_config != null && m_config.items != null)
 		{
-			foreach (ShopItemConfig itemConfig in config.items)
+			foreach (ShopItemConfig itemConfig in m_config.items)
 			{
 				if (IsShopItemActive(itemConfig))
 				{

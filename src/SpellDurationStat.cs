@@ -5,10 +5,7 @@ using Alvedex;
 /// </summary>
 public class SpellDurationStat : GameplayStat
 {
-	public string spellName { get; private set; }
-
 	public SpellDurationStat(string spellName, string statName, int seconds) : base(statName, new BigInteger(seconds))
 	{
-		this.spellName = spellName;
 	}
 }

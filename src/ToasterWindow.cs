@@ -2,14 +2,15 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The toaster message window: shows a title and a description for displayDuration seconds, then
+/// The toaster message window: shows a title and a description for DISPLAY_DURATION seconds, then
 /// hides.
 /// </summary>
 public class ToasterWindow : MonoBehaviour
 {
+	private const float DISPLAY_DURATION = 3.0f;
+
 	public Text titleLabel;
 	public Text descriptionLabel;
-	public float displayDuration = 3.0f;
 
 	private float m_timeRemaining;
 
@@ -42,7 +43,7 @@ public class ToasterWindow : MonoBehaviour
 			descriptionLabel.text = description;
 		}
 
-		m_timeRemaining = displayDuration;
+		m_timeRemaining = DISPLAY_DURATION;
 		gameObject.SetActive(true);
 	}
 }

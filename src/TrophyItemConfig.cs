@@ -1,10 +1,8 @@
-using System;
 using System.Collections.Generic;
 
 /// <summary>
 /// One trophy from config/trophies: tier i is reached by objectives[i] and pays rewards[i].
 /// </summary>
-[Serializable]
 public class TrophyItemConfig
 {
 	public string name;

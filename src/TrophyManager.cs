@@ -15,8 +15,8 @@ public class TrophyManager : MonoBehaviourSingleton<TrophyManager>
 	public event Action trophiesUpdatedCallbacks;
 
 	public bool initialized { get; private set; }
-	public List<TrophyItemConfig> config { get; private set; }
 
+	private List<TrophyItemConfig> m_config;
 	private Dictionary<string, TrophyEntry> m_entries = new Dictionary<string, TrophyEntry>();
 	private float m_intervalTimer = 0f;
 
@@ -54,8 +54,8 @@ public class TrophyManager : MonoBehaviourSingleton<TrophyManager>
 
 	public IEnumerator PreInitialize()
 	{
-		config = MonoBehaviourSingleton<ConfigManager>.instance.GetConfig<List<TrophyItemConfig>>("config", "trophies");
-		if (config == null)
+		m_config = MonoBehaviourSingleton<ConfigManager>.instance.GetConfig<List<TrophyItemConfig>>("config", "trophies");
+		if (m_config == null)
 		{
 			Debug.LogError("Trophies config not found.");
 		}
@@ -68,9 +68,9 @@ public class TrophyManager : MonoBehaviourSingleton<TrophyManager>
 		if (!initialized)
 		{
 			m_entries.Clear();
-			if (config != null)
+			if (m_config != null)
 			{
-				foreach (TrophyItemConfig trophyConfig in config)
+				foreach (TrophyItemConfig trophyConfig in m_config)
 				{
 					TrophyEntry entry = new TrophyEntry(trophyConfig);
 					entry.Initialize();
@@ -145,11 +145,6 @@ public class TrophyManager : MonoBehaviourSingleton<TrophyManager>
 		UserModel user = MonoBehaviourSingleton<UserManager>.instance.GetUser();
 		if (user != null && name != null)
 		{
-			if (user.trophies == null)
-			{
-				user.trophies = new Dictionary<string, TrophyModel>();
-			}
-
 			if (!user.trophies.TryGetValue(name, out trophy) && createIfMissing)
 			{
 				trophy = new TrophyModel();

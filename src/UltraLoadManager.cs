@@ -137,6 +137,7 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
 
         GameObject LoadingPanel = DisplayLoaderWidget();
         DontDestroyOnLoad(LoadingPanel);
+        Debug.LogError("Scene Loader widged needed");
 
         while (pending.Contains(sceneName))
         {
@@ -339,10 +340,8 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
 
 	public void NotifyDownloadInProgress( bool isCached )
 	{
-		if( !isCached )
-		{
-			DisplayLoaderWidget();
-		}
+        Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
+
     }
 
 	public void ShowDownloadProgressBar()
@@ -460,24 +459,22 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
 	{
 		GameObject sceneLoader = MonoBehaviourSingleton<UltraLoadManager>.instance.sceneLoader;
 		sceneLoader.SetActive( true );
-		UpdateSceneInitializationProgress( 0, 1 );
+
+        Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
     }
 	
 	
 	public void UpdateSceneInitializationProgress(int amountLoaded, int totalAmount )
 	{
-		ProgressBarBehaviour progressBar = sceneLoader.GetComponentInChildren<ProgressBarBehaviour>();
-		if( progressBar != null && totalAmount > 0 )
-		{
-			progressBar.currentValue = GetLoadPercentage( (float)amountLoaded / totalAmount, 1, 1 );
-		}
+        Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
+        return;
 	}
 	
 	
 	public void EndSceneInitialization( UnityAction callback )
 	{
 		callback();
-		UpdateSceneInitializationProgress( 1, 1 );
+        Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
     }
 
 	
@@ -566,18 +563,11 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
 		{
 			loadingPanel.GetComponent<SceneLoaderWidget>().ShowBlockMessage( message, url, showActionButton );
 		}
-		else
-		{
-			Debug.LogError( message );
-		}
 	}
 	
 	public void HideBlockMessagePanel()
 	{
-		if( m_sceneLoader != null )
-		{
-			m_sceneLoader.GetComponent<SceneLoaderWidget>().HideBlockMessage();
-		}
+        Debug.LogError("SceneLoaderWidget needed. Refactor into a dialog please.");
 	}
 
 	

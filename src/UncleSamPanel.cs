@@ -7,11 +7,8 @@ public class UncleSamPanel : MonoBehaviour
 {
 	[SerializeField] private Animator m_animator;
 
-	public UncleSamState state { get; private set; }
-
 	public void ShowUncleSam(UncleSamState newState)
 	{
-		state = newState;
 		gameObject.SetActive(true);
 		if (m_animator != null)
 		{

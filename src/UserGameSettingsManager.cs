@@ -12,15 +12,7 @@ public class UserGameSettingsManager : MonoBehaviourSingleton<UserGameSettingsMa
 		get
 		{
 			UserModel user = UserManager.instance.GetUser();
-			if (user == null)
-			{
-				return m_defaultSettings;
-			}
-			if (user.gameSettings == null)
-			{
-				user.gameSettings = new GameSettingsModel();
-			}
-			return user.gameSettings;
+			return (user != null) ? user.gameSettings : m_defaultSettings;
 		}
 	}
 

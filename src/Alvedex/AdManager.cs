@@ -22,7 +22,6 @@ namespace Alvedex
 
 		public bool playingAd { get; private set; }
 
-		private bool m_effectsApplied = false;
 		private BaseEffect m_effect = null;
 
 		public IEnumerator PreInitialize()
@@ -143,23 +142,18 @@ namespace Alvedex
 		/// </summary>
 		public void ApplyEffects(bool force)
 		{
-			if (!m_effectsApplied && (force || IsBonusActive()))
+			if (m_effect == null && (force || IsBonusActive()))
 			{
-				m_effectsApplied = true;
 				m_effect = MonoBehaviourSingleton<EffectManager>.instance.ApplyEffect(BONUS_EFFECT_TYPE, GetBonusEffectOptions(), BONUS_EFFECT_ID);
 			}
 		}
 
 		public void RemoveEffects()
 		{
-			if (m_effectsApplied)
+			if (m_effect != null)
 			{
-				m_effectsApplied = false;
-				if (m_effect != null)
-				{
-					MonoBehaviourSingleton<EffectManager>.instance.RemoveEffect(m_effect);
-					m_effect = null;
-				}
+				MonoBehaviourSingleton<EffectManager>.instance.RemoveEffect(m_effect);
+				m_effect = null;
 			}
 		}
 
@@ -168,7 +162,7 @@ namespace Alvedex
 		/// </summary>
 		public void RefreshEffects()
 		{
-			if (m_effectsApplied)
+			if (m_effect != null)
 			{
 				RemoveEffects();
 				ApplyEffects(true);

@@ -1,4 +1,3 @@
-using System;
 using System.Globalization;
 using Newtonsoft.Json;
 
@@ -7,7 +6,7 @@ namespace Alvedex
 	// A whole number of any size. A reference type: null means "no value" to the callers.
 	// Loads from JSON as a number or a string and saves as a string.
 	[JsonConverter(typeof(BigIntegerJsonConverter))]
-	public class BigInteger : IComparable<BigInteger>, IEquatable<BigInteger>
+	public class BigInteger
 	{
 		private readonly System.Numerics.BigInteger m_value;
 
@@ -139,16 +138,6 @@ namespace Alvedex
 		public static bool operator <=(BigInteger a, BigInteger b)
 		{
 			return Of(a) <= Of(b);
-		}
-
-		public int CompareTo(BigInteger other)
-		{
-			return Of(this).CompareTo(Of(other));
-		}
-
-		public bool Equals(BigInteger other)
-		{
-			return this == other;
 		}
 
 		public override bool Equals(object obj)

@@ -13,7 +13,7 @@ namespace Content
 {
 	public static class ContentServer
 	{
-		public const string SCHEME = "content://";
+		private const string SCHEME = "content://";
 
 		// null when served, else the error text
 		public static string Download(string url, out byte[] bytes, out AssetBundle assetBundle)
@@ -102,7 +102,7 @@ namespace Content
 				}
 				else if(template.GetComponent(type) == null)
 				{
-					Lifecycle.AddComponent(template, type, true);
+					Lifecycle.AddComponent(template, type);
 				}
 			}
 			return template;

@@ -40,7 +40,7 @@ namespace Host
 			int frames = 0;
 			while(!stop && !Application.quitRequested
 				&& (maxFrames < 0 || frames < maxFrames)
-				&& (maxSeconds < 0 || Time.unscaledTime < maxSeconds))
+				&& (maxSeconds < 0 || Time.realtimeSinceStartup < maxSeconds))
 			{
 				Player.Step();
 				frames++;

@@ -64,17 +64,18 @@ public class LTDescr
 
 	public LTDescr setLoopClamp()
 	{
-		m_loopType = LeanTweenType.clamp;
-		if (m_loopCount == 0)
-		{
-			m_loopCount = -1;
-		}
-		return this;
+		return SetLoop(LeanTweenType.clamp);
 	}
 
 	public LTDescr setLoopPingPong()
 	{
-		m_loopType = LeanTweenType.pingPong;
+		return SetLoop(LeanTweenType.pingPong);
+	}
+
+	// A loop with no number of passes set repeats forever.
+	private LTDescr SetLoop(LeanTweenType loopType)
+	{
+		m_loopType = loopType;
 		if (m_loopCount == 0)
 		{
 			m_loopCount = -1;

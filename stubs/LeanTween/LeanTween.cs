@@ -6,13 +6,13 @@ using UnityEngine;
 
 public static class LeanTween
 {
-	internal static List<LTDescr> tweens = new List<LTDescr>();
+	private static List<LTDescr> m_tweens = new List<LTDescr>();
 	private static LeanTweenRunner m_runner = null;
 
 	// Stops every tween on gameObject, without calling its completion.
 	public static void cancel(GameObject gameObject)
 	{
-		tweens.RemoveAll(t => t.owner == gameObject);
+		m_tweens.RemoveAll(t => t.owner == gameObject);
 	}
 
 	public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
@@ -59,7 +59,7 @@ public static class LeanTween
 	{
 		EnsureRunner();
 		LTDescr tween = new LTDescr(owner, time, getFrom, apply, to);
-		tweens.Add(tween);
+		m_tweens.Add(tween);
 		return tween;
 	}
 
@@ -68,7 +68,7 @@ public static class LeanTween
 	{
 		if (m_runner == null)
 		{
-			tweens.Clear();
+			m_tweens.Clear();
 			GameObject go = new GameObject("~LeanTween");
 			UnityEngine.Object.DontDestroyOnLoad(go);
 			m_runner = go.AddComponent<LeanTweenRunner>();
@@ -78,21 +78,21 @@ public static class LeanTween
 	// Advances every tween; finished ones call their completion and leave the list.
 	internal static void Update()
 	{
-		foreach (LTDescr tween in tweens.ToArray())
+		foreach (LTDescr tween in m_tweens.ToArray())
 		{
-			if (!tweens.Contains(tween))
+			if (!m_tweens.Contains(tween))
 			{
 				continue;
 			}
 			// A destroyed owner ends its tweens silently.
 			if (tween.owner == null)
 			{
-				tweens.Remove(tween);
+				m_tweens.Remove(tween);
 				continue;
 			}
 			if (tween.Advance(tween.useEstimatedTime ? Time.unscaledDeltaTime : Time.deltaTime))
 			{
-				tweens.Remove(tween);
+				m_tweens.Remove(tween);
 				tween.Complete();
 			}
 		}

@@ -1,7 +1,6 @@
 // Stand-in for the LeanTween tweening library's LeanTweenType (easing curves and loop kinds).
 public enum LeanTweenType
 {
-	notUsed,
 	linear,
 	easeOutExpo,
 	easeOutBounce,

@@ -12,7 +12,7 @@ public static class PlatformBindings
 		get { return m_unlockedAchievements; }
 	}
 
-	public static bool signedIn { get; set; }
+	private static bool m_signedIn;
 
 	public static string GetBundleIdentifier()
 	{
@@ -34,17 +34,17 @@ public static class PlatformBindings
 
 	public static bool IsUserGCConnected()
 	{
-		return signedIn;
+		return m_signedIn;
 	}
 
 	public static void SignOutOfGameCenter()
 	{
-		signedIn = false;
+		m_signedIn = false;
 	}
 
 	// The platform's sign-in sheet; the player signs in.
 	public static void PresentGameCenterLogin()
 	{
-		signedIn = true;
+		m_signedIn = true;
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for the PlayFab client SDK's request and result models (PlayFab.ClientModels), one file as in the SDK; only the members the game uses.
-using System;
 using System.Collections.Generic;
 
 namespace PlayFab.ClientModels
@@ -76,7 +75,6 @@ namespace PlayFab.ClientModels
 	public class UserDataRecord
 	{
 		public string Value;
-		public DateTime LastUpdated;
 	}
 
 	public class GetUserDataRequest

@@ -3,8 +3,6 @@ namespace PlayFab
 {
 	public enum PlayFabErrorCode
 	{
-		Success = 0,
-		Unknown = 1,
 		ConnectionError = 2,
 		InvalidParams = 1000,
 		AccountNotFound = 1001,

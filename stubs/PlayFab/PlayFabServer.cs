@@ -30,8 +30,8 @@ namespace PlayFab
 			public Dictionary<string, UserDataRecord> data = new Dictionary<string, UserDataRecord>();
 		}
 
-		// Seconds the server clock runs ahead of the real UTC clock (env GAME_SERVER_CLOCK_OFFSET); a test may set it.
-		public static int clockOffsetSeconds = Convert.ToInt32(Environment.GetEnvironmentVariable("GAME_SERVER_CLOCK_OFFSET") ?? "0");
+		// Seconds the server clock runs ahead of the real UTC clock; a test may set it.
+		public static int clockOffsetSeconds = 0;
 
 		// False: every call fails with ConnectionError, as when the server cannot be reached; a test may set it.
 		public static bool reachable = true;
@@ -173,7 +173,7 @@ namespace PlayFab
 					}
 					else
 					{
-						account.data[entry.Key] = new UserDataRecord { Value = entry.Value, LastUpdated = DateTime.UtcNow };
+						account.data[entry.Key] = new UserDataRecord { Value = entry.Value };
 					}
 				}
 				account.dataVersion++;

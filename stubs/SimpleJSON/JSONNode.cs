@@ -10,7 +10,7 @@ namespace SimpleJSON
 		// null for a key that is not there: such a node compares equal to null and reads as empty.
 		private readonly JToken m_token;
 
-		public JSONNode(JToken token)
+		private JSONNode(JToken token)
 		{
 			m_token = token;
 		}
@@ -34,7 +34,7 @@ namespace SimpleJSON
 			}
 		}
 
-		public string Value
+		private string Value
 		{
 			get
 			{

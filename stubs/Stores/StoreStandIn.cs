@@ -18,9 +18,8 @@ public static class StoreStandIn
 	/// </summary>
 	public static bool approveNextPurchase = false;
 
-	// Paid purchases not yet consumed, keyed by purchase data (the receipt).
-	private static Dictionary<string, string> s_unconsumed = new Dictionary<string, string>();
-	private static Dictionary<string, string> s_signatures = new Dictionary<string, string>();
+	// Paid purchases not yet consumed, as (productId, receipt, signature), keyed by purchase data (the receipt).
+	private static Dictionary<string, string[]> s_unconsumed = new Dictionary<string, string[]>();
 
 	/// <summary>
 	/// The store lists every requested product.
@@ -53,8 +52,7 @@ public static class StoreStandIn
 		{
 			PlayFab.PlayFabServer.paidProductIds.Add(productId);
 		}
-		s_unconsumed[receipt] = productId;
-		s_signatures[receipt] = signature;
+		s_unconsumed[receipt] = new string[] { productId, receipt, signature };
 		onPaid(signature, receipt);
 	}
 
@@ -63,17 +61,11 @@ public static class StoreStandIn
 	/// </summary>
 	public static List<string[]> GetUnconsumedPurchases()
 	{
-		List<string[]> purchases = new List<string[]>();
-		foreach (KeyValuePair<string, string> purchase in s_unconsumed)
-		{
-			purchases.Add(new string[] { purchase.Value, purchase.Key, s_signatures[purchase.Key] });
-		}
-		return purchases;
+		return new List<string[]>(s_unconsumed.Values);
 	}
 
 	public static bool Consume(string receipt)
 	{
-		s_signatures.Remove(receipt ?? string.Empty);
 		return s_unconsumed.Remove(receipt ?? string.Empty);
 	}
 

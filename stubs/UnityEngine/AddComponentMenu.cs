@@ -9,9 +9,5 @@ namespace UnityEngine
 		public AddComponentMenu(string menuName)
 		{
 		}
-
-		public AddComponentMenu(string menuName, int order)
-		{
-		}
 	}
 }

@@ -28,11 +28,8 @@ namespace UnityEngine
 
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { m_parameters[id] = true; }
-		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-		public void ResetTrigger(int id) { m_parameters[id] = false; }
-		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
+		public void ResetTrigger(string name) { m_parameters[StringToHash(name)] = false; }
 		public void SetBool(int id, bool value) { m_parameters[id] = value; }
-		public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
-		public void SetInteger(int id, int value) { m_parameters[id] = value; }
+		public void SetInteger(string name, int value) { m_parameters[StringToHash(name)] = value; }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Application (headless): platform from GAME_PLATFORM, persistentDataPath from GAME_DATA_PATH, never the editor; OpenURL/ExternalEval are logged and recorded.
+// Stand-in for Unity's Application (headless): platform from GAME_PLATFORM, persistentDataPath from GAME_DATA_PATH, never the editor; OpenURL/ExternalEval are logged, OpenURL recorded.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -9,9 +9,8 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		// every URL passed to OpenURL and script passed to ExternalEval since the last Player.Shutdown
+		// every URL passed to OpenURL since the last Player.Shutdown
 		public static readonly List<string> openedURLs = new List<string>();
-		public static readonly List<string> externalEvals = new List<string>();
 
 		public static bool isEditor
 		{
@@ -33,7 +32,6 @@ namespace UnityEngine
 					case "android":
 						return RuntimePlatform.Android;
 					case "iphone":
-					case "ios":
 						return RuntimePlatform.IPhonePlayer;
 					case "":
 					case "desktop":
@@ -80,7 +78,10 @@ namespace UnityEngine
 
 		public static int targetFrameRate { get; set; } = -1;
 
-		public static string bundleIdentifier { get; set; } = "com.game.idle";
+		public static string bundleIdentifier
+		{
+			get { return "com.game.idle"; }
+		}
 
 		public static string version
 		{
@@ -98,7 +99,6 @@ namespace UnityEngine
 
 		public static void ExternalEval(string script)
 		{
-			externalEvals.Add(script);
 			Debug.Log("Application.ExternalEval: " + script);
 			if(externalEvalListeners != null)
 			{
@@ -118,9 +118,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			openedURLs.Clear();
-			externalEvals.Clear();
 			quitRequested = false;
-			targetFrameRate = -1;
 			isPlaying = false;
 		}
 	}

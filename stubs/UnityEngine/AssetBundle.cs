@@ -1,4 +1,4 @@
-// Stand-in for Unity's AssetBundle (headless): a set of named assets (none are downloaded headless unless a caller builds one).
+// Stand-in for Unity's AssetBundle (headless): a set of named assets (built by the content server stand-in, stubs/Content).
 using System;
 using System.Collections.Generic;
 
@@ -6,29 +6,13 @@ namespace UnityEngine
 {
 	public class AssetBundle : Object
 	{
-		private readonly Dictionary<string, Object> m_assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-
-		public AssetBundle()
-		{
-		}
-
-		public AssetBundle(string name, IEnumerable<Object> assets)
-		{
-			this.name = name;
-			foreach(Object asset in assets)
-			{
-				m_assets[asset.name] = asset;
-			}
-		}
+		private readonly Dictionary<string, Object> m_assets;
 
 		// assets listed by their path inside the bundle (e.g. "config/game.json"); LoadAsset also finds them by file name
 		public AssetBundle(string name, IDictionary<string, Object> assetsByPath)
 		{
 			this.name = name;
-			foreach(KeyValuePair<string, Object> pair in assetsByPath)
-			{
-				m_assets[pair.Key] = pair.Value;
-			}
+			m_assets = new Dictionary<string, Object>(assetsByPath, StringComparer.OrdinalIgnoreCase);
 		}
 
 		public string[] GetAllAssetNames()
@@ -44,7 +28,7 @@ namespace UnityEngine
 		public Object LoadAsset(string name, Type type)
 		{
 			Object asset;
-			if(!m_assets.TryGetValue(name, out asset) && !m_assets.TryGetValue(System.IO.Path.GetFileNameWithoutExtension(name), out asset))
+			if(!m_assets.TryGetValue(name, out asset))
 			{
 				foreach(KeyValuePair<string, Object> pair in m_assets)
 				{
@@ -52,10 +36,6 @@ namespace UnityEngine
 					{
 						asset = pair.Value;
 					}
-				}
-				if(asset == null)
-				{
-					return null;
 				}
 			}
 			return type.IsInstanceOfType(asset) ? asset : null;

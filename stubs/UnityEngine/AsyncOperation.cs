@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		internal Action m_onActivate;
 
@@ -15,7 +15,5 @@ namespace UnityEngine
 		{
 			get { return isDone ? 1f : 0.9f; }
 		}
-
-		public int priority { get; set; }
 	}
 }

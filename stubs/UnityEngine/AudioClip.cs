@@ -1,8 +1,7 @@
-// Stand-in for Unity's AudioClip (headless): a silent clip known by name; blank clips last 0 seconds.
+// Stand-in for Unity's AudioClip (headless): a silent clip known by name.
 namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
-		public float length { get; internal set; }
 	}
 }

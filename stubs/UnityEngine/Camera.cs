@@ -1,21 +1,12 @@
-// Stand-in for Unity's Camera (headless): a plain projection of world x/y onto the virtual screen; Camera.main is the first camera tagged MainCamera, usually none.
+// Stand-in for Unity's Camera (headless): a plain projection of world x/y onto the virtual screen; there is no main camera.
 namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
+		// no camera is tagged MainCamera headless
 		public static Camera main
 		{
-			get
-			{
-				foreach(Camera camera in FindObjectsOfType<Camera>())
-				{
-					if(camera.gameObject.CompareTag("MainCamera"))
-					{
-						return camera;
-					}
-				}
-				return null;
-			}
+			get { return null; }
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 position)

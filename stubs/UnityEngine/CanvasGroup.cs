@@ -1,9 +1,8 @@
-// Stand-in for Unity's CanvasGroup (headless): alpha and interaction flags held as values.
+// Stand-in for Unity's CanvasGroup (headless): alpha held as a value.
 namespace UnityEngine
 {
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha { get; set; } = 1f;
-		public bool interactable { get; set; } = true;
 	}
 }

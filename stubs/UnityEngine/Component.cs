@@ -15,23 +15,12 @@ namespace UnityEngine
 
 		public Transform transform
 		{
-			get { return m_gameObject != null ? m_gameObject.transform : null; }
+			get { return m_gameObject.transform; }
 		}
 
 		public override string name
 		{
-			get { return m_gameObject != null ? m_gameObject.name : base.name; }
-			set
-			{
-				if(m_gameObject != null)
-				{
-					m_gameObject.name = value;
-				}
-				else
-				{
-					base.name = value;
-				}
-			}
+			get { return m_gameObject.name; }
 		}
 
 		public T GetComponent<T>()
@@ -44,19 +33,9 @@ namespace UnityEngine
 			return m_gameObject.GetComponent(type);
 		}
 
-		public Component GetComponent(string type)
-		{
-			return m_gameObject.GetComponent(type);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return m_gameObject.GetComponents<T>();
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			return m_gameObject.GetComponents(type);
 		}
 
 		public T GetComponentInChildren<T>()
@@ -69,11 +48,6 @@ namespace UnityEngine
 			return m_gameObject.GetComponentInChildren<T>(includeInactive);
 		}
 
-		public Component GetComponentInChildren(Type type, bool includeInactive = false)
-		{
-			return m_gameObject.GetComponentInChildren(type, includeInactive);
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return m_gameObject.GetComponentsInChildren<T>();
@@ -84,39 +58,9 @@ namespace UnityEngine
 			return m_gameObject.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return m_gameObject.GetComponentsInChildren(type, includeInactive);
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			return m_gameObject.GetComponentInParent<T>();
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			return m_gameObject.GetComponentInParent(type);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			return m_gameObject.GetComponentsInParent<T>(includeInactive);
-		}
-
-		public void SendMessage(string methodName)
-		{
-			m_gameObject.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			m_gameObject.SendMessage(methodName, value);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			m_gameObject.SendMessage(methodName, value, options);
 		}
 	}
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal enum Wait
 		{
@@ -12,12 +12,10 @@ namespace UnityEngine
 			NextFrame,
 			Seconds,
 			EndOfFrame,
-			Coroutine,
-			AsyncOperation
+			Coroutine
 		}
 
 		internal MonoBehaviour m_owner;
-		internal IEnumerator m_routine;
 		internal string m_methodName;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal bool m_done;
@@ -26,7 +24,6 @@ namespace UnityEngine
 		internal Wait m_wait;
 		internal float m_resumeTime;
 		internal int m_lastStepFrame;
-		internal AsyncOperation m_operation;
 
 		internal Coroutine()
 		{

@@ -12,7 +12,6 @@ namespace UnityEngine
 			public MonoBehaviour owner;
 			public string methodName;
 			public float time;
-			public float repeatRate;
 		}
 
 		private static readonly List<Coroutine> s_running = new List<Coroutine>();
@@ -27,7 +26,6 @@ namespace UnityEngine
 			}
 			Coroutine co = new Coroutine();
 			co.m_owner = owner;
-			co.m_routine = routine;
 			co.m_methodName = methodName;
 			co.m_stack.Push(routine);
 			s_running.Add(co);
@@ -97,13 +95,6 @@ namespace UnityEngine
 					other.m_waiters.Add(co);
 					return;
 				}
-				AsyncOperation operation = current as AsyncOperation;
-				if(operation != null)
-				{
-					co.m_wait = Coroutine.Wait.AsyncOperation;
-					co.m_operation = operation;
-					return;
-				}
 				IEnumerator nested = current as IEnumerator;
 				if(nested != null)
 				{
@@ -142,7 +133,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		// after Update: coroutines waiting on null, time or an operation
+		// after Update: coroutines waiting on null or time
 		internal static void RunFrame()
 		{
 			foreach(Coroutine co in s_running.ToArray())
@@ -165,12 +156,6 @@ namespace UnityEngine
 							Step(co);
 						}
 						break;
-					case Coroutine.Wait.AsyncOperation:
-						if(co.m_operation.isDone && co.m_lastStepFrame < Time.frameCount)
-						{
-							Step(co);
-						}
-						break;
 				}
 			}
 		}
@@ -183,25 +168,6 @@ namespace UnityEngine
 				{
 					Step(co);
 				}
-			}
-		}
-
-		internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach(Coroutine co in s_running.ToArray())
-			{
-				if(co.m_owner == owner && co.m_routine == routine)
-				{
-					End(co, false);
-				}
-			}
-		}
-
-		internal static void Stop(MonoBehaviour owner, Coroutine routine)
-		{
-			if(routine != null && routine.m_owner == owner && !routine.m_done)
-			{
-				End(routine, false);
 			}
 		}
 
@@ -228,36 +194,23 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Invoke(MonoBehaviour owner, string methodName, float delay, float repeatRate)
+		internal static void Invoke(MonoBehaviour owner, string methodName, float delay)
 		{
-			s_invokes.Add(new PendingInvoke { owner = owner, methodName = methodName, time = Time.time + delay, repeatRate = repeatRate });
+			s_invokes.Add(new PendingInvoke { owner = owner, methodName = methodName, time = Time.time + delay });
 		}
 
-		internal static void CancelInvoke(MonoBehaviour owner, string methodName)
+		internal static void CancelInvokes(MonoBehaviour owner)
 		{
-			s_invokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (methodName == null || i.methodName == methodName));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-		{
-			return s_invokes.Exists(i => ReferenceEquals(i.owner, owner) && i.methodName == methodName);
+			s_invokes.RemoveAll(i => ReferenceEquals(i.owner, owner));
 		}
 
 		internal static void RunInvokes()
 		{
 			foreach(PendingInvoke pending in s_invokes.ToArray())
 			{
-				if(pending.time > Time.time || !s_invokes.Contains(pending))
+				if(pending.time > Time.time || !s_invokes.Remove(pending))
 				{
 					continue;
-				}
-				if(pending.repeatRate > 0f)
-				{
-					pending.time += pending.repeatRate;
-				}
-				else
-				{
-					s_invokes.Remove(pending);
 				}
 				if(pending.owner)
 				{

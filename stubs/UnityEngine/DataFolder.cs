@@ -37,10 +37,5 @@ namespace UnityEngine
 			}
 			return beside;
 		}
-
-		internal static void Reset()
-		{
-			s_path = null;
-		}
 	}
 }

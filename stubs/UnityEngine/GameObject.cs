@@ -1,7 +1,6 @@
 // Stand-in for Unity's GameObject (headless): components, active state, hierarchy searches, SendMessage, Find.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -18,14 +17,6 @@ namespace UnityEngine
 		internal bool m_isTemplate;
 		[NonSerialized]
 		internal Transform m_transform;
-
-		public GameObject() : this("New Game Object")
-		{
-		}
-
-		public GameObject(string name) : this(name, false)
-		{
-		}
 
 		public GameObject(string name, params Type[] components) : this(name, false)
 		{
@@ -73,8 +64,6 @@ namespace UnityEngine
 			}
 		}
 
-		public string tag { get; set; } = "Untagged";
-
 		public void SetActive(bool value)
 		{
 			if(m_destroyed || m_activeSelf == value)
@@ -97,7 +86,7 @@ namespace UnityEngine
 
 		public Component AddComponent(Type componentType)
 		{
-			return Lifecycle.AddComponent(this, componentType, true);
+			return Lifecycle.AddComponent(this, componentType);
 		}
 
 		public T GetComponent<T>()
@@ -117,29 +106,10 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach(Component c in m_components)
-			{
-				if(!c.m_destroyed && c.GetType().Name == type)
-				{
-					return c;
-				}
-			}
-			return null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> result = new List<T>();
-			Collect(typeof(T), false, false, true, result);
-			return result.ToArray();
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> result = new List<Component>();
-			Collect(type, false, false, true, result);
+			Collect(false, false, true, result);
 			return result.ToArray();
 		}
 
@@ -150,19 +120,9 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
-			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
-		}
-
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			List<Component> result = new List<Component>();
-			Collect(type, true, includeInactive, false, result);
-			return result.Count > 0 ? result[0] : null;
+			List<T> result = new List<T>();
+			Collect(true, includeInactive, false, result);
+			return result.Count > 0 ? result[0] : default(T);
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -173,64 +133,39 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			List<T> result = new List<T>();
-			Collect(typeof(T), true, includeInactive, true, result);
-			return result.ToArray();
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			List<Component> result = new List<Component>();
-			Collect(type, true, includeInactive, true, result);
+			Collect(true, includeInactive, true, result);
 			return result.ToArray();
 		}
 
 		public T GetComponentInParent<T>()
 		{
-			return (T)(object)GetComponentInParent(typeof(T));
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
 			for(Transform t = m_transform; t != null; t = t.parent)
 			{
 				if(t.gameObject.activeInHierarchy || t.gameObject.m_isTemplate)
 				{
-					Component c = t.gameObject.GetComponent(type);
+					Component c = t.gameObject.GetComponent(typeof(T));
 					if(c != null)
 					{
-						return c;
+						return (T)(object)c;
 					}
 				}
 			}
-			return null;
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			List<T> result = new List<T>();
-			for(Transform t = m_transform; t != null; t = t.parent)
-			{
-				if(includeInactive || t.gameObject.activeInHierarchy || t.gameObject.m_isTemplate)
-				{
-					t.gameObject.Collect(typeof(T), false, true, true, result);
-				}
-			}
-			return result.ToArray();
+			return default(T);
 		}
 
 		// Depth-first, this object first, like Unity; inactive children are skipped unless includeInactive
 		// (the object itself is searched when inactive only by the includeInactive/plain GetComponents forms).
-		private void Collect<T>(Type type, bool children, bool includeInactive, bool all, List<T> result)
+		private void Collect<T>(bool children, bool includeInactive, bool all, List<T> result)
 		{
 			if(m_destroyed)
 			{
 				return;
 			}
-			if(!children || includeInactive || activeInHierarchy || m_isTemplate || HasTemplateRoot())
+			if(!children || includeInactive || activeInHierarchy || m_isTemplate)
 			{
 				foreach(Component c in m_components)
 				{
-					if(!c.m_destroyed && type.IsInstanceOfType(c))
+					if(!c.m_destroyed && c is T)
 					{
 						result.Add((T)(object)c);
 						if(!all)
@@ -250,22 +185,12 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				child.gameObject.Collect(type, true, includeInactive, all, result);
+				child.gameObject.Collect(true, includeInactive, all, result);
 				if(!all && result.Count > 0)
 				{
 					return;
 				}
 			}
-		}
-
-		private bool HasTemplateRoot()
-		{
-			return m_transform.root.gameObject.m_isTemplate;
-		}
-
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		}
 
 		public void SendMessage(string methodName, object value)
@@ -295,33 +220,12 @@ namespace UnityEngine
 			}
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
-		}
-
+		// the first active object of that name
 		public static GameObject Find(string name)
 		{
-			string path = name.TrimStart('/');
-			string[] parts = path.Split('/');
 			foreach(GameObject go in SceneRegistry.LiveObjects())
 			{
-				if(!go.activeInHierarchy || go.name != parts[parts.Length - 1])
-				{
-					continue;
-				}
-				if(parts.Length == 1)
-				{
-					return go;
-				}
-				Transform t = go.transform;
-				bool match = true;
-				for(int i = parts.Length - 2; i >= 0 && match; i--)
-				{
-					t = t.parent;
-					match = t != null && t.name == parts[i];
-				}
-				if(match && (!name.StartsWith("/") || t.parent == null))
+				if(go.activeInHierarchy && go.name == name)
 				{
 					return go;
 				}

@@ -10,7 +10,11 @@ namespace UnityEngine
 		private static readonly HashSet<KeyCode> s_keyUps = new HashSet<KeyCode>();
 		private static readonly HashSet<int> s_mouseDowns = new HashSet<int>();
 
-		public static Vector3 mousePosition { get; set; }
+		// no pointer: the origin
+		public static Vector3 mousePosition
+		{
+			get { return Vector3.zero; }
+		}
 
 		// seen by GetKeyUp during the next frame only
 		public static void QueueKeyUp(KeyCode key)
@@ -50,7 +54,6 @@ namespace UnityEngine
 			s_queuedMouseDowns.Clear();
 			s_keyUps.Clear();
 			s_mouseDowns.Clear();
-			mousePosition = Vector3.zero;
 		}
 	}
 }

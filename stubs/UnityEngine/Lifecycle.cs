@@ -1,13 +1,12 @@
 // Stand-in for Unity's component lifecycle (headless): AddComponent, Awake/OnEnable/OnDisable/OnDestroy, active-state changes, Start before the first Update.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
 	internal static class Lifecycle
 	{
-		internal static Component AddComponent(GameObject go, Type type, bool fillSerializedFields)
+		internal static Component AddComponent(GameObject go, Type type)
 		{
 			if(type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
 			{
@@ -24,11 +23,11 @@ namespace UnityEngine
 			}
 			foreach(RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach(Type required in new Type[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+				foreach(Type required in new Type[] { require.m_Type0, require.m_Type1 })
 				{
 					if(required != null && go.GetComponent(required) == null)
 					{
-						AddComponent(go, required, fillSerializedFields);
+						AddComponent(go, required);
 					}
 				}
 			}
@@ -44,10 +43,7 @@ namespace UnityEngine
 			{
 				SceneRegistry.Register(mb);
 			}
-			if(fillSerializedFields)
-			{
-				SerializedFields.Fill(component);
-			}
+			SerializedFields.Fill(component);
 			if(mb != null && go.activeInHierarchy && !mb.m_destroyed)
 			{
 				Wake(mb);
@@ -56,7 +52,7 @@ namespace UnityEngine
 		}
 
 		// UI components live on a RectTransform
-		internal static bool IsUIType(Type type)
+		private static bool IsUIType(Type type)
 		{
 			string ns = type.Namespace ?? "";
 			return ns == "UnityEngine.UI" || type == typeof(Canvas) || type == typeof(CanvasGroup);
@@ -194,7 +190,7 @@ namespace UnityEngine
 			if(mb != null)
 			{
 				Coroutines.StopAll(mb);
-				Coroutines.CancelInvoke(mb, null);
+				Coroutines.CancelInvokes(mb);
 				if(mb.m_awoken)
 				{
 					Messages.Call(mb, "OnDestroy");

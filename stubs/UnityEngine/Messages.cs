@@ -53,70 +53,30 @@ namespace UnityEngine
 			return null;
 		}
 
-		internal static bool Has(MonoBehaviour mb, string message)
-		{
-			return FindParameterless(mb.GetType(), message) != null;
-		}
-
 		// A player-loop message (Awake, Start, Update, ...). An IEnumerator result runs as a coroutine, as Unity does for Start.
 		internal static void Call(MonoBehaviour mb, string message)
 		{
 			MethodInfo method = FindParameterless(mb.GetType(), message);
 			if(method != null)
 			{
-				object result = Invoke(mb, method, null);
-				IEnumerator routine = result as IEnumerator;
-				if(routine != null && mb)
-				{
-					mb.StartCoroutine(routine);
-				}
+				Run(mb, method, null);
 			}
 		}
 
 		// SendMessage: a one-argument method taking the value, else a parameterless one.
 		internal static bool Send(MonoBehaviour mb, string methodName, object value)
 		{
-			MethodInfo method = Match(mb.GetType(), methodName, value, false);
-			if(method == null)
-			{
-				return false;
-			}
-			object result = Invoke(mb, method, method.GetParameters().Length == 1 ? new object[] { value } : null);
-			IEnumerator routine = result as IEnumerator;
-			if(routine != null && mb)
-			{
-				mb.StartCoroutine(routine);
-			}
-			return true;
-		}
-
-		// StartCoroutine(string[, value])
-		internal static IEnumerator CallForEnumerator(MonoBehaviour mb, string methodName, object value)
-		{
-			MethodInfo method = Match(mb.GetType(), methodName, value, true);
-			if(method == null)
-			{
-				return null;
-			}
-			return Invoke(mb, method, method.GetParameters().Length == 1 ? new object[] { value } : null) as IEnumerator;
-		}
-
-		private static MethodInfo Match(Type type, string methodName, object value, bool enumeratorOnly)
-		{
 			MethodInfo parameterless = null;
-			foreach(MethodInfo m in Find(type, methodName))
+			foreach(MethodInfo m in Find(mb.GetType(), methodName))
 			{
-				if(enumeratorOnly && !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
-				{
-					continue;
-				}
 				ParameterInfo[] parameters = m.GetParameters();
 				if(parameters.Length == 1)
 				{
 					Type p = parameters[0].ParameterType;
 					if(value == null ? !p.IsValueType : p.IsInstanceOfType(value))
 					{
-						return m;
+						Run(mb, m, new object[] { value });
+						return true;
 					}
 				}
 				else if(parameters.Length == 0 && parameterless == null)
@@ -124,7 +84,25 @@ namespace UnityEngine
 					parameterless = m;
 				}
 			}
-			return parameterless;
+			if(parameterless == null)
+			{
+				return false;
+			}
+			Run(mb, parameterless, null);
+			return true;
+		}
+
+		// StartCoroutine(string): the parameterless method of that name returning IEnumerator
+		internal static IEnumerator CallForEnumerator(MonoBehaviour mb, string methodName)
+		{
+			foreach(MethodInfo m in Find(mb.GetType(), methodName))
+			{
+				if(m.GetParameters().Length == 0 && typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
+				{
+					return InvokeLogged(mb, m, null) as IEnumerator;
+				}
+			}
+			return null;
 		}
 
 		// Invoke(name, delay): parameterless methods only
@@ -136,10 +114,21 @@ namespace UnityEngine
 				Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + methodName + " couldn't be called.");
 				return;
 			}
-			Invoke(mb, method, null);
+			Run(mb, method, null);
 		}
 
-		private static object Invoke(MonoBehaviour mb, MethodInfo method, object[] args)
+		// runs the method; an IEnumerator result runs as a coroutine
+		private static void Run(MonoBehaviour mb, MethodInfo method, object[] args)
+		{
+			IEnumerator routine = InvokeLogged(mb, method, args) as IEnumerator;
+			if(routine != null && mb)
+			{
+				mb.StartCoroutine(routine);
+			}
+		}
+
+		// an exception is logged, as Unity does, and the caller goes on
+		private static object InvokeLogged(MonoBehaviour mb, MethodInfo method, object[] args)
 		{
 			try
 			{
@@ -154,11 +143,6 @@ namespace UnityEngine
 				Debug.LogException(e, mb);
 			}
 			return null;
-		}
-
-		internal static void Clear()
-		{
-			s_cache.Clear();
 		}
 	}
 }

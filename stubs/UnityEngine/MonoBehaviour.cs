@@ -25,28 +25,13 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(string methodName)
 		{
-			return StartCoroutine(methodName, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			IEnumerator routine = Messages.CallForEnumerator(this, methodName, value);
+			IEnumerator routine = Messages.CallForEnumerator(this, methodName);
 			if(routine == null)
 			{
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
 			return Coroutines.Start(this, routine, methodName);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Coroutines.Stop(this, routine);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			Coroutines.Stop(this, routine);
 		}
 
 		public void StopCoroutine(string methodName)
@@ -61,17 +46,7 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time)
 		{
-			Coroutines.Invoke(this, methodName, time, -1f);
-		}
-
-		public void CancelInvoke()
-		{
-			Coroutines.CancelInvoke(this, null);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			Coroutines.CancelInvoke(this, methodName);
+			Coroutines.Invoke(this, methodName, time);
 		}
 	}
 }

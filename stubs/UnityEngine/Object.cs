@@ -6,14 +6,10 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		private static int s_nextInstanceId = 1;
-
 		[NonSerialized]
 		internal bool m_destroyed;
 		[NonSerialized]
 		internal bool m_destroyPending;
-		[NonSerialized]
-		internal int m_instanceId = s_nextInstanceId++;
 		[NonSerialized]
 		private string m_name;
 
@@ -40,7 +36,7 @@ namespace UnityEngine
 
 		public override int GetHashCode()
 		{
-			return m_instanceId;
+			return base.GetHashCode();
 		}
 
 		private static bool IsNull(Object o)
@@ -69,99 +65,30 @@ namespace UnityEngine
 			return !IsNull(o);
 		}
 
-		// Instantiate: a GameObject or Component is cloned with its whole hierarchy; other objects (assets) are shallow copies.
-		public static Object Instantiate(Object original)
-		{
-			return Instantiate(original, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
+		// Instantiate: a GameObject is cloned with its whole hierarchy (the game instantiates only GameObjects).
+		public static T Instantiate<T>(T original) where T : Object
 		{
 			if(IsNull(original))
 			{
 				throw new ArgumentException("The Object you want to instantiate is null.");
 			}
-			GameObject go = original as GameObject;
-			Component component = original as Component;
-			if(go == null && component != null)
-			{
-				go = component.gameObject;
-			}
-			if(go == null)
-			{
-				Object copy = (Object)original.MemberwiseClone();
-				copy.m_instanceId = s_nextInstanceId++;
-				copy.name = original.name + "(Clone)";
-				return copy;
-			}
-			Dictionary<Object, Object> map;
-			GameObject clone = PrefabCloner.Clone(go, parent, out map);
+			GameObject go = (GameObject)(Object)original;
+			GameObject clone = PrefabCloner.Clone(go);
 			clone.name = go.name + "(Clone)";
 			PrefabCloner.Activate(clone);
-			if(component != null)
-			{
-				return map[component];
-			}
-			return clone;
+			return (T)(Object)clone;
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			Object result = Instantiate(original, null);
-			Transform t = TransformOf(result);
-			if(t != null)
-			{
-				t.position = position;
-				t.rotation = rotation;
-			}
-			return result;
+			GameObject clone = (GameObject)Instantiate(original);
+			clone.transform.position = position;
+			clone.transform.localRotation = rotation;
+			return clone;
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			Object result = Instantiate(original, parent);
-			Transform t = TransformOf(result);
-			if(t != null)
-			{
-				t.position = position;
-				t.rotation = rotation;
-			}
-			return result;
-		}
-
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)Instantiate((Object)original, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, parent);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			return (T)Instantiate((Object)original, position, rotation);
-		}
-
-		private static Transform TransformOf(Object o)
-		{
-			GameObject go = o as GameObject;
-			if(go != null)
-			{
-				return go.transform;
-			}
-			Component c = o as Component;
-			return c != null ? c.transform : null;
-		}
-
-		// Destroy: done at the end of the current frame (or after t simulated seconds).
+		// Destroy: done at the end of the current frame.
 		public static void Destroy(Object obj)
-		{
-			Destroy(obj, 0f);
-		}
-
-		public static void Destroy(Object obj, float t)
 		{
 			if(IsNull(obj))
 			{
@@ -172,21 +99,7 @@ namespace UnityEngine
 				Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
 				return;
 			}
-			SceneRegistry.ScheduleDestroy(obj, t);
-		}
-
-		public static void DestroyImmediate(Object obj)
-		{
-			DestroyImmediate(obj, false);
-		}
-
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			if(IsNull(obj))
-			{
-				return;
-			}
-			SceneRegistry.DestroyNow(obj);
+			SceneRegistry.ScheduleDestroy(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)
@@ -205,14 +118,9 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Object
 		{
-			return (T)FindObjectOfType(typeof(T));
-		}
-
-		public static Object FindObjectOfType(Type type)
-		{
-			foreach(Object o in SceneRegistry.FindObjects(type, true))
+			foreach(Object o in SceneRegistry.FindObjects(typeof(T)))
 			{
-				return o;
+				return (T)o;
 			}
 			return null;
 		}
@@ -220,16 +128,11 @@ namespace UnityEngine
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			List<T> result = new List<T>();
-			foreach(Object o in SceneRegistry.FindObjects(typeof(T), false))
+			foreach(Object o in SceneRegistry.FindObjects(typeof(T)))
 			{
 				result.Add((T)o);
 			}
 			return result.ToArray();
-		}
-
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			return new List<Object>(SceneRegistry.FindObjects(type, false)).ToArray();
 		}
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for Unity's player loop (headless): the host API. Boot builds scene 0, Step runs frames of simulated time, Shutdown clears all engine state.
 using System;
-using System.Threading;
 
 namespace UnityEngine
 {
@@ -9,34 +8,24 @@ namespace UnityEngine
 		// simulated seconds per frame (Time.deltaTime before timeScale)
 		public static float frameDelta = 1f / 30f;
 
-		public static bool booted { get; private set; }
+		private static bool s_booted;
 
 		// Scene 0 as Unity would load it: one GameObject "GameManager" carrying the GameManager component.
 		public static void Boot()
 		{
-			if(booted)
+			if(s_booted)
 			{
 				Shutdown();
 			}
-			booted = true;
+			s_booted = true;
 			Application.isPlaying = true;
 			Debug.Log("Player: platform " + Application.platform + ", data path " + Application.persistentDataPath);
-			PlayerPrefs.Load();
 			LoadScene0();
 		}
 
 		internal static void LoadScene0()
 		{
-			GameObject go = new GameObject("GameManager");
-			Type type = TypeFinder.FindComponentType("GameManager");
-			if(type != null)
-			{
-				go.AddComponent(type);
-			}
-			else
-			{
-				Debug.LogWarning("Scene 0: no GameManager type in the build; the loop runs with what the build holds.");
-			}
+			new GameObject("GameManager").AddComponent(TypeFinder.FindComponentType("GameManager"));
 		}
 
 		public static void Step(int frames = 1)
@@ -63,7 +52,7 @@ namespace UnityEngine
 
 		private static void RunFrame()
 		{
-			if(!booted)
+			if(!s_booted)
 			{
 				throw new InvalidOperationException("Player.Boot() must run before Player.Step().");
 			}
@@ -82,28 +71,22 @@ namespace UnityEngine
 		// Destroys every object (OnDisable/OnDestroy run), saves PlayerPrefs as Unity does on quit, and clears all static engine state.
 		public static void Shutdown()
 		{
-			if(booted)
+			SceneRegistry.Clear();
+			if(s_booted)
 			{
-				SceneRegistry.Clear();
 				PlayerPrefs.Save();
 			}
-			booted = false;
-			SceneRegistry.Clear();
+			s_booted = false;
 			Coroutines.Clear();
 			Prefabs.Clear();
-			PrefabManifest.Reset();
 			Resources.Clear();
-			SerializedFields.Clear();
-			PrefabCloner.Clear();
 			SceneManagement.SceneManager.Reset();
 			PlayerPrefs.Unload();
 			Input.Reset();
 			Time.Reset();
 			Application.Reset();
 			SystemInfo.Reset();
-			QualitySettings.Reset();
-			DataFolder.Reset();
-			Debug.Clear();
+			Debug.messages.Clear();
 		}
 	}
 }

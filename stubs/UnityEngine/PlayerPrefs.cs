@@ -31,7 +31,7 @@ namespace UnityEngine
 		}
 
 		// values keep their kind: long for ints, double for floats, string
-		internal static void Load()
+		private static void Load()
 		{
 			s_values = new Dictionary<string, object>();
 			string file = FilePath;
@@ -113,11 +113,6 @@ namespace UnityEngine
 		{
 			object value;
 			return Values.TryGetValue(key, out value) && value is long ? (int)(long)value : defaultValue;
-		}
-
-		public static float GetFloat(string key)
-		{
-			return GetFloat(key, 0f);
 		}
 
 		public static float GetFloat(string key, float defaultValue)

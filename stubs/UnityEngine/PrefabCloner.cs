@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -14,19 +13,14 @@ namespace UnityEngine
 		private static readonly Dictionary<Type, List<FieldInfo>> s_cache = new Dictionary<Type, List<FieldInfo>>();
 
 		// The copy is built inactive-in-effect (no Awake yet); Activate runs Awake/OnEnable afterwards.
-		internal static GameObject Clone(GameObject source, Transform parent, out Dictionary<Object, Object> map)
+		internal static GameObject Clone(GameObject source)
 		{
-			map = new Dictionary<Object, Object>();
+			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			List<KeyValuePair<Component, Component>> components = new List<KeyValuePair<Component, Component>>();
 			GameObject clone = CloneObject(source, map, components);
 			foreach(KeyValuePair<Component, Component> pair in components)
 			{
 				CopyFields(pair.Key, pair.Value, map);
-			}
-			if(parent != null)
-			{
-				clone.transform.m_parent = parent;
-				parent.m_children.Add(clone.transform);
 			}
 			return clone;
 		}
@@ -43,7 +37,6 @@ namespace UnityEngine
 		{
 			GameObject clone = new GameObject(source.name, false);
 			clone.m_activeSelf = source.m_activeSelf;
-			clone.tag = source.tag;
 			map[source] = clone;
 			if(source.transform is RectTransform)
 			{
@@ -82,26 +75,18 @@ namespace UnityEngine
 			return clone;
 		}
 
-		// engine data fields are all copied; the project's fields only when Unity would serialize them
+		// the project's fields when Unity would serialize them; the engine classes' data fields all
 		private static List<FieldInfo> CopiedFields(Type type)
 		{
 			List<FieldInfo> fields;
 			if(!s_cache.TryGetValue(type, out fields))
 			{
-				fields = new List<FieldInfo>();
-				for(Type t = type; t != null && t != typeof(Object); t = t.BaseType)
+				fields = new List<FieldInfo>(SerializedFields.Of(type));
+				for(Type t = type; t != typeof(Object); t = t.BaseType)
 				{
-					bool engine = SerializedFields.IsEngineType(t);
-					foreach(FieldInfo field in t.GetFields(FLAGS))
+					if(SerializedFields.IsEngineType(t))
 					{
-						if(field.IsNotSerialized || field.IsLiteral)
-						{
-							continue;
-						}
-						if(engine ? !field.IsStatic && !field.IsInitOnly && !typeof(Delegate).IsAssignableFrom(field.FieldType) : SerializedFields.IsSerialized(field))
-						{
-							fields.Add(field);
-						}
+						fields.AddRange(Array.FindAll(t.GetFields(FLAGS), SerializedFields.IsData));
 					}
 				}
 				s_cache[type] = fields;
@@ -129,11 +114,6 @@ namespace UnityEngine
 				Object mapped;
 				return map.TryGetValue(o, out mapped) ? mapped : o;
 			}
-			// listeners added at run time are not copied, as in Unity
-			if(value is UnityEventBase)
-			{
-				return Activator.CreateInstance(value.GetType());
-			}
 			Type type = value.GetType();
 			Array array = value as Array;
 			if(array != null)
@@ -155,11 +135,6 @@ namespace UnityEngine
 				return copy;
 			}
 			return value;
-		}
-
-		internal static void Clear()
-		{
-			s_cache.Clear();
 		}
 	}
 }

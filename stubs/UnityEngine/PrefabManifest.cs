@@ -1,7 +1,6 @@
 // Stand-in for Unity's serialized prefab/asset references (headless): reads data/prefabs.json.
 // Format: { "fields": { "<DeclaringType or a subclass (most derived wins)>.<field>": "<prefab name or Resources path>" | ["<name>", ...] },
-//           "prefabs": { "<prefab name>": ["<ComponentType>", ...] },
-//           "art": { "<Resources folder>": "Sprite" | "AudioClip" } }
+//           "prefabs": { "<prefab name>": ["<ComponentType>", ...] } }
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,19 +42,7 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			List<string> result = new List<string>();
-			if(value.Type == JTokenType.Array)
-			{
-				foreach(JToken item in value)
-				{
-					result.Add((string)item);
-				}
-			}
-			else
-			{
-				result.Add((string)value);
-			}
-			return result;
+			return value.Type == JTokenType.Array ? value.ToObject<List<string>>() : new List<string> { (string)value };
 		}
 
 		// component type names of a prefab, or null when the prefab is not listed
@@ -63,44 +50,11 @@ namespace UnityEngine
 		{
 			JObject prefabs = Json["prefabs"] as JObject;
 			JArray components = prefabs != null ? prefabs[prefabName] as JArray : null;
-			if(components == null)
-			{
-				return null;
-			}
-			List<string> result = new List<string>();
-			foreach(JToken item in components)
-			{
-				result.Add((string)item);
-			}
-			return result;
+			return components != null ? components.ToObject<List<string>>() : null;
 		}
 
-		// Resources.Load(path) without a type: Sprite/AudioClip for paths under a folder listed in "art"
-		internal static Type ArtTypeFor(string path)
-		{
-			JObject art = Json["art"] as JObject;
-			if(art == null)
-			{
-				return null;
-			}
-			foreach(KeyValuePair<string, JToken> pair in art)
-			{
-				string folder = pair.Key.TrimEnd('/') + "/";
-				if(path.StartsWith(folder, StringComparison.Ordinal))
-				{
-					switch((string)pair.Value)
-					{
-						case "Sprite":
-							return typeof(Sprite);
-						case "AudioClip":
-							return typeof(AudioClip);
-					}
-				}
-			}
-			return null;
-		}
-
-		internal static bool ListsComponent(string typeName)
+		// true for a component type (by class name) that comes with a listed prefab
+		internal static bool ListsComponent(Type type)
 		{
 			JObject prefabs = Json["prefabs"] as JObject;
 			if(prefabs != null)
@@ -109,7 +63,7 @@ namespace UnityEngine
 				{
 					foreach(JToken item in pair.Value)
 					{
-						if((string)item == typeName)
+						if((string)item == type.Name)
 						{
 							return true;
 						}
@@ -117,11 +71,6 @@ namespace UnityEngine
 				}
 			}
 			return false;
-		}
-
-		internal static void Reset()
-		{
-			s_json = null;
 		}
 	}
 }

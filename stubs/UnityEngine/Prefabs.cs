@@ -47,16 +47,10 @@ namespace UnityEngine
 			{
 				if(template.GetComponent(type) == null || typeof(Transform).IsAssignableFrom(type))
 				{
-					Lifecycle.AddComponent(template, type, true);
+					Lifecycle.AddComponent(template, type);
 				}
 			}
 			return template;
-		}
-
-		// the Component types that come with a prefab listed in data/prefabs.json
-		internal static bool IsListedComponent(Type type)
-		{
-			return PrefabManifest.ListsComponent(type.Name) || PrefabManifest.ListsComponent(type.FullName);
 		}
 
 		internal static void Clear()

@@ -22,7 +22,8 @@ namespace UnityEngine
 
 		public static Quaternion AngleAxis(float angle, Vector3 axis)
 		{
-			Vector3 n = axis.normalized;
+			float length = (float)Math.Sqrt(axis.x * axis.x + axis.y * axis.y + axis.z * axis.z);
+			Vector3 n = length > 1e-5f ? axis / length : Vector3.zero;
 			double half = angle * Math.PI / 360.0;
 			float s = (float)Math.Sin(half);
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
@@ -36,7 +37,5 @@ namespace UnityEngine
 				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
 				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
 		}
-
-		public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ", " + w.ToString("F1") + ")"; }
 	}
 }

@@ -22,21 +22,12 @@ namespace UnityEngine
 		public float yMax { get { return y + height; } }
 		public Vector2 center
 		{
-			get { return new Vector2(x + width / 2f, y + height / 2f); }
 			set
 			{
 				x = value.x - width / 2f;
 				y = value.y - height / 2f;
 			}
 		}
-		public Vector2 size { get { return new Vector2(width, height); } }
-		public Vector2 position { get { return new Vector2(x, y); } }
 
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
-		public override string ToString() { return "(x:" + x.ToString("F2") + ", y:" + y.ToString("F2") + ", width:" + width.ToString("F2") + ", height:" + height.ToString("F2") + ")"; }
 	}
 }

@@ -1,25 +1,18 @@
-// Stand-in for Unity's RectTransform (headless): rect, anchors, anchoredPosition and sizeDelta as plain values (no layout pass).
-using System;
-
+// Stand-in for Unity's RectTransform (headless): anchoredPosition and a fixed-size rect as plain values (no layout pass).
 namespace UnityEngine
 {
 	public class RectTransform : Transform
 	{
-		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-
 		public Vector2 anchoredPosition
 		{
 			get { return new Vector2(localPosition.x, localPosition.y); }
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		}
 
-		// the rect in local space; its size is sizeDelta (anchors are not stretched against a parent)
+		// the rect in local space: 100 x 100 around the centre, as nothing lays it out
 		public Rect rect
 		{
-			get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
+			get { return new Rect(-50f, -50f, 100f, 100f); }
 		}
 	}
 }

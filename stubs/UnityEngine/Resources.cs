@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public static class Resources
 	{
-		private static readonly string[] TEXT_EXTENSIONS = { ".json", ".csv", ".txt", ".bytes" };
+		private static readonly string[] TEXT_EXTENSIONS = { ".json", ".csv", ".txt" };
 
 		private static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
 
@@ -48,11 +48,7 @@ namespace UnityEngine
 					return template.GetComponent(type);
 				}
 			}
-			if(type == typeof(Object))
-			{
-				type = PrefabManifest.ArtTypeFor(path);
-			}
-			if(type != null && !type.IsAbstract && typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type)
+			if(!type.IsAbstract && typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type)
 				&& type != typeof(GameObject) && type != typeof(TextAsset) && type != typeof(Object) && type.GetConstructor(Type.EmptyTypes) != null)
 			{
 				string key = type.FullName + ":" + path;

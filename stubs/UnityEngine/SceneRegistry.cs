@@ -6,15 +6,9 @@ namespace UnityEngine
 {
 	internal static class SceneRegistry
 	{
-		private class PendingDestroy
-		{
-			public Object target;
-			public float time;
-		}
-
 		private static readonly List<GameObject> s_objects = new List<GameObject>();
 		private static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
-		private static readonly List<PendingDestroy> s_pendingDestroys = new List<PendingDestroy>();
+		private static readonly List<Object> s_pendingDestroys = new List<Object>();
 
 		internal static void Register(GameObject go)
 		{
@@ -60,7 +54,7 @@ namespace UnityEngine
 		}
 
 		// Active objects only, as Unity's FindObject(s)OfType.
-		internal static IEnumerable<Object> FindObjects(Type type, bool firstOnly)
+		internal static IEnumerable<Object> FindObjects(Type type)
 		{
 			foreach(GameObject go in s_objects.ToArray())
 			{
@@ -83,28 +77,25 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void ScheduleDestroy(Object target, float delay)
+		internal static void ScheduleDestroy(Object target)
 		{
-			if(target.m_destroyPending && delay <= 0f)
+			if(target.m_destroyPending)
 			{
 				return;
 			}
 			target.m_destroyPending = true;
-			s_pendingDestroys.Add(new PendingDestroy { target = target, time = Time.time + Math.Max(0f, delay) });
+			s_pendingDestroys.Add(target);
 		}
 
 		// run at the end of each frame
 		internal static void ProcessDestroys()
 		{
-			foreach(PendingDestroy pending in s_pendingDestroys.ToArray())
+			foreach(Object target in s_pendingDestroys.ToArray())
 			{
-				if(pending.time <= Time.time)
+				s_pendingDestroys.Remove(target);
+				if(target)
 				{
-					s_pendingDestroys.Remove(pending);
-					if(pending.target)
-					{
-						DestroyNow(pending.target);
-					}
+					DestroyNow(target);
 				}
 			}
 		}

@@ -20,18 +20,17 @@ namespace UnityEngine
 			return ns == "UnityEngine" || ns.StartsWith("UnityEngine.", StringComparison.Ordinal);
 		}
 
-		// public or [SerializeField], not static/readonly/const/[NonSerialized], not a delegate
-		internal static bool IsSerialized(FieldInfo field)
+		// a field that holds an object's data: not static/readonly/const/[NonSerialized], not a delegate
+		internal static bool IsData(FieldInfo field)
 		{
-			if(field.IsStatic || field.IsInitOnly || field.IsLiteral || field.IsNotSerialized)
-			{
-				return false;
-			}
-			if(typeof(Delegate).IsAssignableFrom(field.FieldType))
-			{
-				return false;
-			}
-			return field.IsPublic || field.IsDefined(typeof(SerializeField), false);
+			return !field.IsStatic && !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute), false)
+				&& !typeof(Delegate).IsAssignableFrom(field.FieldType);
+		}
+
+		// ... that Unity serializes: public or [SerializeField]
+		private static bool IsSerialized(FieldInfo field)
+		{
+			return IsData(field) && (field.IsPublic || field.IsDefined(typeof(SerializeField), false));
 		}
 
 		// the project's serialized fields of a component type (engine base classes excluded)
@@ -136,7 +135,7 @@ namespace UnityEngine
 			return MakeCollection(field.FieldType, elementType, values);
 		}
 
-		internal static object MakeCollection(Type collectionType, Type elementType, List<object> values)
+		private static object MakeCollection(Type collectionType, Type elementType, List<object> values)
 		{
 			if(collectionType.IsArray)
 			{
@@ -186,12 +185,12 @@ namespace UnityEngine
 					return owner;
 				}
 				// a manager is the live singleton, not a copy under this object
-				if(type.IsAbstract || IsSingletonType(type))
+				if(type.IsAbstract || MonoBehaviourSingletons.IsSingleton(type))
 				{
 					return null;
 				}
 				Transform child = CreateChild(owner, field.Name);
-				return Lifecycle.AddComponent(child.gameObject, type, true);
+				return Lifecycle.AddComponent(child.gameObject, type);
 			}
 			// a [Serializable] class of the project or the engine (not a framework collection)
 			if(type.IsClass && !type.IsAbstract && !type.IsGenericType && type.IsDefined(typeof(SerializableAttribute), false)
@@ -200,18 +199,6 @@ namespace UnityEngine
 				return Activator.CreateInstance(type);
 			}
 			return null;
-		}
-
-		private static bool IsSingletonType(Type type)
-		{
-			for(Type t = type; t != null; t = t.BaseType)
-			{
-				if(t.IsGenericType && t.GetGenericTypeDefinition().Name.StartsWith("MonoBehaviourSingleton", StringComparison.Ordinal))
-				{
-					return true;
-				}
-			}
-			return false;
 		}
 
 		private static Transform CreateChild(Component owner, string name)
@@ -225,12 +212,6 @@ namespace UnityEngine
 			child.transform.m_parent = parent.transform;
 			parent.transform.m_children.Add(child.transform);
 			return child.transform;
-		}
-
-		internal static void Clear()
-		{
-			s_cache.Clear();
-			s_depth = 0;
 		}
 	}
 }

@@ -7,13 +7,9 @@ namespace UnityEngine
 	{
 		private readonly byte[] m_bytes;
 
-		public TextAsset() : this("")
-		{
-		}
-
 		public TextAsset(string text)
 		{
-			m_bytes = Encoding.UTF8.GetBytes(text ?? "");
+			m_bytes = Encoding.UTF8.GetBytes(text);
 		}
 
 		internal TextAsset(string name, byte[] bytes)
@@ -29,16 +25,6 @@ namespace UnityEngine
 				string s = Encoding.UTF8.GetString(m_bytes);
 				return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
 			}
-		}
-
-		public byte[] bytes
-		{
-			get { return m_bytes; }
-		}
-
-		public override string ToString()
-		{
-			return text;
 		}
 	}
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
 		private static double s_unscaledTime;
 
 		public static float time { get { return (float)s_time; } }
-		public static float unscaledTime { get { return (float)s_unscaledTime; } }
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)s_unscaledTime; } }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Transform (headless): parent/children, sibling order, Find, plain position/rotation/scale values.
+// Stand-in for Unity's Transform (headless): parent/children, sibling order, Find, plain position/scale values and a local rotation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,16 +23,9 @@ namespace UnityEngine
 			set { localPosition = m_parent != null ? value - m_parent.position : value; }
 		}
 
-		public Quaternion rotation
-		{
-			get { return m_parent != null ? m_parent.rotation * localRotation : localRotation; }
-			set { localRotation = value; }
-		}
-
 		public Transform parent
 		{
 			get { return m_parent; }
-			set { SetParent(value, true); }
 		}
 
 		public Transform root
@@ -120,28 +113,17 @@ namespace UnityEngine
 			SetSiblingIndex(int.MaxValue);
 		}
 
-		// Find by child name; a path "a/b" walks down the children.
+		// the first child of that name
 		public Transform Find(string name)
 		{
-			Transform current = this;
-			foreach(string part in name.Split('/'))
+			foreach(Transform child in m_children)
 			{
-				Transform next = null;
-				foreach(Transform child in current.m_children)
+				if(child.name == name)
 				{
-					if(child.name == part)
-					{
-						next = child;
-						break;
-					}
+					return child;
 				}
-				if(next == null)
-				{
-					return null;
-				}
-				current = next;
 			}
-			return current;
+			return null;
 		}
 
 		public void Rotate(Vector3 axis, float angle)

@@ -1,7 +1,7 @@
 // Stand-in for Unity's WaitForEndOfFrame (headless): resumes at the end of the current frame.
 namespace UnityEngine
 {
-	public sealed class WaitForEndOfFrame : YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 	}
 }

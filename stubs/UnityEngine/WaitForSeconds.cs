@@ -1,7 +1,7 @@
 // Stand-in for Unity's WaitForSeconds (headless): resumes after that many scaled simulated seconds.
 namespace UnityEngine
 {
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float m_Seconds;
 

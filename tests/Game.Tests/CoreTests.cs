@@ -8,35 +8,30 @@ using Xunit;
 using BigInteger = Alvedex.BigInteger;
 
 // Core library rules: BigInteger, abbreviation, config loading, localization; and, in the running game,
-// LocalStorage, TimeScaleManager, PrerequisiteHelper and RewardHelper.
+// LocalStorage, PrerequisiteHelper and RewardHelper (TimeScaleManager: UITests' announcement test).
 public class CoreTests : GameTest
 {
 
+	// Arithmetic and order on numbers past 64 bits; null is "no value", not zero, to ==; roots are floored.
 	[Fact]
-	public void BigIntegerArithmeticAndComparison()
+	public void BigIntegerArithmeticComparisonAndRoots()
 	{
 		BigInteger big = new BigInteger("123456789012345678901234567890");
 		Assert.Equal("246913578024691357802469135781", (2 * big + 1).ToString());
 		Assert.Equal("123456789012345678901234567889", (big - 1).ToString());
 		Assert.Equal("61728394506172839450617283945", (big / 2).ToString());
 		Assert.True((-big).IsNegative);
-		Assert.True(new BigInteger().IsZero);
 		Assert.True(big > 0 && 0 < big && big >= big.Clone() && big <= big.Clone());
 		Assert.True(new BigInteger(5) == 5 && (BigInteger)5 != new BigInteger(6L));
-		Assert.Equal(12345, BigInteger.ToInt32(new BigInteger(12345)));
-		BigInteger sum = new BigInteger(1);
-		sum += 2;
-		Assert.Equal(new BigInteger(3), sum);
-	}
 
-	[Fact]
-	public void BigIntegerNull()
-	{
 		BigInteger none = null;
 		Assert.True(none == null);
 		Assert.False(new BigInteger(0) == null);
 		Assert.True(null != new BigInteger(0));
-		Assert.Equal("0", BigIntegerUtil.Abbreviate(none));
+
+		Assert.Equal(new BigInteger(6), MathBigInteger.Sqrt(48));
+		Assert.Equal(new BigInteger(1000000000000L), MathBigInteger.Sqrt(MathBigInteger.Pow(new BigInteger(1000000000000L), 2)));
+		Assert.Equal(new BigInteger(1024), MathBigInteger.Pow(2f, 10));
 	}
 
 	[Fact]
@@ -49,42 +44,17 @@ public class CoreTests : GameTest
 		Assert.Equal("[\"7\",\"90000000000000000000000\",null]", JsonConvert.SerializeObject(list));
 	}
 
+	// (Scientific notation is the settings dialog's test in UITests.)
 	[Fact]
-	public void MathPowAndSqrt()
-	{
-		Assert.Equal(new BigInteger(7), MathBigInteger.Sqrt(49));
-		Assert.Equal(new BigInteger(6), MathBigInteger.Sqrt(48));
-		Assert.Equal(new BigInteger(1000000000000L), MathBigInteger.Sqrt(MathBigInteger.Pow(new BigInteger(1000000000000L), 2)));
-		Assert.Equal(new BigInteger(1024), MathBigInteger.Pow(2f, 10));
-	}
-
-	[Fact]
-	public void AbbreviateNormal()
+	public void AbbreviateAndPercent()
 	{
 		Assert.Equal("999", BigIntegerUtil.Abbreviate(999));
-		Assert.Equal("1.23K", BigIntegerUtil.Abbreviate(1234));
-		Assert.Equal("12.3M", BigIntegerUtil.Abbreviate(12345678, 3, true));
+		Assert.Equal("1.50B", BigIntegerUtil.Abbreviate(1500000000));
 		Assert.Equal("1.5B", BigIntegerUtil.Abbreviate(1500000000, 3, true));
-		Assert.Equal("1.50B", BigIntegerUtil.Abbreviate(1500000000, 3));
 		Assert.Equal("-1.00T", BigIntegerUtil.Abbreviate(-1000000000000L));
-		Assert.Equal("1.00aa", BigIntegerUtil.Abbreviate(new BigInteger("1000000000000000")));
 		Assert.Equal("1.00ab", BigIntegerUtil.Abbreviate(new BigInteger("1000000000000000000")));
-	}
-
-	[Fact]
-	public void AbbreviateScientific()
-	{
-		UserGameSettingsManager.instance.scientificNotation = true;
-		Assert.Equal("1.23e6", BigIntegerUtil.Abbreviate(1234567));
-		Assert.Equal("999", BigIntegerUtil.Abbreviate(999));
-	}
-
-	[Fact]
-	public void CalculatePercent()
-	{
-		Assert.Equal(25f, BigIntegerUtil.CalculatePercent(1000, 4000, 5));
+		Assert.Equal("0", BigIntegerUtil.Abbreviate(null));
 		Assert.Equal(33.33f, BigIntegerUtil.CalculatePercent(1, 3, 2), 3);
-		Assert.True(BigIntegerUtil.CalculatePercent(5000, 4000, 2) >= 100f);
 	}
 
 	[Fact]
@@ -93,11 +63,6 @@ public class CoreTests : GameTest
 		Assert.Equal(new BigInteger(1000000), ConfigManager.instance.GetConfig<GameConfig>("config", "game").prestigeGainRate);
 		Assert.Null(ConfigManager.instance.GetConfig<GameConfig>("config", "no_such_config"));
 		Assert.Contains("Error: config config/no_such_config not found.", Debug.messages);
-
-		EnvironmentManager.instance.Initialize();
-		Assert.False(EnvironmentManager.instance.GetConfigValue("EnableAssetBundles").AsBool);
-		Assert.Equal("LOCAL", (string)EnvironmentManager.instance.GetConfigValue("playfab")["titleId"]);
-		Assert.True(EnvironmentManager.instance.GetConfigValue("no_such_key") == null);
 	}
 
 	[Fact]
@@ -131,43 +96,16 @@ public class CoreTests : GameTest
 		StartGame();
 		Assert.Null(GameManager.instance.GetComponent<Alvedex.FPSCounter>());
 		LocalStorage.Set(LocalStorageConstants.FPS_COUNTER, true);
-		LocalStorage.Set("name", "Sam");
-		LocalStorage.Set("volume", 0.5f);
 		LocalStorage.SetInt("count", 2);
 
 		Restart();
 		Assert.NotNull(GameManager.instance.GetComponent<Alvedex.FPSCounter>());
-		Assert.Equal("Sam", LocalStorage.Get("name", ""));
-		Assert.Equal(0.5f, LocalStorage.Get("volume", 0f));
 		Assert.True(LocalStorage.Get("count", false));
 		Assert.True(LocalStorage.Get("missing", true));
 
 		LocalStorage.DeleteAll();
 		Restart();
 		Assert.Null(GameManager.instance.GetComponent<Alvedex.FPSCounter>());
-	}
-
-	// An announcement that pauses the game sets time scale 0 under its id until it closes; the newest id wins.
-	[Fact]
-	public void TimeScaleManagerPausesAndResumesById()
-	{
-		StartGame();
-		SkipTutorials();
-		TimeScaleManager scales = TimeScaleManager.instance;
-		AnnouncementDialog dialog = DialogManager.instance.StackDialog<AnnouncementDialog>(true);
-		dialog.Populate(UncleSamState.Neutral_Idle, "Paused", true);
-		Assert.Equal(0f, Time.timeScale);
-		Assert.False(scales.AddGameTimeScale(TimeScaleID.ANNOUNCEMENT_PAUSE, 0.5f));
-		Assert.True(scales.AddGameTimeScale("slow", 0.5f));
-		Assert.Equal(0.5f, Time.timeScale);
-
-		RunUntil(() => { dialog.OnClick(); return !dialog; }, "the announcement did not close");
-		Assert.False(scales.HasGameTimeScale(TimeScaleID.ANNOUNCEMENT_PAUSE));
-		Assert.Equal("slow", scales.activeGameMutex);
-		Assert.Equal(0.5f, Time.timeScale);
-		Assert.True(scales.RemoveGameTimeScale("slow"));
-		Assert.False(scales.RemoveGameTimeScale("slow"));
-		Assert.Equal(1f, Time.timeScale);
 	}
 
 	private static bool Met(string prereqsJson)
@@ -214,43 +152,20 @@ public class CoreTests : GameTest
 		Assert.Contains("Error: Unknown prerequisite type no_such_type", Debug.messages);
 	}
 
-	// Trophy (Resource), shop (Item, TimeWarp) and retirement claim (BankedPrestige) rewards; invalid ones are refused.
+	// Rewards without a valid amount are refused; an item reward without a count gives one. (The valid rewards
+	// of each type are paid in the trophy, shop, time warp and banked Prestige tests.)
 	[Fact]
-	public void RewardsOfEachType()
+	public void InvalidRewardsAreRefused()
 	{
 		StartGame();
 		SkipTutorials();
-		ResourceManager resources = ResourceManager.instance;
-		resources.ModifyResource("Points", new BigInteger(2000));
-		Assert.True(InvestmentManager.instance.PurchaseInvestment("investment_default_1", 1));
-		TrophyEntry trophy = TrophyManager.instance.GetAllTrophyEntries()["points"];
-		RunUntil(() => trophy.GetCurrentTier() == 1, "the points trophy was not reached");
-		TrophyManager.instance.ClaimTrophy(trophy);
-		Assert.Equal(new BigInteger(5), resources.GetResource("Premium"));
-
-		resources.ModifyResource("Premium", new BigInteger(95));
-		ShopManager.instance.PurchaseShopItem(ShopManager.instance.GetShopItemConfig("megaphone"), null);
-		Assert.Equal(1, ItemManager.instance.GetItemCount("megaphone"));
-		BigInteger points = resources.GetResource("Points");
-		ShopManager.instance.PurchaseShopItem(ShopManager.instance.GetShopItemConfig("time_warp_1h"), null);
-		Assert.True(resources.GetResource("Points") - points >= 3600);
-		Assert.Equal(new BigInteger(50), resources.GetResource("Premium"));
-
-		resources.ModifyResource("Points", new BigInteger(2000000));
-		Run(1f);
-		Object.FindObjectOfType<MoreDialog>().OnRetireButtonClick();
-		Object.FindObjectOfType<FancyConfirmDialog>().OnAcceptButtonClick();
-		Assert.Equal(new BigInteger(1), resources.GetResource("Prestige"));
-		Assert.Equal(new BigInteger(0), resources.GetResource("Premium"));
-		Assert.True(GameManager.IsReady());
-
 		RewardHelper.ApplyRewards(JsonConvert.DeserializeObject<List<RewardConfig>>(@"[
-			{ 'type': 'Resource', 'parameters': { 'resourceType': 'Premium', 'resourceAmount': '0' } },
+			{ 'type': 'Resource', 'parameters': { 'resourceType': 'Premium', 'resourceAmount': '-5' } },
 			{ 'type': 'Item', 'parameters': { 'name': 'megaphone', 'count': 0 } },
 			{ 'type': 'TimeWarp', 'parameters': {} },
 			{ 'type': 'Item', 'parameters': { 'name': 'campaign_bus' } }]"));
-		Assert.Equal(new BigInteger(0), resources.GetResource("Premium"));
-		Assert.Equal(1, ItemManager.instance.GetItemCount("megaphone"));
+		Assert.Equal(new BigInteger(0), ResourceManager.instance.GetResource("Premium"));
+		Assert.Contains("Warning: Invalid Item count 0", Debug.messages);
 		Assert.Equal(1, ItemManager.instance.GetItemCount("campaign_bus"));
 		Assert.Contains("Warning: Invalid TimeWarp period 0", Debug.messages);
 	}

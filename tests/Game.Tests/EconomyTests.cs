@@ -61,13 +61,18 @@ public class EconomyTests : GameTest
 		Object.FindObjectsOfType<UpgradeGridItem>().Single(item => item.upgradeConfig.name == "first_staffer").OnClick();
 		Assert.Equal(new BigInteger(1), GameplayStatManager.instance.GetGameplayStatValue("staffers"));
 		Assert.Equal(new BigInteger(4), Points()); // the starting Points; no investment earns
+		// the test's frames run ahead of the server's clock, so the restarted game may still be
+		// before the last idle time it saved: the pay starts once the clock passes it
+		RunUntil(() => Points() > 4, "staffers start to pay");
 		int start = TimeManager.instance.serverTime;
+		BigInteger paid = UserManager.instance.GetSavedStatAllValue("resource_Points_from_staffers");
+		BigInteger points = Points();
 
 		Run(3.5f);
 		int seconds = TimeManager.instance.serverTime - start;
 		Assert.True(seconds >= 3);
-		Assert.Equal(new BigInteger(4 + seconds), Points());
-		Assert.Equal(new BigInteger(seconds), UserManager.instance.GetSavedStatAllValue("resource_Points_from_staffers"));
+		Assert.Equal(points + seconds, Points());
+		Assert.Equal(paid + seconds, UserManager.instance.GetSavedStatAllValue("resource_Points_from_staffers"));
 	}
 
 	[Fact]
@@ -136,20 +141,13 @@ public class EconomyTests : GameTest
 		SkipTutorials();
 		Row("investment_default_1").OnBuyInvestmentClick();
 		Run(0.5f);
-		try
-		{
-			PlayFabServer.clockOffsetSeconds = 3600;
-			Restart();
-			RunUntil(() => Object.FindObjectOfType<AnnouncementDialog>() != null, "no welcome-back announcement");
-			BigInteger paid = Points();
-			Assert.InRange(BigInteger.ToInt32(paid), 3590, 3610);
-			string text = Announced("Welcome back! While you were away for 1:00:");
-			Assert.EndsWith(", your lobbies earned $" + BigIntegerUtil.Abbreviate(paid) + ".", text);
-		}
-		finally
-		{
-			PlayFabServer.clockOffsetSeconds = 0;
-		}
+		PlayFabServer.clockOffsetSeconds = 3600;
+		Restart();
+		RunUntil(() => Object.FindObjectOfType<AnnouncementDialog>() != null, "no welcome-back announcement");
+		BigInteger paid = Points();
+		Assert.InRange(BigInteger.ToInt32(paid), 3590, 3610);
+		string text = Announced("Welcome back! While you were away for 1:00:");
+		Assert.EndsWith(", your lobbies earned $" + BigIntegerUtil.Abbreviate(paid) + ".", text);
 	}
 
 	[Fact]

@@ -54,6 +54,7 @@ public abstract class GameTest : IDisposable
 		StoreStandIn.approveNextPurchase = false;
 		Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+		Environment.SetEnvironmentVariable("GAME_SERVER_PATH", null);
 		if(Directory.Exists(dataPath))
 		{
 			Directory.Delete(dataPath, true);

@@ -318,43 +318,6 @@ public class GameplayTests : GameTest
 
 	// ---- rules the jobs rest on ----
 
-	// The first election must outlast the basic tutorial: while the bar is full a tap elects
-	// instead of counting, so the tutorial's tap step could not finish.
-	[Fact]
-	public void TheBasicTutorialEndsBeforeTheFirstElectionIsWon()
-	{
-		StartGame();
-		ReadTutorial();
-		BuyLobby("investment_default_1", 10);
-		ReadTutorial();
-		BuyLobby("investment_default_2", 5);
-		ReadTutorial();
-		PickCandidate("liberal_female");
-		ReadTutorial();
-		for(int tap = 0; tap < 16; tap++)
-		{
-			TapCandidate();
-			Run(0.2f);
-		}
-		ReadTutorial();
-		Assert.Null(Object.FindObjectOfType<BasicFTUE>());
-		Assert.True(UserManager.instance.GetUser().flags["ftue_basic"]);
-		Assert.Equal(0, Candidate.GetCandidateLevel());
-		Assert.True(Candidate.electionProgressPercent < 100);
-	}
-
-	// Reads each tutorial message for two seconds before tapping on.
-	private static void ReadTutorial()
-	{
-		Run(2);
-		for(AnnouncementDialog message = Object.FindObjectOfType<AnnouncementDialog>(); message != null; message = Object.FindObjectOfType<AnnouncementDialog>())
-		{
-			Run(2);
-			message.OnClick();
-			Player.Step();
-		}
-	}
-
 	// Retiring drops the upgrades, traits, spells and candidate with their effects; the endorsement
 	// skills stay saved and return once a candidate of their alignment is picked.
 	[Fact]

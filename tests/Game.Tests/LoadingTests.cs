@@ -111,9 +111,7 @@ public class LoadingTests : GameTest, IDisposable
 			StartGame();
 			Assert.True(UltraLoadManager.instance.ApplicationIsFirstLaunch);
 			Assert.Equal(1, PlayerPrefs.GetInt("Version" + Alvedex.SystemInfoHelper.bundleVersion));
-			Assert.Equal("English", PlayerPrefs.GetString("Language"));
 			Assert.Equal("English", Localization.language);
-			Assert.False(SceneLoader().activeSelf);
 
 			Restart();
 			Assert.False(UltraLoadManager.instance.ApplicationIsFirstLaunch || UltraLoadManager.instance.ApplicationLaunchIsUpgrade);

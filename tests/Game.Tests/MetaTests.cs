@@ -6,7 +6,8 @@ using Xunit;
 using BigInteger = Alvedex.BigInteger;
 using Object = UnityEngine.Object;
 
-// Retirement, trophies, items, platform achievements (issue 8); shop, in-app purchases and ads (issue 9).
+// Retirement (retiring itself: StartTests' soft restart test), trophies, items, platform achievements (issue 8);
+// shop, in-app purchases and ads (issue 9).
 public class MetaTests : GameTest
 {
 	static T Find<T>() where T : Object
@@ -38,35 +39,6 @@ public class MetaTests : GameTest
 	static string[] Texts(Component item)
 	{
 		return item.GetComponentsInChildren<Text>(true).Select(t => t.text).ToArray();
-	}
-
-	[Fact]
-	public void RetireBanksPrestigeResetsTheCampaignAndRaisesIncome()
-	{
-		StartGame();
-		SkipTutorials();
-		BuyInvestment("investment_default_1");
-		Earn("Points", 1300000000);
-		Run(1.5f);
-		// (sqrt(1 + 8 * 1300000000 / 1000000) - 1) / 2 = 50 Prestige banked
-		Assert.Equal(new BigInteger(50), RetirementManager.instance.GetPrestigeInBank());
-
-		Find<MoreDialog>().OnRetireButtonClick();
-		Find<FancyConfirmDialog>().OnCancelButtonClick();
-		RunUntil(() => Debug.messages.Contains("Log: SoftRestart") && GameManager.IsReady(), "the game did not soft-restart");
-
-		Assert.Equal(new BigInteger(50), Resource("Prestige"));
-		Assert.Equal(new BigInteger(4), Resource("Points"));
-		Assert.Equal(0, InvestmentManager.instance.GetAllInvestmentsAmount());
-		Assert.Equal(new BigInteger(1), UserManager.instance.GetSavedStatAllValue("retire"));
-		Run(1.5f);
-		Assert.Equal(new BigInteger(0), RetirementManager.instance.GetPrestigeInBank());
-		Assert.Contains("+100%", string.Join("|", Texts(Find<MoreDialog>())));
-
-		// 50 Prestige at 2% each doubles what a lobbyist pays
-		BuyInvestment("investment_default_1");
-		Run(0.5f);
-		Assert.Equal(new BigInteger(2), GameplayStatManager.instance.GetGameplayStatValue(StatUtil.GetInvestmentBonusStatName("investment_default_1")));
 	}
 
 	[Fact]
@@ -252,15 +224,9 @@ public class MetaTests : GameTest
 		SkipTutorials();
 		StoreStandIn.approveNextPurchase = true;
 		PlayFab.PlayFabServer.reachable = false;
-		try
-		{
-			ShopItem("premium_small").OnBuyButtonClick();
-			RunUntil(() => Find<ConfirmDialog>() != null, "the failed check was not reported");
-		}
-		finally
-		{
-			PlayFab.PlayFabServer.reachable = true;
-		}
+		ShopItem("premium_small").OnBuyButtonClick();
+		RunUntil(() => Find<ConfirmDialog>() != null, "the failed check was not reported");
+		PlayFab.PlayFabServer.reachable = true;
 		ConfirmDialog report = Find<ConfirmDialog>();
 		Assert.Contains("Your purchase could not be verified (Cannot reach the server). The game will restart.", Texts(report));
 		Assert.Equal(new BigInteger(0), Resource("Premium"));
@@ -311,20 +277,13 @@ public class MetaTests : GameTest
 		Run(6);
 
 		PlayFab.PlayFabServer.clockOffsetSeconds = 5 * 3600;
-		try
-		{
-			Restart();
-			RunUntil(() => Find<AnnouncementDialog>() != null, "no welcome back after the time away");
-			// about 4 h at 2 Points a second, then 1 h at 1 Point a second
-			Assert.Matches("32\\.[34]K", string.Join("|", Texts(Find<AnnouncementDialog>())));
-			Assert.False(Alvedex.AdManager.instance.IsBonusActive());
-			Assert.Equal(3, Alvedex.AdManager.instance.NumRemainingStackableAds());
-			Assert.Equal(new BigInteger(1), GameplayStatManager.instance.GetGameplayStatValue(StatUtil.GetInvestmentBonusStatName("investment_default_1")));
-		}
-		finally
-		{
-			PlayFab.PlayFabServer.clockOffsetSeconds = 0;
-		}
+		Restart();
+		RunUntil(() => Find<AnnouncementDialog>() != null, "no welcome back after the time away");
+		// about 4 h at 2 Points a second, then 1 h at 1 Point a second
+		Assert.Matches("32\\.[34]K", string.Join("|", Texts(Find<AnnouncementDialog>())));
+		Assert.False(Alvedex.AdManager.instance.IsBonusActive());
+		Assert.Equal(3, Alvedex.AdManager.instance.NumRemainingStackableAds());
+		Assert.Equal(new BigInteger(1), GameplayStatManager.instance.GetGameplayStatValue(StatUtil.GetInvestmentBonusStatName("investment_default_1")));
 	}
 
 	[Fact]

@@ -91,20 +91,13 @@ public class SessionTests : GameTest
 		Assert.False(cloudSave.interactable);
 
 		PlayFabServer.reachable = false;
-		try
-		{
-			Restart();
-			SkipTutorials();
-			more = Object.FindObjectOfType<MoreDialog>();
-			more.OnCloudSaveButtonClick();
-			Player.Step();
-			Assert.Contains("Sign in to save to the cloud", TextsOf(more));
-			Assert.Contains("You are not signed in.", TextsOf(Object.FindObjectOfType<AlertDialog>()));
-		}
-		finally
-		{
-			PlayFabServer.reachable = true;
-		}
+		Restart();
+		SkipTutorials();
+		more = Object.FindObjectOfType<MoreDialog>();
+		more.OnCloudSaveButtonClick();
+		Player.Step();
+		Assert.Contains("Sign in to save to the cloud", TextsOf(more));
+		Assert.Contains("You are not signed in.", TextsOf(Object.FindObjectOfType<AlertDialog>()));
 	}
 
 	[Fact]
@@ -155,30 +148,23 @@ public class SessionTests : GameTest
 	public void KongregateAccountOfAnotherPlayerLoadsThatPlayer()
 	{
 		Environment.SetEnvironmentVariable("GAME_SERVER_PATH", Path.Combine(dataPath, "server"));
-		try
-		{
-			StartGame();
-			SkipTutorials();
-			string investment = BuyFirstInvestment();
-			string first = PlayFabManager.instance.playFabId;
-			SignInToKongregate();
-			Run(6);
+		StartGame();
+		SkipTutorials();
+		string investment = BuyFirstInvestment();
+		string first = PlayFabManager.instance.playFabId;
+		SignInToKongregate();
+		Run(6);
 
-			// A second device, a guest there, signs in to the same Kongregate account.
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dataPath, "device2"));
-			Restart();
-			SkipTutorials();
-			Assert.NotEqual(first, PlayFabManager.instance.playFabId);
-			Assert.Equal(0, InvestmentManager.instance.GetInvestmentAmount(investment));
-			SignInToKongregate();
-			RunUntil(() => PlayFabManager.instance.playFabId == first && GameManager.IsReady(), "the second device did not load the Kongregate player");
-			Assert.Equal(1, InvestmentManager.instance.GetInvestmentAmount(investment));
-			Assert.Equal(1, UserManager.instance.GetUser().items["kongregate_login_bonus"]);
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_SERVER_PATH", null);
-		}
+		// A second device, a guest there, signs in to the same Kongregate account.
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dataPath, "device2"));
+		Restart();
+		SkipTutorials();
+		Assert.NotEqual(first, PlayFabManager.instance.playFabId);
+		Assert.Equal(0, InvestmentManager.instance.GetInvestmentAmount(investment));
+		SignInToKongregate();
+		RunUntil(() => PlayFabManager.instance.playFabId == first && GameManager.IsReady(), "the second device did not load the Kongregate player");
+		Assert.Equal(1, InvestmentManager.instance.GetInvestmentAmount(investment));
+		Assert.Equal(1, UserManager.instance.GetUser().items["kongregate_login_bonus"]);
 	}
 
 	[Fact]
@@ -191,14 +177,7 @@ public class SessionTests : GameTest
 		SignInToKongregate();
 		Run(6);
 		KongregateAPI.reachable = false;
-		try
-		{
-			Restart();
-		}
-		finally
-		{
-			KongregateAPI.reachable = true;
-		}
+		Restart();
 		Assert.True(KongregateManager.instance.timedOut);
 		Assert.Equal(playFabId, PlayFabManager.instance.playFabId);
 		Assert.Equal(1, InvestmentManager.instance.GetInvestmentAmount(investment));
@@ -212,18 +191,11 @@ public class SessionTests : GameTest
 		Assert.False(KongregateManager.instance.ShouldShowLoginBonusRedDot());
 		Run(6);
 		PlayFabServer.clockOffsetSeconds = 86400;
-		try
-		{
-			Restart();
-			Assert.InRange(TimeManager.instance.serverTime - PlayFabServer.serverTime, -5, 5);
-			Assert.Equal(install, UserManager.instance.GetTimer("ApplicationInstall"));
-			Assert.Equal(install, UserManager.instance.GetTimer("createdAt"));
-			Assert.True(KongregateManager.instance.ShouldShowLoginBonusRedDot());
-		}
-		finally
-		{
-			PlayFabServer.clockOffsetSeconds = 0;
-		}
+		Restart();
+		Assert.InRange(TimeManager.instance.serverTime - PlayFabServer.serverTime, -5, 5);
+		Assert.Equal(install, UserManager.instance.GetTimer("ApplicationInstall"));
+		Assert.Equal(install, UserManager.instance.GetTimer("createdAt"));
+		Assert.True(KongregateManager.instance.ShouldShowLoginBonusRedDot());
 	}
 
 	[Fact]
@@ -261,18 +233,12 @@ public class SessionTests : GameTest
 		string investment = BuyFirstInvestment();
 		Run(6);
 		PlayFabServer.reachable = false;
-		try
-		{
-			Object.FindObjectOfType<MoreDialog>().OnRetireButtonClick();
-			Player.Step();
-			Object.FindObjectOfType<FancyConfirmDialog>().OnCancelButtonClick();
-			Run(15);
-			Assert.False(GameManager.IsReady());
-		}
-		finally
-		{
-			PlayFabServer.reachable = true;
-		}
+		Object.FindObjectOfType<MoreDialog>().OnRetireButtonClick();
+		Player.Step();
+		Object.FindObjectOfType<FancyConfirmDialog>().OnCancelButtonClick();
+		Run(15);
+		Assert.False(GameManager.IsReady());
+		PlayFabServer.reachable = true;
 		RunUntil(() => GameManager.IsReady(), "the retirement did not finish once the server was back");
 		Restart();
 		Assert.Equal(0, InvestmentManager.instance.GetInvestmentAmount(investment));
@@ -280,23 +246,5 @@ public class SessionTests : GameTest
 		Assert.Equal("0", UserManager.instance.GetSavedStatGameValue("investment_count_all").ToString());
 		Assert.Equal("1", UserManager.instance.GetSavedStatAllValue("investment_count_all").ToString());
 		Assert.Equal("1", UserManager.instance.GetSavedStatAllMaxValue("investment_count_all").ToString());
-	}
-
-	[Fact]
-	public void ResetGameWipesTheSavedProgress()
-	{
-		StartGame();
-		SkipTutorials();
-		string investment = BuyFirstInvestment();
-		Run(6);
-		Object.FindObjectOfType<MoreDialog>().OnResetButtonClick();
-		Player.Step();
-		Object.FindObjectOfType<ConfirmDialog>().OnAcceptButtonClick();
-		RunUntil(() => GameManager.IsReady(), "the game did not restart after the reset");
-		Assert.Equal(0, InvestmentManager.instance.GetInvestmentAmount(investment));
-		Restart();
-		Assert.Equal(0, InvestmentManager.instance.GetInvestmentAmount(investment));
-		Assert.Equal("4", ResourceManager.instance.GetResource("Points").ToString());
-		Assert.False(FTUEManager.instance.skipAllFTUEs);
 	}
 }

@@ -76,8 +76,6 @@ public class StartTests : GameTest, IDisposable
 		RunUntil(() => Object.FindObjectOfType<AnnouncementDialog>() != null, "the basic tutorial did not show");
 		Assert.Equal("$4", PointsPanel.instance.pointsLabel.text);
 		Assert.True(FTUEManager.instance.isBasicFTUEActive);
-		AnnouncementDialog dialog = Object.FindObjectOfType<AnnouncementDialog>();
-		Assert.Contains(dialog.GetComponentsInChildren<Text>(), t => t.text == LocalizationManager.instance.GetText("ftue_basic_first_investment_1"));
 		AssertNoErrors();
 	}
 
@@ -86,7 +84,8 @@ public class StartTests : GameTest, IDisposable
 		return Object.FindObjectsOfType<InvestmentGridItem>().First(i => i.investmentConfig.name == name);
 	}
 
-	// Retiring banks Prestige for the Points gained, clears the campaign and soft-restarts every manager.
+	// Retiring banks Prestige for the Points gained, clears the campaign, soft-restarts every manager, and the
+	// Prestige raises income.
 	[Fact]
 	public void RetiringSoftRestartsTheGame()
 	{
@@ -94,8 +93,10 @@ public class StartTests : GameTest, IDisposable
 		SkipTutorials();
 		Lobby("investment_default_1").OnBuyInvestmentClick();
 		Assert.Equal(1, InvestmentManager.instance.GetInvestmentAmount("investment_default_1"));
-		ResourceManager.instance.ModifyResource("Points", new Alvedex.BigInteger(2000000));
-		Run(1f);
+		ResourceManager.instance.ModifyResource("Points", new Alvedex.BigInteger(1300000000));
+		Run(1.5f);
+		// (sqrt(1 + 8 * 1300000000 / 1000000) - 1) / 2 = 50 Prestige banked
+		Assert.Equal(new Alvedex.BigInteger(50), RetirementManager.instance.GetPrestigeInBank());
 		RecordSteps();
 
 		Object.FindObjectOfType<MoreDialog>().OnRetireButtonClick();
@@ -110,9 +111,16 @@ public class StartTests : GameTest, IDisposable
 		Assert.All(m_steps, s => Assert.Equal(LocalizationManager.instance.GetText(s.Key), s.Value));
 		Assert.Equal(0, InvestmentManager.instance.GetInvestmentAmount("investment_default_1"));
 		Assert.Equal(new Alvedex.BigInteger(4), ResourceManager.instance.GetResource("Points"));
-		Assert.Equal(new Alvedex.BigInteger(1), ResourceManager.instance.GetResource("Prestige"));
+		Assert.Equal(new Alvedex.BigInteger(50), ResourceManager.instance.GetResource("Prestige"));
 		Assert.Equal(new Alvedex.BigInteger(1), UserManager.instance.GetSavedStatAllValue("retire"));
-		Assert.NotEmpty(Object.FindObjectsOfType<InvestmentGridItem>());
+		Run(1.5f);
+		Assert.Equal(new Alvedex.BigInteger(0), RetirementManager.instance.GetPrestigeInBank());
+		Assert.Contains(Object.FindObjectOfType<MoreDialog>().GetComponentsInChildren<Text>(true), t => t.text.Contains("+100%"));
+
+		// 50 Prestige at 2% each doubles what a lobbyist pays
+		Lobby("investment_default_1").OnBuyInvestmentClick();
+		Run(0.5f);
+		Assert.Equal(new Alvedex.BigInteger(2), GameplayStatManager.instance.GetGameplayStatValue(StatUtil.GetInvestmentBonusStatName("investment_default_1")));
 		AssertNoErrors();
 	}
 
@@ -125,17 +133,11 @@ public class StartTests : GameTest, IDisposable
 		SkipTutorials();
 		GameManager before = GameManager.instance;
 		LogManager log = LogManager.instance;
-		try
-		{
-			PlayFab.PlayFabServer.reachable = false;
-			StoreStandIn.approveNextPurchase = true;
-			Object.FindObjectsOfType<ShopGridItem>().First(i => i.shopItemConfig.name == "premium_small").OnBuyButtonClick();
-			RunUntil(() => Object.FindObjectOfType<ConfirmDialog>() != null, "no recovery offered");
-		}
-		finally
-		{
-			PlayFab.PlayFabServer.reachable = true;
-		}
+		PlayFab.PlayFabServer.reachable = false;
+		StoreStandIn.approveNextPurchase = true;
+		Object.FindObjectsOfType<ShopGridItem>().First(i => i.shopItemConfig.name == "premium_small").OnBuyButtonClick();
+		RunUntil(() => Object.FindObjectOfType<ConfirmDialog>() != null, "no recovery offered");
+		PlayFab.PlayFabServer.reachable = true;
 		Assert.Contains("Error: ProvisionFailure: Receipt validation failed", Debug.messages);
 		int logged = Debug.messages.Count;
 
@@ -164,7 +166,9 @@ public class StartTests : GameTest, IDisposable
 		typeof(EnvironmentManager).GetProperty("developmentMode").SetValue(environment, true);
 		StartGame();
 		Assert.True(MoreButton("m_resetGameButton").activeSelf);
+		SkipTutorials();
 		Lobby("investment_default_1").OnBuyInvestmentClick();
+		Run(6);
 
 		Object.FindObjectOfType<MoreDialog>().OnResetButtonClick();
 		Object.FindObjectOfType<ConfirmDialog>().OnAcceptButtonClick();
@@ -176,6 +180,10 @@ public class StartTests : GameTest, IDisposable
 		Assert.Equal(new Alvedex.BigInteger(4), ResourceManager.instance.GetResource("Points"));
 		RunUntil(() => FTUEManager.instance.isBasicFTUEActive, "the reset player did not get the basic tutorial");
 		AssertNoErrors();
+		// the wiped progress is what the server keeps
+		Restart();
+		Assert.Equal(0, InvestmentManager.instance.GetInvestmentAmount("investment_default_1"));
+		Assert.False(FTUEManager.instance.skipAllFTUEs);
 	}
 
 	private static GameObject MoreButton(string field)

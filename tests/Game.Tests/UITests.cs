@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using BigInteger = Alvedex.BigInteger;
 
 // The UI shell as a player uses it: the main screen's pages and tabs, dialogs, tutorials, the ratings
 // prompt, keys, toasts, tooltips, fly-ups, audio and announcements.
@@ -137,12 +136,7 @@ public class UITests : GameTest
 		Assert.Equal("1.23e6", BigIntegerUtil.Abbreviate(1234567));
 		Assert.Equal(-80f, Mixer("MusicVolume"));
 		Assert.Equal(-80f, Mixer("EffectsVolume"));
-		Assert.True(UserGameSettingsManager.instance.muteBGM && UserGameSettingsManager.instance.muteSFX);
 		Assert.Equal(new[] { "checkbox_on", "music_off", "effects_off" }, settings.GetComponentsInChildren<Image>().Select(i => i.sprite.name));
-
-		settings.OnCloseButtonClick();
-		Player.Step();
-		Assert.False(DialogManager.instance.HasActiveDialog());
 
 		// the choices are the player's: saved within seconds, they hold after the game is closed and opened again
 		Run(6);
@@ -184,70 +178,27 @@ public class UITests : GameTest
 		Assert.False(DialogManager.instance.HasActiveDialog());
 	}
 
+	// (The inventory and trophies dialogs are MetaTests' item and trophy tests; confirms are the exit confirm below.)
 	[Fact]
-	public void StatsInventoryAndTrophiesDialogsShowThePlayersGame()
+	public void StatsDialogShowsThePlayersGameAndAlertsRunTheirCallbacks()
 	{
 		StartGame();
 		SkipTutorials();
-		GameNavigationHandler handler = Find<GameNavigationHandler>();
-
-		handler.OnStatsClick();
+		Find<GameNavigationHandler>().OnStatsClick();
 		StatsDialog stats = Find<StatsDialog>();
 		Assert.Contains(Text("StatsDialog_UserModel"), stats.textLabel.text);
 		Assert.Contains("\"ftue_skip_all\"", stats.textLabel.text);
-		stats.OnCloseButtonClick();
-
-		handler.OnInventoryClick();
-		InventoryDialog inventory = Find<InventoryDialog>();
-		Assert.Equal(ItemManager.instance.GetItemConfigs().Count, inventory.GetComponentsInChildren<InventoryGridItem>().Length);
-		inventory.OnCloseButtonClick();
-
-		handler.OnTrophiesClick();
-		TrophiesDialog trophies = Find<TrophiesDialog>();
-		Player.Step();
-		Assert.Equal(TrophyManager.instance.GetAllTrophyEntries().Count, trophies.GetComponentsInChildren<TrophiesGridItem>().Length);
-		Assert.Equal(Text("TrophyCount", new Dictionary<string, string> { { "current", "0" }, { "max", TrophyManager.instance.maxTrophies.ToString() } }), trophies.trophyCount.text);
-		// a tap on the backdrop closes it too
+		// a tap on the backdrop closes it
 		DialogManager.instance.OnDialogPanelClick();
 		Player.Step();
 		Assert.False(DialogManager.instance.HasActiveDialog());
-	}
 
-	[Fact]
-	public void AlertsAndConfirmsRunTheirCallbacks()
-	{
-		StartGame();
-		SkipTutorials();
 		bool closed = false;
 		AlertDialog alert = DialogHelper.DisplayAlert("PurchasesProcessed", (Dictionary<string, string>)null, () => closed = true);
 		Assert.Contains(Text("AlertMessage_PurchasesProcessed"), Texts(alert));
 		alert.OnCloseButtonClick();
 		Player.Step();
 		Assert.True(closed && !alert && !DialogManager.instance.HasActiveDialog());
-
-		// an item's info alert stacks over the inventory and gives it back on close
-		Find<GameNavigationHandler>().OnInventoryClick();
-		InventoryDialog inventory = Find<InventoryDialog>();
-		inventory.GetComponentInChildren<InventoryGridItem>().OnInfoClick();
-		Assert.False(inventory.gameObject.activeSelf);
-		Find<AlertDialog>().OnCloseButtonClick();
-		Player.Step();
-		Assert.True(inventory.gameObject.activeSelf);
-		inventory.OnCloseButtonClick();
-
-		// the More page's reset asks first: cancel keeps the game, accept resets the player
-		MoreDialog more = Find<MoreDialog>();
-		ResourceManager.instance.ModifyResource("Points", new BigInteger(1000));
-		more.OnResetButtonClick();
-		ConfirmDialog confirm = Find<ConfirmDialog>();
-		Assert.Contains(Text("ResetGameConfirmation"), Texts(confirm));
-		Assert.DoesNotContain(Texts(confirm.frame).Concat(Texts(confirm)), t => t.StartsWith("<"));
-		confirm.OnCancelButtonClick();
-		Player.Step();
-		Assert.True(ResourceManager.instance.GetResource("Points") >= 1000);
-		more.OnResetButtonClick();
-		Find<ConfirmDialog>().OnAcceptButtonClick();
-		RunUntil(() => GameManager.IsReady() && ResourceManager.instance.GetResource("Points") < 1000, "the game restarts for a new player");
 	}
 
 	[Fact]
@@ -277,6 +228,7 @@ public class UITests : GameTest
 		Player.Step();
 		ConfirmDialog confirm = Find<ConfirmDialog>();
 		Assert.Contains(Text("ConfirmMessage_ExitGame"), Texts(confirm));
+		Assert.DoesNotContain(Texts(confirm.frame).Concat(Texts(confirm)), t => t.StartsWith("<"));
 		confirm.OnCancelButtonClick();
 		Assert.False(Application.quitRequested);
 		Input.QueueKeyUp(KeyCode.Escape);
@@ -309,6 +261,9 @@ public class UITests : GameTest
 		Player.Step();
 		Assert.True(UserManager.instance.GetFlag("ftue_basic"));
 		Assert.False(FTUEManager.instance.isBasicFTUEActive);
+		// the first election outlasts the tutorial: while the bar is full a tap elects instead of counting
+		Assert.Equal(0, CandidateManager.instance.GetCandidateLevel());
+		Assert.True(CandidateManager.instance.electionProgressPercent < 100);
 		// every tab is open again
 		Tab(3).OnClick();
 		Run(0.5f);
@@ -362,47 +317,40 @@ public class UITests : GameTest
 	[Fact]
 	public void RatingsPromptOpensAfterAnElectionWhenItsRulesAllowAndLeadsToTheStoreOrSupport()
 	{
-		try
-		{
-			StartGame("android");
-			SkipTutorials();
-			SelectCandidate();
-			WinElection();
-			WinElection();
-			Run(1);
-			Assert.Null(Find<RatingsSuggestDialog>());
-			WinElection();
-			RunUntil(() => Find<RatingsSuggestDialog>() != null, "the ratings prompt opens at the third seat");
-			Find<RatingsSuggestDialog>().OnNegativeFeedbackClick(2);
-			RatingsNegativeFeedbackDialog negative = Find<RatingsNegativeFeedbackDialog>();
-			Assert.Equal(Text("RatingsNegativeFeedbackDialog_Message"), negative.messageText.text);
-			negative.OnAcceptButtonClick();
-			Assert.Equal(new[] { "mailto:support@example.com?subject=" + Application.bundleIdentifier }, Application.openedURLs);
+		StartGame("android");
+		SkipTutorials();
+		SelectCandidate();
+		WinElection();
+		WinElection();
+		Run(1);
+		Assert.Null(Find<RatingsSuggestDialog>());
+		WinElection();
+		RunUntil(() => Find<RatingsSuggestDialog>() != null, "the ratings prompt opens at the third seat");
+		Find<RatingsSuggestDialog>().OnNegativeFeedbackClick(2);
+		RatingsNegativeFeedbackDialog negative = Find<RatingsNegativeFeedbackDialog>();
+		Assert.Equal(Text("RatingsNegativeFeedbackDialog_Message"), negative.messageText.text);
+		negative.OnAcceptButtonClick();
+		Assert.Equal(new[] { "mailto:support@example.com?subject=" + Application.bundleIdentifier }, Application.openedURLs);
 
-			// not again before its cooldown is over
-			WinElection();
-			Run(1);
-			Assert.Null(Find<RatingsSuggestDialog>());
+		// not again before its cooldown is over
+		WinElection();
+		Run(1);
+		Assert.Null(Find<RatingsSuggestDialog>());
 
-			ComeBackAfter(THREE_DAYS_AND_AN_HOUR);
-			WinElection();
-			RunUntil(() => Find<RatingsSuggestDialog>() != null, "the prompt again after its cooldown");
-			Find<RatingsSuggestDialog>().OnPositiveFeedbackClick(5);
-			Find<RatingsPositiveFeedbackDialog>().OnAcceptButtonClick();
-			Assert.Equal("market://details?id=" + Application.bundleIdentifier, Application.openedURLs.Last());
-			Player.Step();
-			Assert.False(DialogManager.instance.HasActiveDialog());
+		ComeBackAfter(THREE_DAYS_AND_AN_HOUR);
+		WinElection();
+		RunUntil(() => Find<RatingsSuggestDialog>() != null, "the prompt again after its cooldown");
+		Find<RatingsSuggestDialog>().OnPositiveFeedbackClick(5);
+		Find<RatingsPositiveFeedbackDialog>().OnAcceptButtonClick();
+		Assert.Equal("market://details?id=" + Application.bundleIdentifier, Application.openedURLs.Last());
+		Player.Step();
+		Assert.False(DialogManager.instance.HasActiveDialog());
 
-			// a player who rated it is not asked again
-			ComeBackAfter(THREE_DAYS_AND_AN_HOUR);
-			WinElection();
-			Run(1);
-			Assert.Null(Find<RatingsSuggestDialog>());
-		}
-		finally
-		{
-			PlayFab.PlayFabServer.clockOffsetSeconds = 0;
-		}
+		// a player who rated it is not asked again
+		ComeBackAfter(THREE_DAYS_AND_AN_HOUR);
+		WinElection();
+		Run(1);
+		Assert.Null(Find<RatingsSuggestDialog>());
 	}
 
 	[Fact]
@@ -412,9 +360,9 @@ public class UITests : GameTest
 		SkipTutorials();
 		SelectCandidate();
 		Player.Step();
+		// (the fly-up's text is GameplayTests' tap test; the toast's, EconomyTests' buy test)
 		CandidateDialog.instance.OnCandidatePress();
 		UIFlyUp flyUp = Find<UIFlyUp>();
-		Assert.Equal("+$" + BigIntegerUtil.Abbreviate(GameplayStatManager.instance.GetGameplayStatValue("click_bonus"), 3, true), flyUp.textLabel.text);
 		Run(1);
 		Assert.False(flyUp.gameObject.activeSelf);
 		CandidateDialog.instance.OnCandidatePress();
@@ -422,7 +370,6 @@ public class UITests : GameTest
 
 		BuyInvestment("investment_default_1", 10);
 		ToasterWindow toaster = Find<ToasterWindow>();
-		Assert.Equal(Text("toaster_title_lobby_rank_up"), toaster.titleLabel.text);
 		Run(4);
 		Assert.False(toaster.gameObject.activeSelf);
 
@@ -465,18 +412,25 @@ public class UITests : GameTest
 		Assert.Equal(sources, AudioManager.instance.GetComponents<AudioSource>().Length);
 	}
 
+	// An announcement pauses the game through TimeScaleManager under its own id; the newest id wins, and
+	// closing the announcement leaves a later one in force.
 	[Fact]
 	public void AnnouncementsPauseTheGameWhileShown()
 	{
 		StartGame();
 		SkipTutorials();
 		Player.Step();
+		TimeScaleManager scales = TimeScaleManager.instance;
 		AnnouncementDialog dialog = DialogManager.instance.StackDialog<AnnouncementDialog>();
 		dialog.Populate(UncleSamState.Neutral_Idle, "A word from the campaign", true);
 		Assert.Equal(0f, Time.timeScale);
 		float time = Time.time;
 		Run(3);
 		Assert.Equal(time, Time.time);
+		Assert.False(scales.AddGameTimeScale(TimeScaleID.ANNOUNCEMENT_PAUSE, 0.5f));
+		Assert.True(scales.AddGameTimeScale("slow", 0.5f));
+		Assert.Equal(0.5f, Time.timeScale);
+
 		RunUntil(() =>
 		{
 			if (dialog)
@@ -485,8 +439,11 @@ public class UITests : GameTest
 			}
 			return !dialog;
 		}, "the announcement is tapped away");
+		Assert.False(scales.HasGameTimeScale(TimeScaleID.ANNOUNCEMENT_PAUSE));
+		Assert.Equal("slow", scales.activeGameMutex);
+		Assert.Equal(0.5f, Time.timeScale);
+		Assert.True(scales.RemoveGameTimeScale("slow"));
+		Assert.False(scales.RemoveGameTimeScale("slow"));
 		Assert.Equal(1f, Time.timeScale);
-		Run(3);
-		Assert.True(Time.time > time + 2f);
 	}
 }

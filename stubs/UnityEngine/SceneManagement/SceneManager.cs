@@ -9,27 +9,12 @@ namespace UnityEngine.SceneManagement
 
 		public static void LoadScene(int sceneBuildIndex)
 		{
-			LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-		}
-
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-		{
-			Request(sceneBuildIndex.ToString(), mode);
-		}
-
-		public static void LoadScene(string sceneName)
-		{
-			LoadScene(sceneName, LoadSceneMode.Single);
+			Request(sceneBuildIndex.ToString(), LoadSceneMode.Single);
 		}
 
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
 		{
 			Request(sceneName, mode);
-		}
-
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-		{
-			return Request(sceneBuildIndex.ToString(), LoadSceneMode.Single);
 		}
 
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)

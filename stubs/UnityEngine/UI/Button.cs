@@ -1,22 +1,11 @@
-// Stand-in for Unity's UI Button (headless): onClick; a caller presses it with Press() (runs only when active and interactable).
-using System;
+// Stand-in for Unity's UI Button (headless): onClick; a caller presses it with onClick.Invoke().
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
 	public class Button : Selectable
 	{
-		[Serializable]
-		public class ButtonClickedEvent : UnityEvent
-		{
-		}
-
-		private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-		public ButtonClickedEvent onClick
-		{
-			get { return m_OnClick; }
-			set { m_OnClick = value; }
-		}
+		// a copy made by Instantiate gets its own, without the run-time listeners, as in Unity
+		public UnityEvent onClick { get; } = new UnityEvent();
 	}
 }

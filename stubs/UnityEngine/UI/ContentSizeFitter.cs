@@ -7,9 +7,8 @@ namespace UnityEngine.UI
 	{
 		public enum FitMode
 		{
-			Unconstrained,
-			MinSize,
-			PreferredSize
+			Unconstrained = 0,
+			PreferredSize = 2
 		}
 
 		public FitMode horizontalFit { get; set; }

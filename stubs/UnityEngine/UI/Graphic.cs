@@ -5,13 +5,7 @@ namespace UnityEngine.UI
 {
 	public abstract class Graphic : UIBehaviour
 	{
-		private Color m_color = Color.white;
-
-		public virtual Color color
-		{
-			get { return m_color; }
-			set { m_color = value; }
-		}
+		public Color color { get; set; } = Color.white;
 
 		public RectTransform rectTransform
 		{

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI ScrollRect (headless): settings and normalized position held as values.
+// Stand-in for Unity's UI ScrollRect (headless): settings held as values.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI

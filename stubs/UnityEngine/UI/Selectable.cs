@@ -5,15 +5,12 @@ namespace UnityEngine.UI
 {
 	public class Selectable : UIBehaviour
 	{
-		private Image m_image;
-
 		public bool interactable { get; set; } = true;
 
-		// the target Image, by default the one on this object
+		// the target Image: the one on this object
 		public Image image
 		{
-			get { return m_image != null ? m_image : GetComponent<Image>(); }
-			set { m_image = value; }
+			get { return GetComponent<Image>(); }
 		}
 	}
 }

@@ -1,17 +1,14 @@
-// Stand-in for Unity's UI Text (headless): holds its string and style.
+// Stand-in for Unity's UI Text (headless): holds its string.
 namespace UnityEngine.UI
 {
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		private string m_text = "";
 
-		public virtual string text
+		public string text
 		{
 			get { return m_text; }
 			set { m_text = value ?? ""; }
 		}
-
-		public int fontSize { get; set; } = 14;
-		public TextAnchor alignment { get; set; }
 	}
 }

@@ -1,7 +1,0 @@
-// Stand-in for Unity's MaskableGraphic (headless).
-namespace UnityEngine.UI
-{
-	public abstract class MaskableGraphic : Graphic
-	{
-	}
-}
