@@ -17,8 +17,7 @@ using Alvedex;
 // - StafferEffect: "amount" (staffers hired; staffers pay click_bonus per second each).
 // - InvestmentDisplayPerSecondEffect, MultiplyAdInvestmentBonusEffect (ad bonus x3 instead of x2),
 //   CandidateAutoElectEffect (elect at 100% up to the best level reached): no options.
-// Description: localization key "effect_<effectType>" with the placeholders each type fills
-// (a negative multiplier percent reads effect_GameplayStatMultiplierEffect_decrease).
+// Description: localization key "effect_<effectType>" with the placeholders each type fills.
 
 /// <summary>
 /// An effect built from an effect type name and options. CreateEffect only builds it; Apply and
@@ -62,12 +61,7 @@ public class BaseEffect
 
 	public string GetLocalizedDescription()
 	{
-		return LocalizationManager.instance.GetText(GetDescriptionKey(), GetDescriptionReplacements());
-	}
-
-	protected virtual string GetDescriptionKey()
-	{
-		return "effect_" + effectType;
+		return LocalizationManager.instance.GetText("effect_" + effectType, GetDescriptionReplacements());
 	}
 
 	protected virtual Dictionary<string, string> GetDescriptionReplacements()

@@ -25,16 +25,11 @@ public class GameplayStatMultiplierEffect : BaseEffect
 		}
 	}
 
-	protected override string GetDescriptionKey()
-	{
-		return (GetOptionFloat("percent") < 0.0f) ? base.GetDescriptionKey() + "_decrease" : base.GetDescriptionKey();
-	}
-
 	protected override Dictionary<string, string> GetDescriptionReplacements()
 	{
 		Dictionary<string, string> replacements = new Dictionary<string, string>();
 		replacements.Add("stat", GetLocalizedTargetName());
-		replacements.Add("percent", System.Math.Abs(GetOptionFloat("percent") * GetScale()).ToString("#,##0.##"));
+		replacements.Add("percent", (GetOptionFloat("percent") * GetScale()).ToString("#,##0.##"));
 		return replacements;
 	}
 }
