@@ -139,20 +139,6 @@ public class AudioManager : MonoBehaviourSingleton<AudioManager>
 		// Until this is set, Play logs a warning and Update does not recycle sources.
 		initialized = true;
 
-		// The four music sources loop silently on the music group from the start (each playing the
-		// clip configured under its name); PlayIdleMusic and PlayTapMusic only fade them in and out.
-		foreach (AudioSource musicSource in new AudioSource[] { idleMusicSource1, idleMusicSource2, conservativeMusicSource, liberalMusicSource })
-		{
-			if (musicSource != null)
-			{
-				musicSource.clip = GetAudioClip(musicSource.name);
-				musicSource.outputAudioMixerGroup = m_bgmGroup;
-				musicSource.loop = true;
-				musicSource.volume = 0f;
-				musicSource.Play();
-			}
-		}
-
 		yield return null;
 	}
 

@@ -13,10 +13,6 @@ public class UIManager : MonoBehaviourSingleton<UIManager>
 {
 	[SerializeField] private GameObject m_loadingPanel;
 	[SerializeField] private Text m_loadingText;
-	/// <summary>
-	/// The bottom tabs; their order is the order of the DialogGrid's pages.
-	/// </summary>
-	[SerializeField] private NavigationPanel m_navigationPanel;
 
 	public GameObject candidateTapPanel;
 

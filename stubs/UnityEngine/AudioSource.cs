@@ -11,6 +11,7 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
 		public bool loop { get; set; }
+		public bool playOnAwake { get; set; } = true;
 		public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
 		// audio runs on unscaled time; a blank clip lasts 0 seconds, so it plays through the frame it started in

@@ -1,8 +1,9 @@
-// Stand-in for Unity's Instantiate (headless): copies a GameObject hierarchy, its components and their serialized fields, re-pointing references inside the copy.
+// Stand-in for Unity's Instantiate (headless): copies a GameObject hierarchy, its components and their serialized fields, re-pointing references (and the buttons' persistent calls) inside the copy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -113,6 +114,16 @@ namespace UnityEngine
 			{
 				Object mapped;
 				return map.TryGetValue(o, out mapped) ? mapped : o;
+			}
+			UnityEvent unityEvent = value as UnityEvent;
+			if(unityEvent != null)
+			{
+				UnityEvent copy = new UnityEvent();
+				foreach(UnityEvent.PersistentCall call in unityEvent.m_persistentCalls)
+				{
+					copy.m_persistentCalls.Add(new UnityEvent.PersistentCall { target = (Object)CopyValue(call.target, map), method = call.method, arguments = call.arguments });
+				}
+				return copy;
 			}
 			Type type = value.GetType();
 			Array array = value as Array;

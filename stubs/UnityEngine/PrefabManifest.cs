@@ -1,6 +1,11 @@
 // Stand-in for Unity's serialized prefab/asset references (headless): reads data/prefabs.json.
 // Format: { "fields": { "<DeclaringType or a subclass (most derived wins)>.<field>": "<prefab name or Resources path>" | ["<name>", ...] },
+//           "parents": { "<Type>.<field>": "<path of the object its placeholder sits in>" },
+//           "values": { "<Type>.<field>": <value> | { "<member of the field's object>": <value or Resources path> } },
+//           "bindings": { "<ComponentType>": { "<path of a button>": ["<method>" | "<method>(<argument>)", ...] } },
 //           "prefabs": { "<prefab name>": ["<ComponentType>", ...] } }
+// A path is '/'-separated from the component's object: "." is that object, a first part that names a serialized field is the
+// field's object, any other part a child of that name (made when missing).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,16 +38,18 @@ namespace UnityEngine
 			}
 		}
 
-		// the names a serialized field is wired to, or null
-		internal static List<string> FieldValues(string declaringType, string fieldName)
+		// the entry of a section for "<type>.<field>", or null
+		internal static JToken FieldEntry(string section, string declaringType, string fieldName)
 		{
-			JObject fields = Json["fields"] as JObject;
-			JToken value = fields != null ? fields[declaringType + "." + fieldName] : null;
-			if(value == null)
-			{
-				return null;
-			}
-			return value.Type == JTokenType.Array ? value.ToObject<List<string>>() : new List<string> { (string)value };
+			JObject entries = Json[section] as JObject;
+			return entries != null ? entries[declaringType + "." + fieldName] : null;
+		}
+
+		// the buttons a component type binds to its methods, or null
+		internal static JObject Bindings(string componentType)
+		{
+			JObject bindings = Json["bindings"] as JObject;
+			return bindings != null ? bindings[componentType] as JObject : null;
 		}
 
 		// component type names of a prefab, or null when the prefab is not listed

@@ -3,6 +3,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -57,6 +60,7 @@ namespace UnityEngine
 
 		// Before Awake, as Unity deserializes a scene or prefab: fields named in data/prefabs.json get that wiring;
 		// other null fields: object fields get a placeholder child; strings become "", lists/arrays empty, [Serializable] classes new.
+		// Then the values the prefab holds, the placeholders it nests inside another object, and its button bindings.
 		internal static void Fill(Component component)
 		{
 			if(s_depth >= MAX_DEPTH)
@@ -66,20 +70,37 @@ namespace UnityEngine
 			s_depth++;
 			try
 			{
-				foreach(FieldInfo field in Of(component.GetType()))
+				Type type = component.GetType();
+				foreach(FieldInfo field in Of(type))
 				{
 					// wiring wins over a field initializer, as serialized data does in Unity
-					List<string> wired = WiredValues(component.GetType(), field);
-					if(wired == null && field.GetValue(component) != null)
+					JToken wired = Entry("fields", type, field);
+					if(wired != null || field.GetValue(component) == null)
 					{
-						continue;
+						object value = wired != null ? Wire(field, wired.Type == JTokenType.Array ? wired.ToObject<List<string>>() : new List<string> { (string)wired }) : Placeholder(component, field);
+						if(value != null)
+						{
+							field.SetValue(component, value);
+						}
 					}
-					object value = wired != null ? Wire(field, wired) : Placeholder(component, field);
-					if(value != null)
+					JToken held = Entry("values", type, field);
+					if(held != null)
 					{
-						field.SetValue(component, value);
+						Hold(component, field, held);
 					}
 				}
+				foreach(FieldInfo field in Of(type))
+				{
+					JToken parent = Entry("parents", type, field);
+					Component placeholder = field.GetValue(component) as Component;
+					GameObject go = placeholder != null ? placeholder.gameObject : field.GetValue(component) as GameObject;
+					if(parent != null && go != null && go.transform.m_parent == component.transform)
+					{
+						component.transform.m_children.Remove(go.transform);
+						Adopt(Resolve(component, (string)parent), go);
+					}
+				}
+				Bind(component);
 			}
 			finally
 			{
@@ -87,19 +108,102 @@ namespace UnityEngine
 			}
 		}
 
-		// the wiring named for the most derived type from the component's own up to the field's declaring type
+		// the entry of a section for the most derived type from the component's own up to the field's declaring type
 		// (e.g. "FancyConfirmDialog.framePrefab": [] gives that dialog family no frame while other dialogs keep BaseDialog's)
-		private static List<string> WiredValues(Type type, FieldInfo field)
+		private static JToken Entry(string section, Type type, FieldInfo field)
 		{
-			for(Type t = type; t != null && t != field.DeclaringType; t = t.BaseType)
+			for(Type t = type; t != null; t = t.BaseType)
 			{
-				List<string> wired = PrefabManifest.FieldValues(t.Name, field.Name);
-				if(wired != null)
+				JToken entry = PrefabManifest.FieldEntry(section, t.Name, field.Name);
+				if(entry != null || t == field.DeclaringType)
 				{
-					return wired;
+					return entry;
 				}
 			}
-			return PrefabManifest.FieldValues(field.DeclaringType.Name, field.Name);
+			return null;
+		}
+
+		// a value the prefab holds: the field's own, or the members of the object the field holds
+		private static void Hold(Component component, FieldInfo field, JToken held)
+		{
+			object target = field.GetValue(component);
+			if(held.Type != JTokenType.Object || target == null || !(target is Object))
+			{
+				field.SetValue(component, held.ToObject(field.FieldType));
+				return;
+			}
+			foreach(KeyValuePair<string, JToken> member in (JObject)held)
+			{
+				PropertyInfo property = target.GetType().GetProperty(member.Key);
+				if(property == null)
+				{
+					Debug.LogError("data/prefabs.json: " + target.GetType().Name + " has no " + member.Key + ".");
+					continue;
+				}
+				Type memberType = property.PropertyType;
+				property.SetValue(target, typeof(Object).IsAssignableFrom(memberType) ? Resources.Load((string)member.Value, memberType) : member.Value.ToObject(memberType));
+			}
+			// an AudioSource that plays on awake starts as its object wakes
+			AudioSource source = target as AudioSource;
+			if(source != null && source.playOnAwake && source.isActiveAndEnabled)
+			{
+				source.Play();
+			}
+		}
+
+		// the object at a path from the component's object (see PrefabManifest), made when missing
+		private static GameObject Resolve(Component owner, string path)
+		{
+			GameObject go = owner.gameObject;
+			foreach(string part in path.Split('/'))
+			{
+				FieldInfo field = go == owner.gameObject ? Of(owner.GetType()).Find(f => f.Name == part) : null;
+				object value = field != null ? field.GetValue(owner) : null;
+				if(value is Component)
+				{
+					go = ((Component)value).gameObject;
+				}
+				else if(value is GameObject)
+				{
+					go = (GameObject)value;
+				}
+				else if(part != ".")
+				{
+					Transform child = go.transform.Find(part);
+					go = child != null ? child.gameObject : CreateChild(go, part).gameObject;
+				}
+			}
+			return go;
+		}
+
+		// the prefab's buttons: each calls methods of the component, as persistent listeners of its onClick
+		private static void Bind(Component component)
+		{
+			for(Type type = component.GetType(); !IsEngineType(type); type = type.BaseType)
+			{
+				JObject bindings = PrefabManifest.Bindings(type.Name);
+				if(bindings == null)
+				{
+					continue;
+				}
+				foreach(KeyValuePair<string, JToken> binding in bindings)
+				{
+					GameObject go = Resolve(component, binding.Key);
+					Button button = go.GetComponent<Button>() ?? (Button)Lifecycle.AddComponent(go, typeof(Button));
+					foreach(string call in binding.Value.ToObject<List<string>>())
+					{
+						string[] parts = call.TrimEnd(')').Split('(');
+						MethodInfo method = Array.Find(component.GetType().GetMethods(), m => m.Name == parts[0] && m.GetParameters().Length == parts.Length - 1);
+						if(method == null)
+						{
+							Debug.LogError("data/prefabs.json: " + type.Name + " has no method " + call + ".");
+							continue;
+						}
+						object[] arguments = parts.Length > 1 ? new object[] { Convert.ChangeType(parts[1], method.GetParameters()[0].ParameterType) } : null;
+						button.onClick.m_persistentCalls.Add(new UnityEvent.PersistentCall { target = component, method = method, arguments = arguments });
+					}
+				}
+			}
 		}
 
 		private static Type ElementType(Type type)
@@ -167,11 +271,11 @@ namespace UnityEngine
 			}
 			if(type == typeof(GameObject))
 			{
-				return CreateChild(owner, field.Name).gameObject;
+				return CreateChild(owner.gameObject, field.Name).gameObject;
 			}
 			if(typeof(Transform).IsAssignableFrom(type))
 			{
-				Transform child = CreateChild(owner, field.Name);
+				Transform child = CreateChild(owner.gameObject, field.Name);
 				if(type == typeof(RectTransform))
 				{
 					Lifecycle.EnsureRectTransform(child.gameObject);
@@ -189,7 +293,7 @@ namespace UnityEngine
 				{
 					return null;
 				}
-				Transform child = CreateChild(owner, field.Name);
+				Transform child = CreateChild(owner.gameObject, field.Name);
 				return Lifecycle.AddComponent(child.gameObject, type);
 			}
 			// a [Serializable] class of the project or the engine (not a framework collection)
@@ -201,17 +305,21 @@ namespace UnityEngine
 			return null;
 		}
 
-		private static Transform CreateChild(Component owner, string name)
+		private static Transform CreateChild(GameObject parent, string name)
 		{
-			GameObject parent = owner.gameObject;
 			GameObject child = new GameObject(name, parent.m_isTemplate);
+			Adopt(parent, child);
+			return child.transform;
+		}
+
+		private static void Adopt(GameObject parent, GameObject child)
+		{
 			if(parent.transform is RectTransform)
 			{
 				Lifecycle.EnsureRectTransform(child);
 			}
 			child.transform.m_parent = parent.transform;
 			parent.transform.m_children.Add(child.transform);
-			return child.transform;
 		}
 	}
 }

@@ -113,17 +113,15 @@ namespace UnityEngine
 			SetSiblingIndex(int.MaxValue);
 		}
 
-		// the first child of that name
+		// the first child of that name; a path of names separated by '/' goes down through the children, as in Unity
 		public Transform Find(string name)
 		{
-			foreach(Transform child in m_children)
+			Transform found = this;
+			foreach(string part in name.Split('/'))
 			{
-				if(child.name == name)
-				{
-					return child;
-				}
+				found = found != null ? found.m_children.Find(child => child.name == part) : null;
 			}
-			return null;
+			return found;
 		}
 
 		public void Rotate(Vector3 axis, float angle)

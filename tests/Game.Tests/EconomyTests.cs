@@ -35,7 +35,7 @@ public class EconomyTests : GameTest
 		Assert.Equal("Buy 1: $4", row.investmentCostLabel.text);
 		Assert.True(row.buyButton.interactable);
 
-		row.OnBuyInvestmentClick();
+		Tap(row.buyButton);
 		Assert.Equal(new BigInteger(0), Points());
 		Assert.Equal(1, InvestmentManager.instance.GetInvestmentAmount("investment_default_1"));
 
@@ -58,7 +58,7 @@ public class EconomyTests : GameTest
 		Run(0.5f);
 		Restart();
 
-		Object.FindObjectsOfType<UpgradeGridItem>().Single(item => item.upgradeConfig.name == "first_staffer").OnClick();
+		Tap(Object.FindObjectsOfType<UpgradeGridItem>().Single(item => item.upgradeConfig.name == "first_staffer"), "buyButton");
 		Assert.Equal(new BigInteger(1), GameplayStatManager.instance.GetGameplayStatValue("staffers"));
 		Assert.Equal(new BigInteger(4), Points()); // the starting Points; no investment earns
 		// the test's frames run ahead of the server's clock, so the restarted game may still be
@@ -89,7 +89,7 @@ public class EconomyTests : GameTest
 		{
 			if (i > 0)
 			{
-				PointsPanel.instance.buyAmountButton.onClick.Invoke();
+				Tap(PointsPanel.instance.buyAmountButton);
 				Player.Step();
 			}
 			int amount = (i < counts.Length) ? counts[i] : InvestmentManager.instance.GetMaxPurchasableInvestmentAmount("investment_default_1");
@@ -102,7 +102,7 @@ public class EconomyTests : GameTest
 			BigInteger before = Points();
 			int rank = InvestmentManager.instance.GetCurrentRank(row.investmentConfig);
 
-			row.OnBuyInvestmentClick();
+			Tap(row.buyButton);
 			owned += amount;
 			Assert.Equal("Buy " + amount + ": $" + BigIntegerUtil.Abbreviate(before - Points(), 3), shown);
 			Assert.Equal(owned, InvestmentManager.instance.GetInvestmentAmount("investment_default_1"));
@@ -121,16 +121,15 @@ public class EconomyTests : GameTest
 
 		BigInteger left = Points();
 		Assert.False(row.buyButton.interactable);
-		row.OnBuyInvestmentClick();
+		Tap(row.buyButton);
 		Assert.Equal(left, Points());
 		Assert.Equal(owned, InvestmentManager.instance.GetInvestmentAmount("investment_default_1"));
-		Assert.Contains("Error: not enough points to purchase investment_default_1.", Debug.messages);
 
 		Run(5.5f);
 		Restart();
 		Player.Step();
 		Assert.Equal("MAX", PointsPanel.instance.buyAmountLabel.text);
-		PointsPanel.instance.buyAmountButton.onClick.Invoke();
+		Tap(PointsPanel.instance.buyAmountButton);
 		Assert.Equal(1, ResourceManager.instance.buyAmount);
 	}
 
@@ -139,7 +138,7 @@ public class EconomyTests : GameTest
 	{
 		StartGame();
 		SkipTutorials();
-		Row("investment_default_1").OnBuyInvestmentClick();
+		Tap(Row("investment_default_1").buyButton);
 		Run(0.5f);
 		PlayFabServer.clockOffsetSeconds = 3600;
 		Restart();
@@ -148,6 +147,13 @@ public class EconomyTests : GameTest
 		Assert.InRange(BigInteger.ToInt32(paid), 3590, 3610);
 		string text = Announced("Welcome back! While you were away for 1:00:");
 		Assert.EndsWith(", your lobbies earned $" + BigIntegerUtil.Abbreviate(paid) + ".", text);
+		// it offers the ad bonus, which a tap takes up
+		AnnouncementDialog welcome = Object.FindObjectOfType<AnnouncementDialog>();
+		RunUntil(() => welcome.transform.Find("adMessageContainer").gameObject.activeSelf, "the welcome back offers the ad bonus");
+		Assert.Equal("Watch a video for 2x lobby income!", Announced("Watch a video"));
+		Tap(welcome, "adMessageContainer");
+		Player.Step();
+		Assert.NotNull(Object.FindObjectOfType<FancyConfirmAdDialog>());
 	}
 
 	[Fact]
@@ -155,14 +161,18 @@ public class EconomyTests : GameTest
 	{
 		StartGame();
 		SkipTutorials();
-		Row("investment_default_1").OnBuyInvestmentClick();
+		Tap(Row("investment_default_1").buyButton);
 		ResourceManager.instance.ModifyResource("Premium", 20);
-		Player.Step();
+		ShopGridItem warp = Object.FindObjectsOfType<ShopGridItem>().Single(item => item.shopItemConfig.name == "time_warp_1h");
+		RunUntil(() => warp.transform.Find("m_buyButton").GetComponent<Button>().interactable, "the time warp can be bought");
 		BigInteger before = Points();
 
-		Object.FindObjectsOfType<ShopGridItem>().Single(item => item.shopItemConfig.name == "time_warp_1h").OnBuyButtonClick();
+		Tap(warp, "m_buyButton");
 		Assert.Equal(before + 3600, Points());
 		Assert.Equal(new BigInteger(0), ResourceManager.instance.GetResource("Premium"));
 		Assert.Equal("Time warp! 1:00:00 passed in an instant, and your lobbies earned $3.60K.", Announced("Time warp!"));
+		// no ad offer on screen here
+		Run(2);
+		Assert.Throws<System.InvalidOperationException>(() => Announced("Watch a video"));
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Base of the tests that run the game: each test boots scene 0 through GameManager's own start, as the
@@ -30,6 +31,25 @@ public abstract class GameTest : IDisposable
 	{
 		FTUEManager.instance.skipAllFTUEs = true;
 		Player.Step();
+	}
+
+	// Taps the Button the player sees at this path under the object ("." for the object itself), as a pointer press
+	// reaches a Unity button: while it is not interactable nothing happens.
+	protected static void Tap(Component owner, string path = ".")
+	{
+		Transform found = path == "." ? owner.transform : owner.transform.Find(path);
+		Button button = found ? found.GetComponent<Button>() : null;
+		Assert.True(button && button.gameObject.activeInHierarchy, "the player sees no button " + path + " on " + owner.name);
+		if (button.interactable)
+		{
+			button.onClick.Invoke();
+		}
+	}
+
+	// Taps a dialog's close button: its frame's when a frame hosts it.
+	protected static void Close(BaseDialog dialog)
+	{
+		Tap(dialog.frame ? (Component)dialog.frame : dialog, "closeButton");
 	}
 
 	// Runs the player loop for this many simulated seconds.

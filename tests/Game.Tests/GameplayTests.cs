@@ -6,7 +6,7 @@ using BigInteger = Alvedex.BigInteger;
 using Object = UnityEngine.Object;
 
 // Candidates, elections and spells (issue 6); upgrades, endorsements and traits (issue 7): played
-// from the game's start through the screens' own handlers.
+// from the game's start by tapping the screens' buttons.
 public class GameplayTests : GameTest
 {
 	// ---- helpers: finding the live UI and playing ----
@@ -40,14 +40,13 @@ public class GameplayTests : GameTest
 	private static void PickCandidate(string name)
 	{
 		string shown = LocalizationManager.instance.GetText("candidate_name_" + name);
-		Object.FindObjectsOfType<SelectCandidateGridItem>().First(i => Label(i, "nameLabel") == shown).OnClick();
+		Tap(Object.FindObjectsOfType<SelectCandidateGridItem>().First(i => Label(i, "nameLabel") == shown));
 		Player.Step();
 	}
 
 	private static void TapCandidate()
 	{
-		CandidateDialog.instance.OnCandidatePress();
-		CandidateDialog.instance.OnCandidateRelease();
+		Tap(CandidateDialog.instance, "candidateContainer");
 	}
 
 	private static string[] LobbyNames()
@@ -64,7 +63,7 @@ public class GameplayTests : GameTest
 			InvestmentGridItem item = Object.FindObjectsOfType<InvestmentGridItem>().First(i => i.investmentConfig.name == name);
 			BigInteger cost = InvestmentManager.instance.GetInvestmentPurchaseCost(name, 1);
 			RunUntil(() => Points >= cost, "income for " + name);
-			item.OnBuyInvestmentClick();
+			Tap(item.buyButton);
 		}
 	}
 
@@ -96,9 +95,9 @@ public class GameplayTests : GameTest
 	private static void Retire()
 	{
 		Run(1);
-		Object.FindObjectOfType<MoreDialog>().OnRetireButtonClick();
+		Tap(Object.FindObjectOfType<MoreDialog>(), "m_retireButton");
 		Player.Step();
-		Object.FindObjectOfType<FancyConfirmDialog>().OnCancelButtonClick();
+		Tap(Object.FindObjectOfType<FancyConfirmDialog>(), "cancelButton");
 		RunUntil(() => GameManager.IsReady() && Candidate.candidateState == CandidateState.ElectionNotStarted, "the retirement");
 		Run(1);
 	}
@@ -195,7 +194,7 @@ public class GameplayTests : GameTest
 		Button button = Child(rally, "castButton").GetComponent<Button>();
 		BigInteger bonus = ClickBonus;
 
-		rally.OnClick();
+		Tap(button);
 		Assert.Equal(bonus * 2, ClickBonus);
 		Assert.Equal("Active: 0:30", Label(rally, "timeLabel"));
 		Assert.False(button.interactable);
@@ -203,13 +202,13 @@ public class GameplayTests : GameTest
 		Run(31);
 		Assert.Equal(bonus, ClickBonus);
 		Assert.StartsWith("Ready in 4:", Label(rally, "timeLabel"));
-		rally.OnClick();
+		Tap(button);
 		Assert.Equal(bonus, ClickBonus);
 
 		Run(300);
 		Assert.Equal("Ready", Label(rally, "timeLabel"));
 		Assert.True(button.interactable);
-		rally.OnClick();
+		Tap(button);
 		Assert.Equal(bonus * 2, ClickBonus);
 	}
 
@@ -227,7 +226,7 @@ public class GameplayTests : GameTest
 		BigInteger points = Points;
 		BigInteger bonus = ClickBonus;
 
-		UpgradeItem("campaign_buttons").OnClick();
+		Tap(UpgradeItem("campaign_buttons"), "buyButton");
 		Player.Step();
 		Assert.Equal(points - 100, Points);
 		Assert.Equal(bonus * 2, ClickBonus);
@@ -237,7 +236,7 @@ public class GameplayTests : GameTest
 
 		RunUntil(() => Points >= 5500, "income for yard signs and bumper stickers", 30000);
 		points = Points;
-		UpgradesDialog.instance.PurchaseAllAvailableUpgrades();
+		Tap(UpgradesDialog.instance, "upgradesContainer/buyAllButton");
 		Player.Step();
 		Assert.Equal(points - 5500, Points);
 		Assert.Equal((bonus + 5) * 2, ClickBonus); // bumper stickers add 5 before campaign buttons double it
@@ -262,7 +261,7 @@ public class GameplayTests : GameTest
 		PickCandidate("liberal_female");
 		Run(1);
 		Assert.Equal("ENDORSEMENT POINTS: 1", Label(UpgradesDialog.instance, "endorsementsHeader"));
-		UpgradesDialog.instance.OnEndorsementsClick();
+		Tap(UpgradesDialog.instance, "endorsementsContainer/endorsementsButton");
 		Run(1);
 		EndorsementDialog dialog = Object.FindObjectOfType<EndorsementDialog>();
 		EndorsementSkillGridItem concerts = dialog.GetComponentsInChildren<EndorsementSkillGridItem>(true).First(s => s.config.name == "celebrity_concerts");
@@ -272,16 +271,16 @@ public class GameplayTests : GameTest
 		string bonusStat = StatUtil.GetInvestmentBonusStatName("investment_liberal_1");
 		BigInteger bonus = GameplayStatManager.instance.GetGameplayStatValue(bonusStat);
 
-		concerts.OnSkillUpClick();
+		Tap(concerts, "skillUpButton");
 		Run(1);
 		Assert.Equal("Celebrity Concerts (1/3)", Label(concerts, "skillName"));
 		Assert.Equal("0 of 1 points available", Label(dialog, "availablePoints"));
 		Assert.Equal(bonus * 110 / 100, GameplayStatManager.instance.GetGameplayStatValue(bonusStat));
 		Assert.False(Child(dot, "dot").activeSelf);
 
-		dialog.OnReclaimClick();
+		Tap(dialog, "reclaimButton");
 		Player.Step();
-		Object.FindObjectOfType<FancyConfirmDialog>().OnAcceptButtonClick();
+		Tap(Object.FindObjectOfType<FancyConfirmDialog>(), "acceptButton");
 		Player.Step();
 		Assert.Equal("Celebrity Concerts (0/3)", Label(concerts, "skillName"));
 		Assert.Equal("1 of 1 points available", Label(dialog, "availablePoints"));
@@ -296,13 +295,14 @@ public class GameplayTests : GameTest
 		SkipTutorials();
 		PickCandidate("liberal_female");
 		WinElections(5);
+		// the traits section is off (TraitsManager.IsFeatureEnabled): the test opens the dialog as its hidden button would
 		UpgradesDialog.instance.OnTraitsClick();
 		Player.Step();
 		TraitsDialog dialog = Object.FindObjectOfType<TraitsDialog>();
 		Assert.Equal("TRAITS: 1 SLOTS AVAILABLE", Label(dialog, "availableSlots"));
 		BigInteger bonus = ClickBonus;
 
-		Object.FindObjectsOfType<TraitsGridItem>().First(t => t.traitConfig.name == "orator").OnSelectClick();
+		Tap(Object.FindObjectsOfType<TraitsGridItem>().First(t => t.traitConfig.name == "orator"), "selectButton");
 		Player.Step();
 		Assert.Equal(bonus * 2, ClickBonus);
 		Assert.Equal("TRAITS: 0 SLOTS AVAILABLE", Label(dialog, "availableSlots"));
@@ -331,15 +331,16 @@ public class GameplayTests : GameTest
 		PickCandidate("liberal_female");
 		BigInteger bonus = ClickBonus;
 		Earn(new BigInteger(100));
-		UpgradeItem("campaign_buttons").OnClick();
-		Object.FindObjectsOfType<SpellGridItem>().Single().OnClick();
+		Tap(UpgradeItem("campaign_buttons"), "buyButton");
+		Tap(Object.FindObjectsOfType<SpellGridItem>().Single(), "castButton");
 		WinElections(5);
 		UpgradesDialog.instance.OnTraitsClick();
 		Player.Step();
-		Object.FindObjectsOfType<TraitsGridItem>().First(t => t.traitConfig.name == "orator").OnSelectClick();
-		UpgradesDialog.instance.OnEndorsementsClick();
+		Tap(Object.FindObjectsOfType<TraitsGridItem>().First(t => t.traitConfig.name == "orator"), "selectButton");
+		Close(Object.FindObjectOfType<TraitsDialog>());
+		Tap(UpgradesDialog.instance, "endorsementsContainer/endorsementsButton");
 		Player.Step();
-		Object.FindObjectOfType<EndorsementDialog>().GetComponentsInChildren<EndorsementSkillGridItem>(true).First(s => s.config.name == "celebrity_concerts").OnSkillUpClick();
+		Tap(Object.FindObjectOfType<EndorsementDialog>().GetComponentsInChildren<EndorsementSkillGridItem>(true).First(s => s.config.name == "celebrity_concerts"), "skillUpButton");
 		Assert.Equal(bonus * 8, ClickBonus);
 		string bonusStat = StatUtil.GetInvestmentBonusStatName("investment_liberal_1");
 

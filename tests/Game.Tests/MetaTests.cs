@@ -28,12 +28,21 @@ public class MetaTests : GameTest
 
 	static void BuyInvestment(string name)
 	{
-		Object.FindObjectsOfType<InvestmentGridItem>().First(i => i.investmentConfig.name == name).OnBuyInvestmentClick();
+		Tap(Object.FindObjectsOfType<InvestmentGridItem>().First(i => i.investmentConfig.name == name).buyButton);
 	}
 
 	static ShopGridItem ShopItem(string name)
 	{
 		return Object.FindObjectsOfType<ShopGridItem>().First(i => i.shopItemConfig != null && i.shopItemConfig.name == name);
+	}
+
+	// Buys a shop item as soon as its card shows it can be bought.
+	static ShopGridItem Buy(string name)
+	{
+		ShopGridItem item = ShopItem(name);
+		RunUntil(() => item.transform.Find("m_buyButton").GetComponent<Button>().interactable, "the shop offers " + name);
+		Tap(item, "m_buyButton");
+		return item;
 	}
 
 	static string[] Texts(Component item)
@@ -51,8 +60,8 @@ public class MetaTests : GameTest
 		Earn("Premium", 60);
 		Run(1.5f);
 
-		Find<MoreDialog>().OnRetireButtonClick();
-		Find<FancyConfirmDialog>().OnAcceptButtonClick();
+		Tap(Find<MoreDialog>(), "m_retireButton");
+		Tap(Find<FancyConfirmDialog>(), "acceptButton");
 		Run(1.5f);
 
 		Assert.Equal(new BigInteger(50), Resource("Prestige"));
@@ -68,7 +77,7 @@ public class MetaTests : GameTest
 	{
 		StartGame();
 		SkipTutorials();
-		Find<GameNavigationHandler>().OnTrophiesClick();
+		Tap(Find<GameNavigationHandler>(), "trophiesButton");
 		Player.Step();
 		TrophiesGridItem trophy = Object.FindObjectsOfType<TrophiesGridItem>().First(t => t.trophyName.text == "FUNDRAISER");
 		Assert.Equal("0/3", trophy.trophyTier.text);
@@ -81,8 +90,8 @@ public class MetaTests : GameTest
 		Assert.True(trophy.collectButton.interactable);
 		Assert.Equal("5", trophy.collectAmount.text);
 
-		trophy.OnCollectClick();
-		trophy.OnCollectClick();
+		Tap(trophy.collectButton);
+		Tap(trophy.collectButton);
 		Player.Step();
 		Assert.Equal(new BigInteger(5), Resource("Premium"));
 		Assert.False(trophy.collectButton.interactable);
@@ -96,9 +105,9 @@ public class MetaTests : GameTest
 		SkipTutorials();
 		BigInteger clickBonus = GameplayStatManager.instance.GetGameplayStatValue("click_bonus");
 		Earn("Premium", 30);
-		ShopItem("megaphone").OnBuyButtonClick();
+		Buy("megaphone");
 
-		Find<GameNavigationHandler>().OnInventoryClick();
+		Tap(Find<GameNavigationHandler>(), "inventoryButton");
 		Player.Step();
 		InventoryGridItem[] items = Object.FindObjectsOfType<InventoryGridItem>();
 		Assert.Equal(3, items.Length);
@@ -130,13 +139,12 @@ public class MetaTests : GameTest
 		StartGame();
 		SkipTutorials();
 		Earn("Premium", 50);
-		ShopGridItem bus = ShopItem("campaign_bus");
-		bus.OnBuyButtonClick();
+		ShopGridItem bus = Buy("campaign_bus");
 		Assert.Equal(new BigInteger(10), Resource("Premium"));
 		Assert.Equal(1, ItemManager.instance.GetItemCount("campaign_bus"));
 		Assert.False(bus.GetComponentInChildren<Button>(true).interactable);
 
-		bus.OnBuyButtonClick();
+		Tap(bus, "m_buyButton");
 		Assert.Equal(new BigInteger(10), Resource("Premium"));
 		Assert.Equal(1, ItemManager.instance.GetItemCount("campaign_bus"));
 	}
@@ -149,7 +157,7 @@ public class MetaTests : GameTest
 		StartGame(platform);
 		SkipTutorials();
 		ShopGridItem bundle = ShopItem("premium_small");
-		bundle.OnBuyButtonClick();
+		Tap(bundle, "m_buyButton");
 		RunUntil(() => !bundle.purchasing, "the purchase did not finish");
 
 		Assert.Equal(new BigInteger(0), Resource("Premium"));
@@ -170,18 +178,18 @@ public class MetaTests : GameTest
 		Assert.Equal(new BigInteger(1), GameplayStatManager.instance.GetGameplayStatValue(lobbyistPay));
 
 		AdButton adButton = Find<PointsPanel>().adButton;
-		adButton.OnClick();
+		Tap(adButton);
 		for (int ad = 1; ad <= 3; ad++)
 		{
 			FancyConfirmAdDialog offer = Find<FancyConfirmAdDialog>();
 			Assert.Contains("(" + (4 - ad) + " views left)", string.Join("|", Texts(offer)));
-			offer.OnAcceptButtonClick();
+			Tap(offer, "acceptButton");
 			RunUntil(() => Find<FancyConfirmAdDialog>() != null && Find<FancyConfirmAdDialog>() != offer, "the ad did not play to its end");
 		}
 		FancyConfirmAdDialog noMore = Find<FancyConfirmAdDialog>();
 		Assert.True(noMore.continueButton.gameObject.activeSelf);
 		Assert.Matches("^Bonus time left: (12h|11h 59m 5\\ds)$", noMore.timerText.text);
-		noMore.OnContinueButtonClick();
+		Tap(noMore.continueButton);
 		Player.Step();
 		Assert.Null(Find<FancyConfirmAdDialog>());
 		Assert.Equal(new BigInteger(2), GameplayStatManager.instance.GetGameplayStatValue(lobbyistPay));
@@ -201,7 +209,7 @@ public class MetaTests : GameTest
 		SkipTutorials();
 		ShopGridItem bundle = ShopItem("premium_small");
 		StoreStandIn.approveNextPurchase = true;
-		bundle.OnBuyButtonClick();
+		Tap(bundle, "m_buyButton");
 		RunUntil(() => !bundle.purchasing, "the purchase did not finish");
 
 		Assert.Equal(new BigInteger(100), Resource("Premium"));
@@ -224,14 +232,14 @@ public class MetaTests : GameTest
 		SkipTutorials();
 		StoreStandIn.approveNextPurchase = true;
 		PlayFab.PlayFabServer.reachable = false;
-		ShopItem("premium_small").OnBuyButtonClick();
+		Tap(ShopItem("premium_small"), "m_buyButton");
 		RunUntil(() => Find<ConfirmDialog>() != null, "the failed check was not reported");
 		PlayFab.PlayFabServer.reachable = true;
 		ConfirmDialog report = Find<ConfirmDialog>();
 		Assert.Contains("Your purchase could not be verified (Cannot reach the server). The game will restart.", Texts(report));
 		Assert.Equal(new BigInteger(0), Resource("Premium"));
 
-		report.OnAcceptButtonClick();
+		Tap(report, "acceptButton");
 		RunUntil(() => Debug.messages.Contains("Log: HardRestart") && GameManager.IsReady() && Find<AlertDialog>() != null, "the paid purchase was not delivered after the restart");
 		Assert.Contains("Your earlier purchases have been delivered.", Texts(Find<AlertDialog>()));
 		Assert.Equal(new BigInteger(100), Resource("Premium"));
@@ -245,13 +253,13 @@ public class MetaTests : GameTest
 		SkipTutorials();
 		Earn("Points", 1000000000);
 		Run(3.5f);
-		Find<GameNavigationHandler>().OnTrophiesClick();
+		Tap(Find<GameNavigationHandler>(), "trophiesButton");
 		Player.Step();
 		TrophiesGridItem trophy = Object.FindObjectsOfType<TrophiesGridItem>().First(t => t.trophyName.text == "CAMPAIGN TYCOON");
 		Assert.Equal("3/3", trophy.trophyTier.text);
 		Assert.Equal("40", trophy.collectAmount.text);
 
-		trophy.OnCollectClick();
+		Tap(trophy.collectButton);
 		Player.Step();
 		Assert.Equal(new BigInteger(40), Resource("Premium"));
 		Assert.True(trophy.completedCheckmark.activeSelf);
@@ -271,8 +279,8 @@ public class MetaTests : GameTest
 		StartGame();
 		SkipTutorials();
 		BuyInvestment("investment_default_1");
-		Find<PointsPanel>().adButton.OnClick();
-		Find<FancyConfirmAdDialog>().OnAcceptButtonClick();
+		Tap(Find<PointsPanel>().adButton);
+		Tap(Find<FancyConfirmAdDialog>(), "acceptButton");
 		RunUntil(() => Alvedex.AdManager.instance.IsBonusActive(), "the ad bonus did not start");
 		Run(6);
 
@@ -293,15 +301,15 @@ public class MetaTests : GameTest
 		SkipTutorials();
 		BigInteger clickBonus = GameplayStatManager.instance.GetGameplayStatValue("click_bonus");
 		Earn("Premium", 30);
-		ShopItem("megaphone").OnBuyButtonClick();
-		Find<PointsPanel>().adButton.OnClick();
-		Find<FancyConfirmAdDialog>().OnAcceptButtonClick();
+		Buy("megaphone");
+		Tap(Find<PointsPanel>().adButton);
+		Tap(Find<FancyConfirmAdDialog>(), "acceptButton");
 		RunUntil(() => Alvedex.AdManager.instance.IsBonusActive(), "the ad bonus did not start");
 		Earn("Points", 55000000);
 		Run(1.5f);
 
-		Find<MoreDialog>().OnRetireButtonClick();
-		Find<FancyConfirmDialog>().OnCancelButtonClick();
+		Tap(Find<MoreDialog>(), "m_retireButton");
+		Tap(Find<FancyConfirmDialog>(), "cancelButton");
 		RunUntil(() => Debug.messages.Contains("Log: SoftRestart") && GameManager.IsReady(), "the game did not soft-restart");
 		BuyInvestment("investment_default_1");
 		Player.Step();

@@ -18,14 +18,14 @@ public class SessionTests : GameTest
 	private static string BuyFirstInvestment()
 	{
 		InvestmentGridItem item = Object.FindObjectsOfType<InvestmentGridItem>().OrderBy(i => i.transform.GetSiblingIndex()).First();
-		item.OnBuyInvestmentClick();
+		Tap(item.buyButton);
 		Assert.Equal(1, InvestmentManager.instance.GetInvestmentAmount(item.investmentConfig.name));
 		return item.investmentConfig.name;
 	}
 
 	private static void SignInToKongregate()
 	{
-		Object.FindObjectOfType<MoreDialog>().OnKongregateButtonClick();
+		Tap(Object.FindObjectOfType<MoreDialog>(), "m_kongregateButton");
 		RunUntil(() => !KongregateManager.instance.isGuest, "the Kongregate window did not sign in");
 	}
 
@@ -82,7 +82,7 @@ public class SessionTests : GameTest
 		Button cloudSave = more.transform.Find("m_cloudSaveButton").GetComponent<Button>();
 		RunUntil(() => cloudSave.interactable, "the cloud save button did not become available");
 		uint version = SavedVersion();
-		more.OnCloudSaveButtonClick();
+		Tap(cloudSave);
 		Assert.Contains("Saving...", TextsOf(more));
 		RunUntil(() => !more.saving, "the cloud save did not finish");
 		Assert.Equal(version + 1, SavedVersion());
@@ -94,10 +94,9 @@ public class SessionTests : GameTest
 		Restart();
 		SkipTutorials();
 		more = Object.FindObjectOfType<MoreDialog>();
-		more.OnCloudSaveButtonClick();
 		Player.Step();
 		Assert.Contains("Sign in to save to the cloud", TextsOf(more));
-		Assert.Contains("You are not signed in.", TextsOf(Object.FindObjectOfType<AlertDialog>()));
+		Assert.False(more.transform.Find("m_cloudSaveButton").GetComponent<Button>().interactable);
 	}
 
 	[Fact]
@@ -105,7 +104,7 @@ public class SessionTests : GameTest
 	{
 		StartGame();
 		SkipTutorials();
-		Object.FindObjectOfType<GameNavigationHandler>().OnGameSettingsClick();
+		Tap(Object.FindObjectOfType<GameNavigationHandler>(), "settingsButton");
 		Player.Step(2);
 		GameSettingsDialog settings = Object.FindObjectOfType<GameSettingsDialog>();
 		Assert.Contains("Player ID: " + PlayFabManager.instance.playFabId, TextsOf(settings));
@@ -114,7 +113,8 @@ public class SessionTests : GameTest
 	[Fact]
 	public void KongregateSignInGrantsTheLoginBonusOnce()
 	{
-		StartGame("web");
+		// the More page's Kongregate button is on mobile (on the web the Kongregate site signs the player in)
+		StartGame("android");
 		SkipTutorials();
 		string playFabId = PlayFabManager.instance.playFabId;
 		SignInToKongregate();
@@ -205,14 +205,14 @@ public class SessionTests : GameTest
 		SkipTutorials();
 		Run(6);
 		uint version = SavedVersion();
-		Object.FindObjectOfType<GameNavigationHandler>().OnGameSettingsClick();
+		Tap(Object.FindObjectOfType<GameNavigationHandler>(), "settingsButton");
 		Player.Step();
 		GameSettingsDialog settings = Object.FindObjectOfType<GameSettingsDialog>();
-		settings.OnMuteSFXToggle();
+		Tap(settings, "m_sfxIcon");
 		Player.Step(2);
 		Assert.Equal(version + 1, SavedVersion());
-		settings.OnMuteBGMToggle();
-		settings.OnScientificNotationToggle();
+		Tap(settings, "m_bgmIcon");
+		Tap(settings, "m_scientificNotationIcon");
 		Player.Step(2);
 		Assert.Equal(version + 1, SavedVersion());
 		Run(5);
@@ -231,11 +231,13 @@ public class SessionTests : GameTest
 		StartGame();
 		SkipTutorials();
 		string investment = BuyFirstInvestment();
+		// enough earned for the retire button
+		ResourceManager.instance.ModifyResource("Points", new Alvedex.BigInteger(1300000000));
 		Run(6);
 		PlayFabServer.reachable = false;
-		Object.FindObjectOfType<MoreDialog>().OnRetireButtonClick();
+		Tap(Object.FindObjectOfType<MoreDialog>(), "m_retireButton");
 		Player.Step();
-		Object.FindObjectOfType<FancyConfirmDialog>().OnCancelButtonClick();
+		Tap(Object.FindObjectOfType<FancyConfirmDialog>(), "cancelButton");
 		Run(15);
 		Assert.False(GameManager.IsReady());
 		PlayFabServer.reachable = true;

@@ -31,7 +31,7 @@ public class StartTests : GameTest, IDisposable
 	{
 		if(type == LogType.Log && (text.StartsWith("PreInitialize_") || text.StartsWith("Initialize_") || text.StartsWith("PreReset_") || text.StartsWith("Reset_")))
 		{
-			Text loading = UIManager.instance ? UIManager.instance.transform.Find("m_loadingText").GetComponent<Text>() : null;
+			Text loading = UIManager.instance ? UIManager.instance.transform.Find("m_loadingPanel/m_loadingText").GetComponent<Text>() : null;
 			m_steps.Add(new KeyValuePair<string, string>(text, loading ? loading.text : null));
 		}
 	}
@@ -64,7 +64,8 @@ public class StartTests : GameTest, IDisposable
 			Assert.True(Localization.Exists(step.Key), "no loading text for " + step.Key);
 			Assert.Equal(LocalizationManager.instance.GetText(step.Key), step.Value);
 		}
-		Assert.False(UIManager.instance.transform.Find("m_loadingPanel").gameObject.activeSelf);
+		// no loading text stays on screen
+		Assert.False(UIManager.instance.transform.Find("m_loadingPanel/m_loadingText").gameObject.activeInHierarchy);
 
 		// the main screen: the pages, the lobbies and the points
 		Assert.Equal(new[] { "CandidateDialog", "InvestmentsDialog", "UpgradesDialog", "ShopDialog", "MoreDialog" },
@@ -91,7 +92,7 @@ public class StartTests : GameTest, IDisposable
 	{
 		StartGame();
 		SkipTutorials();
-		Lobby("investment_default_1").OnBuyInvestmentClick();
+		Tap(Lobby("investment_default_1").buyButton);
 		Assert.Equal(1, InvestmentManager.instance.GetInvestmentAmount("investment_default_1"));
 		ResourceManager.instance.ModifyResource("Points", new Alvedex.BigInteger(1300000000));
 		Run(1.5f);
@@ -99,8 +100,8 @@ public class StartTests : GameTest, IDisposable
 		Assert.Equal(new Alvedex.BigInteger(50), RetirementManager.instance.GetPrestigeInBank());
 		RecordSteps();
 
-		Object.FindObjectOfType<MoreDialog>().OnRetireButtonClick();
-		Object.FindObjectOfType<FancyConfirmDialog>().OnCancelButtonClick();
+		Tap(Object.FindObjectOfType<MoreDialog>(), "m_retireButton");
+		Tap(Object.FindObjectOfType<FancyConfirmDialog>(), "cancelButton");
 		Assert.False(GameManager.IsReady());
 		RunUntil(() => GameManager.IsReady() && !RetirementManager.instance.retiring, "the soft restart did not finish");
 
@@ -118,7 +119,7 @@ public class StartTests : GameTest, IDisposable
 		Assert.Contains(Object.FindObjectOfType<MoreDialog>().GetComponentsInChildren<Text>(true), t => t.text.Contains("+100%"));
 
 		// 50 Prestige at 2% each doubles what a lobbyist pays
-		Lobby("investment_default_1").OnBuyInvestmentClick();
+		Tap(Lobby("investment_default_1").buyButton);
 		Run(0.5f);
 		Assert.Equal(new Alvedex.BigInteger(2), GameplayStatManager.instance.GetGameplayStatValue(StatUtil.GetInvestmentBonusStatName("investment_default_1")));
 		AssertNoErrors();
@@ -135,13 +136,13 @@ public class StartTests : GameTest, IDisposable
 		LogManager log = LogManager.instance;
 		PlayFab.PlayFabServer.reachable = false;
 		StoreStandIn.approveNextPurchase = true;
-		Object.FindObjectsOfType<ShopGridItem>().First(i => i.shopItemConfig.name == "premium_small").OnBuyButtonClick();
+		Tap(Object.FindObjectsOfType<ShopGridItem>().First(i => i.shopItemConfig.name == "premium_small"), "m_buyButton");
 		RunUntil(() => Object.FindObjectOfType<ConfirmDialog>() != null, "no recovery offered");
 		PlayFab.PlayFabServer.reachable = true;
 		Assert.Contains("Error: ProvisionFailure: Receipt validation failed", Debug.messages);
 		int logged = Debug.messages.Count;
 
-		Object.FindObjectOfType<ConfirmDialog>().OnAcceptButtonClick();
+		Tap(Object.FindObjectOfType<ConfirmDialog>(), "acceptButton");
 		RunUntil(() => GameManager.instance != before && GameManager.IsReady(), "the hard restart did not finish");
 		RunUntil(() => ResourceManager.instance.GetResource("Premium") == 100, "the purchase was not recovered");
 
@@ -167,11 +168,11 @@ public class StartTests : GameTest, IDisposable
 		StartGame();
 		Assert.True(MoreButton("m_resetGameButton").activeSelf);
 		SkipTutorials();
-		Lobby("investment_default_1").OnBuyInvestmentClick();
+		Tap(Lobby("investment_default_1").buyButton);
 		Run(6);
 
-		Object.FindObjectOfType<MoreDialog>().OnResetButtonClick();
-		Object.FindObjectOfType<ConfirmDialog>().OnAcceptButtonClick();
+		Tap(Object.FindObjectOfType<MoreDialog>(), "m_resetGameButton");
+		Tap(Object.FindObjectOfType<ConfirmDialog>(), "acceptButton");
 		Assert.False(GameManager.IsReady());
 		RunUntil(() => GameManager.IsReady(), "the reset did not finish");
 

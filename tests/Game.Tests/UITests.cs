@@ -37,7 +37,7 @@ public class UITests : GameTest
 			if (dialog)
 			{
 				shown.Add(message.text);
-				dialog.OnClick();
+				Tap(dialog);
 			}
 			return !dialog;
 		}, "the announcement closes (" + firstKey + ")");
@@ -51,7 +51,7 @@ public class UITests : GameTest
 		InvestmentGridItem item = UnityEngine.Object.FindObjectsOfType<InvestmentGridItem>().First(i => i.investmentConfig.name == name);
 		RunUntil(() =>
 		{
-			item.OnBuyInvestmentClick();
+			Tap(item.buyButton);
 			return UserManager.instance.GetSavedStatAllValue("investment_count_" + name) >= count;
 		}, "the player buys " + count + " " + name, 30000);
 	}
@@ -60,11 +60,11 @@ public class UITests : GameTest
 	private static void WinElection()
 	{
 		int level = CandidateManager.instance.GetCandidateLevel();
-		RunUntil(() => CandidateManager.instance.candidateState == CandidateState.Active, "the election is running");
+		RunUntil(() => CandidateDialog.instance.transform.Find("candidateContainer").gameObject.activeInHierarchy, "the election is running");
 		ResourceManager.instance.ModifyResource("Points", GameplayStatManager.instance.GetGameplayStatValue("election_goal"));
 		RunUntil(() =>
 		{
-			CandidateDialog.instance.OnCandidatePress();
+			Tap(CandidateDialog.instance, "candidateContainer");
 			return CandidateManager.instance.GetCandidateLevel() > level;
 		}, "the candidate wins the election");
 	}
@@ -79,7 +79,7 @@ public class UITests : GameTest
 
 	private static void SelectCandidate()
 	{
-		UnityEngine.Object.FindObjectsOfType<SelectCandidateGridItem>().First().OnClick();
+		Tap(UnityEngine.Object.FindObjectsOfType<SelectCandidateGridItem>().First());
 	}
 
 	// the ratings prompt's cooldown is three days
@@ -93,7 +93,7 @@ public class UITests : GameTest
 		Run(1);
 		foreach (AnnouncementDialog welcome in UnityEngine.Object.FindObjectsOfType<AnnouncementDialog>())
 		{
-			welcome.OnCloseButtonClick();
+			Close(welcome);
 		}
 		Player.Step();
 	}
@@ -112,7 +112,7 @@ public class UITests : GameTest
 		Type[] pages = { typeof(CandidateDialog), typeof(InvestmentsDialog), typeof(UpgradesDialog), typeof(ShopDialog), typeof(MoreDialog) };
 		foreach (int index in new[] { 1, 2, 3, 4, 0 })
 		{
-			Tab(index).OnClick();
+			Tap(Tab(index), "button");
 			Run(0.5f);
 			Assert.Equal(index, snap.index);
 			Assert.IsType(pages[index], snap.selectedDialog);
@@ -125,14 +125,14 @@ public class UITests : GameTest
 	{
 		StartGame();
 		SkipTutorials();
-		Find<GameNavigationHandler>().OnGameSettingsClick();
+		Tap(Find<GameNavigationHandler>(), "settingsButton");
 		GameSettingsDialog settings = Find<GameSettingsDialog>();
 		Player.Step();
 		Assert.Contains(Text("DialogTitle_GameSettingsDialog").ToUpper(), Texts(settings.frame));
 
-		settings.OnScientificNotationToggle();
-		settings.OnMuteBGMToggle();
-		settings.OnMuteSFXToggle();
+		Tap(settings, "m_scientificNotationIcon");
+		Tap(settings, "m_bgmIcon");
+		Tap(settings, "m_sfxIcon");
 		Assert.Equal("1.23e6", BigIntegerUtil.Abbreviate(1234567));
 		Assert.Equal(-80f, Mixer("MusicVolume"));
 		Assert.Equal(-80f, Mixer("EffectsVolume"));
@@ -152,30 +152,40 @@ public class UITests : GameTest
 		StartGame();
 		SkipTutorials();
 		GameNavigationHandler handler = Find<GameNavigationHandler>();
-		handler.OnGameSettingsClick();
+		Tap(handler, "settingsButton");
 		GameSettingsDialog settings = Find<GameSettingsDialog>();
-		handler.OnHelpClick();
+		Tap(handler, "helpButton");
 		GameHelpDialog help = Find<GameHelpDialog>();
 		Player.Step();
 		Assert.False(settings.gameObject.activeSelf);
 		int pages = GameHelpManager.instance.GetMaxPages();
 		Assert.Equal("1 / " + pages, help.pageLabel.text);
 		string firstTitle = Texts(help.frame).First();
-		help.OnNextPage();
+		Tap(help, "pagePanel/nextButton");
 		Assert.Equal("2 / " + pages, help.pageLabel.text);
 		Assert.NotEqual(firstTitle, Texts(help.frame).First());
-		help.OnPrevPage();
-		help.OnPrevPage();
+		Tap(help, "pagePanel/prevButton");
+		Tap(help, "pagePanel/prevButton");
 		Assert.Equal(pages + " / " + pages, help.pageLabel.text);
 		Assert.DoesNotContain(new[] { help.hintLabel.text, help.descLabel.text }, t => t.StartsWith("<"));
 
-		help.OnCloseButtonClick();
+		Close(help);
 		Player.Step();
 		Assert.False(help);
 		Assert.True(settings.gameObject.activeSelf && DialogManager.instance.HasActiveDialog());
-		settings.OnCloseButtonClick();
+		Close(settings);
 		Player.Step();
 		Assert.False(DialogManager.instance.HasActiveDialog());
+
+		// the info buttons open help on their topic
+		foreach ((Component page, string button, string topic) in new (Component, string, string)[] { (Find<MoreDialog>(), "retireInfoButton", "retirement"), (UpgradesDialog.instance, "upgradesContainer/upgradesInfoButton", "upgrades") })
+		{
+			Tap(page, button);
+			GameHelpDialog info = Find<GameHelpDialog>();
+			Assert.Equal(GameHelpManager.instance.GetHelpDesc(topic), info.descLabel.text);
+			Close(info);
+			Player.Step();
+		}
 	}
 
 	// (The inventory and trophies dialogs are MetaTests' item and trophy tests; confirms are the exit confirm below.)
@@ -184,19 +194,19 @@ public class UITests : GameTest
 	{
 		StartGame();
 		SkipTutorials();
-		Find<GameNavigationHandler>().OnStatsClick();
+		Tap(Find<GameNavigationHandler>(), "statsButton");
 		StatsDialog stats = Find<StatsDialog>();
 		Assert.Contains(Text("StatsDialog_UserModel"), stats.textLabel.text);
 		Assert.Contains("\"ftue_skip_all\"", stats.textLabel.text);
 		// a tap on the backdrop closes it
-		DialogManager.instance.OnDialogPanelClick();
+		Tap(DialogManager.instance, "m_dialogPanel");
 		Player.Step();
 		Assert.False(DialogManager.instance.HasActiveDialog());
 
 		bool closed = false;
 		AlertDialog alert = DialogHelper.DisplayAlert("PurchasesProcessed", (Dictionary<string, string>)null, () => closed = true);
 		Assert.Contains(Text("AlertMessage_PurchasesProcessed"), Texts(alert));
-		alert.OnCloseButtonClick();
+		Close(alert);
 		Player.Step();
 		Assert.True(closed && !alert && !DialogManager.instance.HasActiveDialog());
 	}
@@ -214,8 +224,8 @@ public class UITests : GameTest
 		Player.Step();
 
 		GameNavigationHandler handler = Find<GameNavigationHandler>();
-		handler.OnGameSettingsClick();
-		handler.OnStatsClick();
+		Tap(handler, "settingsButton");
+		Tap(handler, "statsButton");
 		Input.QueueKeyUp(KeyCode.Escape);
 		Player.Step();
 		Assert.False(Find<StatsDialog>());
@@ -229,11 +239,11 @@ public class UITests : GameTest
 		ConfirmDialog confirm = Find<ConfirmDialog>();
 		Assert.Contains(Text("ConfirmMessage_ExitGame"), Texts(confirm));
 		Assert.DoesNotContain(Texts(confirm.frame).Concat(Texts(confirm)), t => t.StartsWith("<"));
-		confirm.OnCancelButtonClick();
+		Tap(confirm, "cancelButton");
 		Assert.False(Application.quitRequested);
 		Input.QueueKeyUp(KeyCode.Escape);
 		Player.Step();
-		Find<ConfirmDialog>().OnAcceptButtonClick();
+		Tap(Find<ConfirmDialog>(), "acceptButton");
 		Assert.True(Application.quitRequested);
 	}
 
@@ -244,7 +254,7 @@ public class UITests : GameTest
 		Assert.Equal(3, ReadAnnouncement("ftue_basic_first_investment_1").Count);
 		// only the lobbies tab is open
 		int page = DialogGrid.instance.GetScrollRectSnap().index;
-		Tab(3).OnClick();
+		Assert.False(Tab(3).transform.Find("button").gameObject.activeSelf);
 		Assert.Equal(page, DialogGrid.instance.GetScrollRectSnap().index);
 		BuyInvestment("investment_default_1", 10);
 		ReadAnnouncement("ftue_basic_second_investment_1", new Dictionary<string, string> { { "count", "5" } });
@@ -254,7 +264,7 @@ public class UITests : GameTest
 		Assert.Equal(3, ReadAnnouncement("ftue_basic_tap_candidate_1").Count);
 		RunUntil(() =>
 		{
-			CandidateDialog.instance.OnCandidatePress();
+			Tap(CandidateDialog.instance, "candidateContainer");
 			return UserManager.instance.GetSavedStatAllValue("clicks") > 15;
 		}, "the player taps the candidate");
 		Assert.Equal(2, ReadAnnouncement("ftue_basic_wrap_up_1").Count);
@@ -265,7 +275,7 @@ public class UITests : GameTest
 		Assert.Equal(0, CandidateManager.instance.GetCandidateLevel());
 		Assert.True(CandidateManager.instance.electionProgressPercent < 100);
 		// every tab is open again
-		Tab(3).OnClick();
+		Tap(Tab(3), "button");
 		Run(0.5f);
 		Assert.IsType<ShopDialog>(DialogGrid.instance.GetScrollRectSnap().selectedDialog);
 	}
@@ -274,8 +284,9 @@ public class UITests : GameTest
 	public void LaterTutorialsStartWhereTheGameTriggersThem()
 	{
 		StartGame();
-		// a player who has been through the basic tutorial
+		// a player who has been through the basic tutorial and has retired with Prestige for an endorsement point
 		UserManager.instance.SetFlag("ftue_basic", true);
+		ResourceManager.instance.ModifyResource("Prestige", 13);
 		bool saved = false;
 		SessionManager.instance.SaveUserImmediately(() => saved = true);
 		RunUntil(() => saved, "the game saves the player");
@@ -283,28 +294,31 @@ public class UITests : GameTest
 		Run(1);
 		Assert.False(FTUEManager.instance.isBasicFTUEActive);
 
-		Tab(2).OnClick();
+		Tap(Tab(2), "button");
 		ReadAnnouncement("ftue_upgrades_1");
 		Assert.True(UserManager.instance.GetFlag("ftue_upgrades"));
 
+		// the traits section is off (TraitsManager.IsFeatureEnabled), so no player sees its button: the test opens it as the button would
+		Assert.False(UpgradesDialog.instance.transform.Find("traitsContainer/traitsButton").gameObject.activeInHierarchy);
 		UpgradesDialog.instance.OnTraitsClick();
 		ReadAnnouncement("ftue_traits_1");
-		Find<TraitsDialog>().OnCloseButtonClick();
-		UpgradesDialog.instance.OnEndorsementsClick();
-		ReadAnnouncement("ftue_endorsements_1");
-		Find<EndorsementDialog>().OnCloseButtonClick();
+		Close(Find<TraitsDialog>());
 
 		MoreDialog more = Find<MoreDialog>();
-		more.OnRetireButtonClick();
+		Tap(more, "m_retireButton");
 		ReadAnnouncement("ftue_retirement_1");
-		Find<FancyConfirmDialog>().OnCloseButtonClick();
-		more.OnKongregateButtonClick();
+		Close(Find<FancyConfirmDialog>());
+		Tap(more, "m_kongregateButton");
 		ReadAnnouncement("ftue_kongregate_1");
 
-		Tab(0).OnClick();
+		Tap(Tab(0), "button");
 		SelectCandidate();
 		WinElection();
 		ReadAnnouncement("ftue_elections_1");
+		// with a candidate, the endorsements open
+		Tap(UpgradesDialog.instance, "endorsementsContainer/endorsementsButton");
+		ReadAnnouncement("ftue_endorsements_1");
+		Close(Find<EndorsementDialog>());
 		Player.Step();
 
 		foreach (string flag in new[] { "ftue_upgrades", "ftue_traits", "ftue_endorsements", "ftue_retirement", "ftue_kongregate", "ftue_elections" })
@@ -326,10 +340,10 @@ public class UITests : GameTest
 		Assert.Null(Find<RatingsSuggestDialog>());
 		WinElection();
 		RunUntil(() => Find<RatingsSuggestDialog>() != null, "the ratings prompt opens at the third seat");
-		Find<RatingsSuggestDialog>().OnNegativeFeedbackClick(2);
+		Tap(Find<RatingsSuggestDialog>(), "star2");
 		RatingsNegativeFeedbackDialog negative = Find<RatingsNegativeFeedbackDialog>();
 		Assert.Equal(Text("RatingsNegativeFeedbackDialog_Message"), negative.messageText.text);
-		negative.OnAcceptButtonClick();
+		Tap(negative, "acceptButton");
 		Assert.Equal(new[] { "mailto:support@example.com?subject=" + Application.bundleIdentifier }, Application.openedURLs);
 
 		// not again before its cooldown is over
@@ -340,8 +354,8 @@ public class UITests : GameTest
 		ComeBackAfter(THREE_DAYS_AND_AN_HOUR);
 		WinElection();
 		RunUntil(() => Find<RatingsSuggestDialog>() != null, "the prompt again after its cooldown");
-		Find<RatingsSuggestDialog>().OnPositiveFeedbackClick(5);
-		Find<RatingsPositiveFeedbackDialog>().OnAcceptButtonClick();
+		Tap(Find<RatingsSuggestDialog>(), "star5");
+		Tap(Find<RatingsPositiveFeedbackDialog>(), "acceptButton");
 		Assert.Equal("market://details?id=" + Application.bundleIdentifier, Application.openedURLs.Last());
 		Player.Step();
 		Assert.False(DialogManager.instance.HasActiveDialog());
@@ -361,11 +375,14 @@ public class UITests : GameTest
 		SelectCandidate();
 		Player.Step();
 		// (the fly-up's text is GameplayTests' tap test; the toast's, EconomyTests' buy test)
-		CandidateDialog.instance.OnCandidatePress();
+		Tap(CandidateDialog.instance, "candidateContainer");
 		UIFlyUp flyUp = Find<UIFlyUp>();
+		Run(0.7f);
+		// it rises and fades
+		Assert.True(flyUp.containerTransform.localPosition.y > 0 && flyUp.alphaCanvasGroup.alpha < 1f);
 		Run(1);
 		Assert.False(flyUp.gameObject.activeSelf);
-		CandidateDialog.instance.OnCandidatePress();
+		Tap(CandidateDialog.instance, "candidateContainer");
 		Assert.Same(flyUp, Find<UIFlyUp>());
 
 		BuyInvestment("investment_default_1", 10);
@@ -391,11 +408,11 @@ public class UITests : GameTest
 		AudioSource[] music = AudioManager.instance.GetComponentsInChildren<AudioSource>().Where(a => a.loop).ToArray();
 		Assert.Equal(4, music.Length);
 		Assert.All(music, m => Assert.True(m.isPlaying && m.clip != null));
-		Tab(1).OnClick();
+		Tap(Tab(1), "button");
 		Run(1.5f);
 		Assert.Single(music, m => m.volume == 1f && m.clip.name.StartsWith("bgm_idle"));
 		SelectCandidate();
-		Tab(0).OnClick();
+		Tap(Tab(0), "button");
 		Run(1.5f);
 		Assert.Equal("bgm_" + CandidateManager.instance.GetAlignment(), music.Single(m => m.volume == 1f).clip.name);
 
@@ -403,10 +420,10 @@ public class UITests : GameTest
 		int sources = AudioManager.instance.GetComponents<AudioSource>().Length;
 		for (int i = 0; i < 5; i++)
 		{
-			Find<GameNavigationHandler>().OnStatsClick();
+			Tap(Find<GameNavigationHandler>(), "statsButton");
 			Assert.Contains(AudioManager.instance.GetComponents<AudioSource>(), a => a.isPlaying && a.clip.name == "sfx_menu_open");
 			Run(0.2f);
-			Find<StatsDialog>().OnCloseButtonClick();
+			Close(Find<StatsDialog>());
 			Run(0.2f);
 		}
 		Assert.Equal(sources, AudioManager.instance.GetComponents<AudioSource>().Length);
@@ -435,7 +452,7 @@ public class UITests : GameTest
 		{
 			if (dialog)
 			{
-				dialog.OnClick();
+				Tap(dialog);
 			}
 			return !dialog;
 		}, "the announcement is tapped away");

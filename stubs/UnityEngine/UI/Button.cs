@@ -5,7 +5,12 @@ namespace UnityEngine.UI
 {
 	public class Button : Selectable
 	{
-		// a copy made by Instantiate gets its own, without the run-time listeners, as in Unity
-		public UnityEvent onClick { get; } = new UnityEvent();
+		// a copy made by Instantiate gets its own, with the persistent calls but without the run-time listeners, as in Unity
+		private UnityEvent m_onClick = new UnityEvent();
+
+		public UnityEvent onClick
+		{
+			get { return m_onClick; }
+		}
 	}
 }
