@@ -2,8 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the game's managers. instance is the live component of type T; when there is none it is created on a new
-/// GameObject named after the type, kept across scene loads (DontDestroyOnLoad). A type that comes with a prefab in
-/// data/prefabs.json (UIManager with the UI) is not created here: it stays null until its prefab is instantiated.
+/// GameObject named after the type, kept across scene loads (DontDestroyOnLoad).
 /// </summary>
 public abstract class MonoBehaviourSingleton<T> : MonoBehaviour where T : MonoBehaviour
 {
@@ -16,7 +15,7 @@ public abstract class MonoBehaviourSingleton<T> : MonoBehaviour where T : MonoBe
 			if(m_instance == null)
 			{
 				m_instance = FindObjectOfType<T>();
-				if(m_instance == null && !PrefabManifest.ListsComponent(typeof(T)))
+				if(m_instance == null)
 				{
 					GameObject go = new GameObject(typeof(T).Name);
 					DontDestroyOnLoad(go);

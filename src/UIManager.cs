@@ -6,11 +6,13 @@ using Alvedex;
 
 /// <summary>
 /// Root of the UI prefab GameManager instantiates: the loading screen, the main DialogGrid with its
-/// tabs and the candidate tap panel. As it comes with that prefab, instance stays null until the
-/// prefab is instantiated.
+/// tabs and the candidate tap panel. instance is set in Awake, so it stays null until the prefab is
+/// instantiated; only the first instance awake becomes it.
 /// </summary>
-public class UIManager : MonoBehaviourSingleton<UIManager>
+public class UIManager : MonoBehaviour
 {
+	public static UIManager instance { get; private set; }
+
 	[SerializeField] private GameObject m_loadingPanel;
 	[SerializeField] private Text m_loadingText;
 	/// <summary>
@@ -23,6 +25,18 @@ public class UIManager : MonoBehaviourSingleton<UIManager>
 	public UIType uiType
 	{
 		get { return PlatformUtil.isWeb ? UIType.Web : UIType.Mobile; }
+	}
+
+	private void Awake()
+	{
+		if (instance == null)
+		{
+			instance = this;
+		}
+		else
+		{
+			Debug.LogWarning("Multiple UIManager detected.");
+		}
 	}
 
 	public IEnumerator PreInitialize()

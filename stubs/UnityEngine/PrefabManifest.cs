@@ -52,25 +52,5 @@ namespace UnityEngine
 			JArray components = prefabs != null ? prefabs[prefabName] as JArray : null;
 			return components != null ? components.ToObject<List<string>>() : null;
 		}
-
-		// true for a component type (by class name) that comes with a listed prefab
-		internal static bool ListsComponent(Type type)
-		{
-			JObject prefabs = Json["prefabs"] as JObject;
-			if(prefabs != null)
-			{
-				foreach(KeyValuePair<string, JToken> pair in prefabs)
-				{
-					foreach(JToken item in pair.Value)
-					{
-						if((string)item == type.Name)
-						{
-							return true;
-						}
-					}
-				}
-			}
-			return false;
-		}
 	}
 }
