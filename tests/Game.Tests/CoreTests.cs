@@ -77,15 +77,13 @@ public class CoreTests : GameTest
 		Assert.Equal("<no_such_key>", manager.GetText("no_such_key"));
 
 		Localization.LoadCSV(new TextAsset("KEY,English,French\ngreet,\"Hello, {{name}}\",\"Bonjour, {{name}}\"\nquote,\"Say \"\"hi\"\"\"\n"), false);
-		Localization.LoadCSV(new TextAsset("KEY,English\nextra,Extra\n"), true);
 		Assert.Equal(new[] { "English", "French" }, Localization.knownLanguages);
-		Assert.True(Localization.Exists("extra") && !Localization.Exists("alignment_name_liberal"));
+		Assert.False(Localization.Exists("alignment_name_liberal"));
 		Assert.Equal("Say \"hi\"", Localization.Get("quote"));
 		Dictionary<string, string> replacements = new Dictionary<string, string> { { "name", "Sam" } };
 		Assert.Equal("Hello, Sam", manager.GetText("greet", replacements));
 		Localization.language = "French";
 		Assert.Equal("Bonjour, Sam", manager.GetText("greet", replacements));
-		Assert.Equal("Extra", manager.GetText("extra"));
 		Localization.language = "English";
 	}
 

@@ -1,6 +1,6 @@
+// Stand-in for Loom, the main-thread dispatcher script: one Loom on its own GameObject, made on first use.
 using UnityEngine;
 
-// Main-thread dispatcher: one Loom on its own GameObject, made on first use.
 public class Loom : MonoBehaviour
 {
 	private static Loom m_current = null;

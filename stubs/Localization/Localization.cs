@@ -1,10 +1,10 @@
+// Stand-in for the UI kit's CSV localization (NGUI's Localization): the localized text table, read
+// from a CSV text asset: the first line is "KEY,<language>,..." and each following line is
+// "<key>,<text>,...". Text holding a comma, quote or newline is quoted with "...", a quote inside doubled.
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
 
-// The localized text table, read from a CSV text asset: the first line is "KEY,<language>,..."
-// and each following line is "<key>,<text>,...". Text holding a comma, quote or newline is quoted
-// with "...", a quote inside doubled.
 public static class Localization
 {
 	private static string[] m_languages = new string[0];
@@ -23,8 +23,7 @@ public static class Localization
 		set { m_language = value; }
 	}
 
-	// Loads the table from the asset. With merge, keys are added to (or replace those in) the
-	// table already loaded; without, the table is replaced.
+	// Replaces the table with the asset's (every caller passes merge false).
 	public static void LoadCSV(TextAsset asset, bool merge)
 	{
 		if (asset == null)
@@ -40,30 +39,7 @@ public static class Localization
 			return;
 		}
 
-		string[] languages = rows[0].GetRange(1, rows[0].Count - 1).ToArray();
 		Dictionary<string, string[]> table = new Dictionary<string, string[]>();
-		if (merge)
-		{
-			// Re-index the existing texts to the union of both language lists.
-			List<string> all = new List<string>(m_languages);
-			foreach (string lang in languages)
-			{
-				if (!all.Contains(lang))
-				{
-					all.Add(lang);
-				}
-			}
-			foreach (KeyValuePair<string, string[]> entry in m_table)
-			{
-				table[entry.Key] = Reorder(entry.Value, m_languages, all);
-			}
-			m_languages = all.ToArray();
-		}
-		else
-		{
-			m_languages = languages;
-		}
-
 		for (int i = 1; i < rows.Count; i++)
 		{
 			List<string> row = rows[i];
@@ -71,21 +47,9 @@ public static class Localization
 			{
 				continue;
 			}
-			string[] texts = Reorder(row.GetRange(1, row.Count - 1).ToArray(), languages, new List<string>(m_languages));
-			string[] existing;
-			if (merge && table.TryGetValue(row[0], out existing))
-			{
-				// Keep the texts of languages this file does not hold.
-				for (int j = 0; j < texts.Length; j++)
-				{
-					if (texts[j] == null)
-					{
-						texts[j] = existing[j];
-					}
-				}
-			}
-			table[row[0]] = texts;
+			table[row[0]] = row.GetRange(1, row.Count - 1).ToArray();
 		}
+		m_languages = rows[0].GetRange(1, rows[0].Count - 1).ToArray();
 		m_table = table;
 	}
 
@@ -109,16 +73,6 @@ public static class Localization
 			return texts[index];
 		}
 		return texts.Length > 0 && texts[0] != null ? texts[0] : string.Empty;
-	}
-
-	private static string[] Reorder(string[] texts, string[] from, List<string> to)
-	{
-		string[] result = new string[to.Count];
-		for (int i = 0; i < from.Length && i < texts.Length; i++)
-		{
-			result[to.IndexOf(from[i])] = texts[i];
-		}
-		return result;
 	}
 
 	private static List<List<string>> ParseCSV(string text)

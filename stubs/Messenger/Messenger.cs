@@ -1,17 +1,10 @@
+// Stand-in for the Messenger message-bus script: a global bus of listeners by event name.
 using System;
 using System.Collections.Generic;
 
-// Global message bus: listeners registered by event name.
 public static class Messenger
 {
 	private static Dictionary<string, Action> m_listeners = new Dictionary<string, Action>();
-
-	public static void AddListener(string eventType, Action listener)
-	{
-		Action existing;
-		m_listeners.TryGetValue(eventType, out existing);
-		m_listeners[eventType] = existing + listener;
-	}
 
 	public static bool HasListener(string eventType)
 	{
