@@ -6,12 +6,11 @@ using Alvedex;
 
 // Effect types for data (effectType = class name; effectOptions keys). count scales every amount
 // (item count, endorsement level). Fixed-point stat values use the game stat denominator (100).
-// Stat target, for the two stat effects: "stat" = a stat name (click_bonus, staffers,
+// Stat target, for the stat effect: "stat" = a stat name (click_bonus, staffers,
 // staffer_bonus, election_funds, election_goal, investment_bonus_from_prestige_percent), or
 // "investment" = an investment name or "all" with "investmentStat" = "bonus" | "cost", or
 // "spell" = a spell name with "spellStat" = "duration" | "cooldown".
 // - GameplayStatMultiplierEffect: target + "percent" (100 doubles the stat, -10 takes a tenth off).
-// - GameplayStatAdditiveEffect: target + "amount" (added to the stat).
 // - InvestmentTimeEffect: "investment" (name or "all") + "percent" (interval change, -50 = twice
 //   as fast).
 // - StafferEffect: "amount" (staffers hired; staffers pay click_bonus per second each).

@@ -240,7 +240,7 @@ public class GameplayTests : GameTest
 		UpgradesDialog.instance.PurchaseAllAvailableUpgrades();
 		Player.Step();
 		Assert.Equal(points - 5500, Points);
-		Assert.Equal((bonus + 5) * 2, ClickBonus); // bumper stickers add 5 before campaign buttons double it
+		Assert.Equal(bonus * 4, ClickBonus);
 		Assert.Null(UpgradeItem("yard_signs"));
 		Assert.Null(UpgradeItem("bumper_stickers"));
 		Assert.NotNull(UpgradeItem("campaign_dashboard"));
