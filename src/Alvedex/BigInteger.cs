@@ -76,11 +76,6 @@ namespace Alvedex
 			return new BigInteger(value);
 		}
 
-		public static implicit operator BigInteger(long value)
-		{
-			return new BigInteger(value);
-		}
-
 		public static BigInteger operator +(BigInteger a, BigInteger b)
 		{
 			return new BigInteger(Of(a) + Of(b));

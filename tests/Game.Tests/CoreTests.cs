@@ -51,7 +51,7 @@ public class CoreTests : GameTest
 		Assert.Equal("999", BigIntegerUtil.Abbreviate(999));
 		Assert.Equal("1.50B", BigIntegerUtil.Abbreviate(1500000000));
 		Assert.Equal("1.5B", BigIntegerUtil.Abbreviate(1500000000, 3, true));
-		Assert.Equal("-1.00T", BigIntegerUtil.Abbreviate(-1000000000000L));
+		Assert.Equal("-1.00T", BigIntegerUtil.Abbreviate(new BigInteger(-1000000000000L)));
 		Assert.Equal("1.00ab", BigIntegerUtil.Abbreviate(new BigInteger("1000000000000000000")));
 		Assert.Equal("0", BigIntegerUtil.Abbreviate(null));
 		Assert.Equal(33.33f, BigIntegerUtil.CalculatePercent(1, 3, 2), 3);
