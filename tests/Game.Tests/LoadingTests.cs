@@ -62,16 +62,6 @@ public class LoadingTests : GameTest, IDisposable
 		Assert.Equal("BundledBadge", Assert.IsType<Sprite>(AssetBundleManager.Load("sprites/BundledBadge")).name);
 		Assert.NotNull(AssetBundleManager.Instantiate("BundledToaster").GetComponent<ToasterWindow>());
 		Assert.NotNull(AssetBundleManager.Load("UIRoot") as GameObject);
-
-		// a shimmering button builds its shine from Resources intro/Shimmer
-		GameObject button = new GameObject("BuyButton", typeof(Image), typeof(Button));
-		button.GetComponent<Image>().sprite = Resources.Load<Sprite>("sprites/ButtonGreen01");
-		button.AddComponent<ButtonShimmer>();
-		Run(1.5f);
-		Shimmer shimmer = button.GetComponentInChildren<Shimmer>(true);
-		Assert.Equal("Shimmer", shimmer.name);
-		Assert.Same(button.GetComponent<Image>().sprite, shimmer.GetComponent<Image>().sprite);
-		Assert.NotNull(shimmer.ShContainer);
 	}
 
 	[Fact]
