@@ -1,11 +1,15 @@
 // Stand-in for the platform stores' billing (Google Play on Android, the App Store on iPhone) and
-// for the Kongregate Kreds checkout on web. Every purchase is refused as UNPAID; only a test's own
-// call (setting approveNextPurchase) makes the next purchase pay; a paid Google Play or Kreds product is
-// also recorded with the PlayFab server stand-in, whose receipt checks then accept it once.
+// for the Kongregate Kreds checkout on web. The platform stores list each product at the price their
+// catalogue data/server/store_products.json gives it (product id: price). Every purchase is refused
+// as UNPAID; only a test's own call (setting approveNextPurchase) makes the next purchase pay; a paid
+// Google Play or Kreds product is also recorded with the PlayFab server stand-in, whose receipt checks
+// then accept it once.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json;
 using UnityEngine;
 using Kongregate.Api;
 
@@ -22,14 +26,20 @@ public static class StoreStandIn
 	private static Dictionary<string, string[]> s_unconsumed = new Dictionary<string, string[]>();
 
 	/// <summary>
-	/// The store lists every requested product.
+	/// The store lists the requested products its catalogue holds, each at its catalogue price.
 	/// </summary>
 	public static List<Dictionary<string, string>> QueryProducts(string[] productIds)
 	{
+		string catalogue = File.ReadAllText(Path.Combine(DataFolder.path, "server", "store_products.json"));
+		Dictionary<string, string> prices = JsonConvert.DeserializeObject<Dictionary<string, string>>(catalogue);
 		List<Dictionary<string, string>> products = new List<Dictionary<string, string>>();
 		foreach (string productId in productIds)
 		{
-			products.Add(new Dictionary<string, string> { { "identifier", productId }, { "price", "0.99" } });
+			string price;
+			if (prices.TryGetValue(productId, out price))
+			{
+				products.Add(new Dictionary<string, string> { { "identifier", productId }, { "price", price } });
+			}
 		}
 		return products;
 	}
