@@ -3,10 +3,11 @@ namespace PlayFab
 {
 	public class PlayFabHttp : NextFramePump<PlayFabHttp>
 	{
-		// The player is shut down: the client's session ends with it.
+		// The player is shut down: the client's session ends with it, and the server's clock keeps the time it reached.
 		protected override void Shutdown()
 		{
 			PlayFabClientAPI.LogOut();
+			PlayFabServer.EndSession();
 		}
 	}
 }

@@ -30,8 +30,12 @@ namespace PlayFab
 			public Dictionary<string, UserDataRecord> data = new Dictionary<string, UserDataRecord>();
 		}
 
-		// Seconds the server clock runs ahead of the real UTC clock; a test may set it.
+		// Seconds the server clock runs ahead of its own clock; a test may set it.
 		public static int clockOffsetSeconds = 0;
+
+		// The server's own clock at the player's realtimeSinceStartup 0 (below 0: not yet read this session), and its file.
+		private static double s_clockAtStartup = -1;
+		private static string s_clockFile;
 
 		// False: every call fails with ConnectionError, as when the server cannot be reached; a test may set it.
 		public static bool reachable = true;
@@ -41,7 +45,27 @@ namespace PlayFab
 
 		public static int serverTime
 		{
-			get { return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() + clockOffsetSeconds; }
+			get { return Clock() + clockOffsetSeconds; }
+		}
+
+		// A session starts the clock at the later of the real UTC clock and the time the last session ended on
+		// (clock.json); it then runs with the player's simulated clock, so it never runs back across starts.
+		private static int Clock()
+		{
+			if (s_clockAtStartup < 0)
+			{
+				s_clockFile = Path.Combine(path, "clock.json");
+				s_clockAtStartup = Math.Max(Read("clock.json", 0L), DateTimeOffset.UtcNow.ToUnixTimeSeconds()) - (double)Time.realtimeSinceStartup;
+			}
+			return (int)(s_clockAtStartup + Time.realtimeSinceStartup);
+		}
+
+		// The player's session ends: the clock keeps the time it reached for the next start.
+		internal static void EndSession()
+		{
+			int now = Clock();
+			File.WriteAllText(s_clockFile, now.ToString());
+			s_clockAtStartup = -1;
 		}
 
 		public static string path

@@ -61,8 +61,7 @@ public class EconomyTests : GameTest
 		Object.FindObjectsOfType<UpgradeGridItem>().Single(item => item.upgradeConfig.name == "first_staffer").OnClick();
 		Assert.Equal(new BigInteger(1), GameplayStatManager.instance.GetGameplayStatValue("staffers"));
 		Assert.Equal(new BigInteger(4), Points()); // the starting Points; no investment earns
-		// the test's frames run ahead of the server's clock, so the restarted game may still be
-		// before the last idle time it saved: the pay starts once the clock passes it
+		// staffers pay in whole server seconds: count from the first pay
 		RunUntil(() => Points() > 4, "staffers start to pay");
 		int start = TimeManager.instance.serverTime;
 		BigInteger paid = UserManager.instance.GetSavedStatAllValue("resource_Points_from_staffers");

@@ -190,9 +190,12 @@ public class SessionTests : GameTest
 		int install = UserManager.instance.GetTimer("ApplicationInstall");
 		Assert.False(KongregateManager.instance.ShouldShowLoginBonusRedDot());
 		Run(6);
+		int left = TimeManager.instance.serverTime;
 		PlayFabServer.clockOffsetSeconds = 86400;
 		Restart();
 		Assert.InRange(TimeManager.instance.serverTime - PlayFabServer.serverTime, -5, 5);
+		// the server's clock ran on with the player's simulated one: the day away starts when the player left
+		Assert.InRange(TimeManager.instance.serverTime - left - 86400, 0, 10);
 		Assert.Equal(install, UserManager.instance.GetTimer("ApplicationInstall"));
 		Assert.Equal(install, UserManager.instance.GetTimer("createdAt"));
 		Assert.True(KongregateManager.instance.ShouldShowLoginBonusRedDot());
