@@ -170,18 +170,21 @@ public class UpgradeManager : MonoBehaviourSingleton<UpgradeManager>
 			return false;
 		}
 
+		// setup the event before the cost is taken, so it carries the spend
+		EconomyAnalyticsEvent analyticsEvent = new EconomyAnalyticsEvent()
+		{
+			type = "Upgrade",
+			summary = upgradeName,
+			context = "UpgradesDialog"
+		};
+
 		resourceManager.ModifyResources(config.cost, null, true);
 		ApplyUpgradeEffect(config);
 		upgrades.Add(upgradeName);
 
 		MonoBehaviourSingleton<SessionManager>.instance.SaveUser();
 
-		AnalyticsHelper.TrackEvent(new EconomyAnalyticsEvent()
-		{
-			type = "Upgrade",
-			summary = upgradeName,
-			context = "UpgradesDialog"
-		});
+		AnalyticsHelper.TrackEvent(analyticsEvent);
 
 		if (upgradePurchasedCallbacks != null)
 		{

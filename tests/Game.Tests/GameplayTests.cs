@@ -230,6 +230,7 @@ public class GameplayTests : GameTest
 		UpgradeItem("campaign_buttons").OnClick();
 		Player.Step();
 		Assert.Equal(points - 100, Points);
+		Assert.Equal("-100", Kongregate.Api.Analytics.AnalyticsServices.events.Last(e => e.name == "economy_transactions").fields["soft_currency_change"]);
 		Assert.Equal(bonus * 2, ClickBonus);
 		Assert.Null(UpgradeItem("campaign_buttons"));
 		Assert.NotNull(UpgradeItem("bumper_stickers"));
