@@ -70,8 +70,9 @@ public class EconomyTests : GameTest
 		Run(3.5f);
 		int seconds = TimeManager.instance.serverTime - start;
 		Assert.True(seconds >= 3);
-		Assert.Equal(points + seconds, Points());
-		Assert.Equal(paid + seconds, UserManager.instance.GetSavedStatAllValue("resource_Points_from_staffers"));
+		// a staffer pays the tap bonus (2 at the start) a second
+		Assert.Equal(points + 2 * seconds, Points());
+		Assert.Equal(paid + 2 * seconds, UserManager.instance.GetSavedStatAllValue("resource_Points_from_staffers"));
 	}
 
 	[Fact]

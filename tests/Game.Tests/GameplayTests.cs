@@ -303,18 +303,19 @@ public class GameplayTests : GameTest
 		Assert.Equal("TRAITS: 1 SLOTS AVAILABLE", Label(dialog, "availableSlots"));
 		BigInteger bonus = ClickBonus;
 
-		Object.FindObjectsOfType<TraitsGridItem>().First(t => t.traitConfig.name == "orator").OnSelectClick();
+		Object.FindObjectsOfType<TraitsGridItem>().First(t => t.traitConfig.name == "trailblazer").OnSelectClick();
 		Player.Step();
-		Assert.Equal(bonus * 2, ClickBonus);
+		Assert.Equal(bonus * 3 / 2, ClickBonus);
+		Assert.True(ClickBonus > bonus); // +50% shows on the starting tap bonus
 		Assert.Equal("TRAITS: 0 SLOTS AVAILABLE", Label(dialog, "availableSlots"));
-		Assert.Equal(TraitsGridItem.TraitState.Selected, Object.FindObjectsOfType<TraitsGridItem>().Single(t => t.traitConfig.name == "orator").traitState);
+		Assert.Equal(TraitsGridItem.TraitState.Selected, Object.FindObjectsOfType<TraitsGridItem>().Single(t => t.traitConfig.name == "trailblazer").traitState);
 
 		Run(6);
 		Restart();
-		Assert.Equal(bonus * 2, ClickBonus);
+		Assert.Equal(bonus * 3 / 2, ClickBonus);
 		UpgradesDialog.instance.OnTraitsClick();
 		Player.Step();
-		Assert.Equal(TraitsGridItem.TraitState.Selected, Object.FindObjectsOfType<TraitsGridItem>().Single(t => t.traitConfig.name == "orator").traitState);
+		Assert.Equal(TraitsGridItem.TraitState.Selected, Object.FindObjectsOfType<TraitsGridItem>().Single(t => t.traitConfig.name == "trailblazer").traitState);
 	}
 
 	// ---- rules the jobs rest on ----
