@@ -1,5 +1,5 @@
 // Stand-in for the game's native bridge to the OS and the platform's game services (Game Center on
-// iOS, Play Games on Android): bundle id and version; achievements and sign-in are recorded.
+// iOS, Play Games on Android): bundle id and version; every achievement sent, repeats included, and sign-in are recorded.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -26,10 +26,7 @@ public static class PlatformBindings
 
 	public static void UnlockGameCenterAchievement(string achievementId)
 	{
-		if (!m_unlockedAchievements.Contains(achievementId))
-		{
-			m_unlockedAchievements.Add(achievementId);
-		}
+		m_unlockedAchievements.Add(achievementId);
 	}
 
 	public static bool IsUserGCConnected()

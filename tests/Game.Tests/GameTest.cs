@@ -46,12 +46,13 @@ public abstract class GameTest : IDisposable
 	public void Dispose()
 	{
 		Player.Shutdown();
-		// what a test set on the server, sign-in and store stand-ins does not reach the next test
+		// what a test set on the server, sign-in and store stand-ins, or the achievements it sent, does not reach the next test
 		PlayFab.PlayFabServer.clockOffsetSeconds = 0;
 		PlayFab.PlayFabServer.reachable = true;
 		PlayFab.PlayFabServer.paidProductIds.Clear();
 		Kongregate.Api.KongregateAPI.reachable = true;
 		StoreStandIn.approveNextPurchase = false;
+		PlatformBindings.unlockedAchievements.Clear();
 		Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
 		Environment.SetEnvironmentVariable("GAME_SERVER_PATH", null);

@@ -120,7 +120,7 @@ public class MetaTests : GameTest
 		BuyInvestment("investment_default_1");
 		Player.Step();
 
-		Assert.Contains("achievement_pick_a_side", PlatformBindings.unlockedAchievements);
+		Assert.Single(PlatformBindings.unlockedAchievements, id => id == "achievement_pick_a_side");
 		Assert.Single(Debug.messages, m => m.Contains("Unlocking pick_a_side"));
 	}
 
