@@ -1,4 +1,4 @@
-// Stand-in for Unity's PlayerPrefs (headless): kept in memory, written to <persistentDataPath>/playerprefs.json by Save (and on Player.Shutdown).
+// Stand-in for Unity's PlayerPrefs (headless): kept in memory, loaded from <persistentDataPath>/playerprefs.json and written back to that file by Save (and on Player.Shutdown).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,11 +12,8 @@ namespace UnityEngine
 		private const string FILE_NAME = "playerprefs.json";
 
 		private static Dictionary<string, object> s_values;
-
-		private static string FilePath
-		{
-			get { return Path.Combine(Application.persistentDataPath, FILE_NAME); }
-		}
+		// the file the values were loaded from, and are saved to
+		private static string s_file;
 
 		private static Dictionary<string, object> Values
 		{
@@ -34,7 +31,7 @@ namespace UnityEngine
 		private static void Load()
 		{
 			s_values = new Dictionary<string, object>();
-			string file = FilePath;
+			string file = s_file = Path.Combine(Application.persistentDataPath, FILE_NAME);
 			if(!File.Exists(file))
 			{
 				return;
@@ -68,7 +65,7 @@ namespace UnityEngine
 			{
 				return;
 			}
-			string file = FilePath;
+			string file = s_file;
 			string temp = file + ".tmp";
 			File.WriteAllText(temp, JsonConvert.SerializeObject(s_values, Formatting.Indented));
 			File.Move(temp, file, true);

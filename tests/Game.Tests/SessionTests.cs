@@ -158,6 +158,7 @@ public class SessionTests : GameTest
 		// A second device, a guest there, signs in to the same Kongregate account.
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dataPath, "device2"));
 		Restart();
+		Assert.True(UltraLoadManager.instance.ApplicationIsFirstLaunch); // the first device's prefs stayed in its folder
 		SkipTutorials();
 		Assert.NotEqual(first, PlayFabManager.instance.playFabId);
 		Assert.Equal(0, InvestmentManager.instance.GetInvestmentAmount(investment));
