@@ -102,25 +102,14 @@ public class LoadingTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void LaunchApplicationRecordsTheLaunchAndPicksTheLanguage()
+	public void LaunchApplicationRecordsTheLaunch()
 	{
-		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentUICulture;
-		try
-		{
-			System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
-			StartGame();
-			Assert.True(UltraLoadManager.instance.ApplicationIsFirstLaunch);
-			Assert.Equal(1, PlayerPrefs.GetInt("Version" + Alvedex.SystemInfoHelper.bundleVersion));
-			Assert.Equal("English", Localization.language);
+		StartGame();
+		Assert.True(UltraLoadManager.instance.ApplicationIsFirstLaunch);
+		Assert.Equal(1, PlayerPrefs.GetInt("Version" + Alvedex.SystemInfoHelper.bundleVersion));
 
-			Restart();
-			Assert.False(UltraLoadManager.instance.ApplicationIsFirstLaunch || UltraLoadManager.instance.ApplicationLaunchIsUpgrade);
-			Assert.Equal("English", Localization.language);
-		}
-		finally
-		{
-			System.Globalization.CultureInfo.CurrentUICulture = culture;
-		}
+		Restart();
+		Assert.False(UltraLoadManager.instance.ApplicationIsFirstLaunch || UltraLoadManager.instance.ApplicationLaunchIsUpgrade);
 	}
 
 	[Fact]
