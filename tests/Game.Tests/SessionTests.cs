@@ -158,6 +158,7 @@ public class SessionTests : GameTest
 		// A second device, a guest there, signs in to the same Kongregate account.
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dataPath, "device2"));
 		Restart();
+		Assert.True(UltraLoadManager.instance.ApplicationIsFirstLaunch); // the first device's prefs stayed in its folder
 		SkipTutorials();
 		Assert.NotEqual(first, PlayFabManager.instance.playFabId);
 		Assert.Equal(0, InvestmentManager.instance.GetInvestmentAmount(investment));
@@ -190,9 +191,12 @@ public class SessionTests : GameTest
 		int install = UserManager.instance.GetTimer("ApplicationInstall");
 		Assert.False(KongregateManager.instance.ShouldShowLoginBonusRedDot());
 		Run(6);
+		int left = TimeManager.instance.serverTime;
 		PlayFabServer.clockOffsetSeconds = 86400;
 		Restart();
 		Assert.InRange(TimeManager.instance.serverTime - PlayFabServer.serverTime, -5, 5);
+		// the server's clock ran on with the player's simulated one: the day away starts when the player left
+		Assert.InRange(TimeManager.instance.serverTime - left - 86400, 0, 10);
 		Assert.Equal(install, UserManager.instance.GetTimer("ApplicationInstall"));
 		Assert.Equal(install, UserManager.instance.GetTimer("createdAt"));
 		Assert.True(KongregateManager.instance.ShouldShowLoginBonusRedDot());
