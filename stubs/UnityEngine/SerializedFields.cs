@@ -176,7 +176,8 @@ namespace UnityEngine
 			return go;
 		}
 
-		// the prefab's buttons: each calls methods of the component, as persistent listeners of its onClick
+		// the prefab's buttons: each calls methods of the component, as persistent listeners of its onClick;
+		// a field that the prefab leaves empty (wired to []) holds no button to bind
 		private static void Bind(Component component)
 		{
 			for(Type type = component.GetType(); !IsEngineType(type); type = type.BaseType)
@@ -188,6 +189,11 @@ namespace UnityEngine
 				}
 				foreach(KeyValuePair<string, JToken> binding in bindings)
 				{
+					FieldInfo field = Of(component.GetType()).Find(f => f.Name == binding.Key.Split('/')[0]);
+					if(field != null && field.GetValue(component) == null)
+					{
+						continue;
+					}
 					GameObject go = Resolve(component, binding.Key);
 					Button button = go.GetComponent<Button>() ?? (Button)Lifecycle.AddComponent(go, typeof(Button));
 					foreach(string call in binding.Value.ToObject<List<string>>())

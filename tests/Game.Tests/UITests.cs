@@ -295,6 +295,10 @@ public class UITests : GameTest
 		Assert.False(FTUEManager.instance.isBasicFTUEActive);
 
 		Tap(Tab(2), "button");
+		AnnouncementDialog tip = null;
+		RunUntil(() => (tip = Find<AnnouncementDialog>()) != null, "the upgrades tip shows");
+		// a tip is read by tapping through it: the player sees no close button that would end it half-way
+		Assert.DoesNotContain(tip.dialogRoot.GetComponentsInChildren<Button>(), button => button.name == "closeButton");
 		ReadAnnouncement("ftue_upgrades_1");
 		Assert.True(UserManager.instance.GetFlag("ftue_upgrades"));
 
