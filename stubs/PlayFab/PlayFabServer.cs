@@ -45,26 +45,27 @@ namespace PlayFab
 
 		public static int serverTime
 		{
-			get { return Clock() + clockOffsetSeconds; }
+			get { return (int)Clock() + clockOffsetSeconds; }
 		}
 
-		// A session starts the clock at the later of the real UTC clock and the time the last session ended on
-		// (clock.json); it then runs with the player's simulated clock, so it never runs back across starts.
-		private static int Clock()
+		// A session's clock starts (at realtimeSinceStartup 0) from the later of the real UTC clock, taken back to the
+		// session's start, and the time the last session ended on (clock.json, with its fraction); it then runs with the
+		// player's simulated clock, so it never runs back across starts.
+		private static double Clock()
 		{
 			if (s_clockAtStartup < 0)
 			{
 				s_clockFile = Path.Combine(path, "clock.json");
-				s_clockAtStartup = Math.Max(Read("clock.json", 0L), DateTimeOffset.UtcNow.ToUnixTimeSeconds()) - (double)Time.realtimeSinceStartup;
+				s_clockAtStartup = Math.Max(Read("clock.json", 0.0), DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 - Time.realtimeSinceStartup);
 			}
-			return (int)(s_clockAtStartup + Time.realtimeSinceStartup);
+			return s_clockAtStartup + Time.realtimeSinceStartup;
 		}
 
 		// The player's session ends: the clock keeps the time it reached for the next start.
 		internal static void EndSession()
 		{
-			int now = Clock();
-			File.WriteAllText(s_clockFile, now.ToString());
+			double now = Clock();
+			File.WriteAllText(s_clockFile, JsonConvert.SerializeObject(now));
 			s_clockAtStartup = -1;
 		}
 
