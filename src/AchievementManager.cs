@@ -139,11 +139,7 @@ public class AchievementManager : MonoBehaviourSingleton<AchievementManager>
 
     public void NotifyRetirement(BigInteger prestige)
     {
-        int prestigeInt = 0;
-        // If prestige does not fit in an int, TryParse fails and prestigeInt stays 0, so very
-        // large prestige values never unlock the achievement.
-        int.TryParse(prestige.ToString(), out prestigeInt);
-        if (prestigeInt > 0 && prestigeInt >= 5000000)//Has retired and got prestige
+        if (prestige >= 5000000)//Has retired and got prestige
         {
             UnlockPlatformAchievement("social_media_star");
         }

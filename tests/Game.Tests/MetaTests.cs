@@ -131,6 +131,14 @@ public class MetaTests : GameTest
 
 		Assert.Single(PlatformBindings.unlockedAchievements, id => id == "achievement_pick_a_side");
 		Assert.Single(Debug.messages, m => m.Contains("Unlocking pick_a_side"));
+
+		// retiring with more prestige than an int holds sends the prestige achievement
+		ResourceManager.instance.ModifyResource("Points", new BigInteger("10000000000000000000000000"));
+		Run(1);
+		Tap(Find<MoreDialog>(), "m_retireButton");
+		Player.Step();
+		Tap(Find<FancyConfirmDialog>(), "cancelButton");
+		Assert.Contains("achievement_social_media_star", PlatformBindings.unlockedAchievements);
 	}
 
 	[Fact]
