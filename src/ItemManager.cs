@@ -248,8 +248,9 @@ public class ItemManager : MonoBehaviourSingleton<ItemManager>
         {
             string itemName = itemConfig.name;
             // Effects scale with the count, capped at the limit. For example, count 5 and limit 3
-            // apply with 3. A limit of 0, or a missing config, gives 0, so no effects are applied.
-            int actualCount = Mathf.Min(GetItemCount(itemName), GetItemLimit(itemName));
+            // apply with 3. A limit of 0 means no cap, as in AddItem.
+            int itemLimit = GetItemLimit(itemName);
+            int actualCount = itemLimit == 0 ? GetItemCount(itemName) : Mathf.Min(GetItemCount(itemName), itemLimit);
             if (actualCount > 0)
             {
                 List<BaseEffect> effects = new List<BaseEffect>();

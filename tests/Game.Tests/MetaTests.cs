@@ -117,6 +117,12 @@ public class MetaTests : GameTest
 
 		Restart();
 		Assert.Equal(clickBonus * 2, GameplayStatManager.instance.GetGameplayStatValue("click_bonus"));
+
+		// an item whose config sets no limit (0) applies its effects for each one held
+		ItemManager.instance.GetItemConfig("megaphone").limit = 0;
+		Earn("Premium", 30);
+		Buy("megaphone");
+		Assert.Equal(clickBonus * 3, GameplayStatManager.instance.GetGameplayStatValue("click_bonus"));
 	}
 
 	[Fact]
