@@ -174,10 +174,9 @@ namespace Alvedex
                             var resourceAmount = GetResourceRewardAmount(reward);
                             if ((resourceAmount != null) && (resourceAmount > 0))
                             {
-                                // Dictionary.Add throws if two rewards share a resourceType.
-                                // Rewards are not summed, so each type may appear at most once in
-                                // the list.
-                                resourceMap.Add(resourceType, resourceAmount);
+                                // Rewards that share a resourceType are summed.
+                                BigInteger sum;
+                                resourceMap[resourceType] = resourceMap.TryGetValue(resourceType, out sum) ? sum + resourceAmount : resourceAmount;
                             }
                         }
                     }
@@ -283,9 +282,8 @@ namespace Alvedex
                             break;
                         case RewardType.Item:
                             var itemName = GetItemRewardName(reward);
-                            // Always shows "+1" and ignores the item's count parameter. For
-                            // example, a reward with count 5 still reads "+1".
-                            itemSummary = "+1 " + itemName;
+                            // Shows the item's count parameter, for example "+5 megaphone".
+                            itemSummary = "+" + GetItemRewardCount(reward) + " " + itemName;
                             break;
                         case RewardType.Resource:
                             var resourceType = GetResourceRewardType(reward);

@@ -167,4 +167,16 @@ public class CoreTests : GameTest
 		Assert.Equal(1, ItemManager.instance.GetItemCount("campaign_bus"));
 		Assert.Contains("Warning: Invalid TimeWarp period 0", Debug.messages);
 	}
+
+	// Resource rewards of one type are summed (a purchase's analytics), and a summary shows each item reward's count.
+	[Fact]
+	public void RewardsOfOneResourceAreSummedAndSummariesShowItemCounts()
+	{
+		List<RewardConfig> rewards = JsonConvert.DeserializeObject<List<RewardConfig>>(@"[
+			{ 'type': 'Resource', 'parameters': { 'resourceType': 'Premium', 'resourceAmount': '100' } },
+			{ 'type': 'Resource', 'parameters': { 'resourceType': 'Premium', 'resourceAmount': '50' } },
+			{ 'type': 'Item', 'parameters': { 'name': 'megaphone', 'count': 3 } }]");
+		Assert.Equal(new BigInteger(150), RewardHelper.GetAllResourceRewardAmounts(rewards)["Premium"]);
+		Assert.Equal("+100 Premium, +50 Premium, +3 megaphone", RewardHelper.SummarizeRewards(rewards));
+	}
 }
