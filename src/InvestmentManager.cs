@@ -144,8 +144,8 @@ public class InvestmentManager : MonoBehaviourSingleton<InvestmentManager>
 			for (int i = 1; i <= numFiles; i++) {
 				string fileNumber = i.ToString("D2");
 				string fileName = baseFileName + "_" + fileNumber;
-				// A file that fails to load is skipped, so every later coefficient shifts down a
-				// tier; tiers past the end are built by GetCostCoefficient.
+				// A file that fails to load leaves its slots null, so later coefficients keep their
+				// tiers; GetCostCoefficient builds the null ones.
 				List<BigInteger> batch = ConfigManager.instance.GetConfig<List<BigInteger>>("config/"+baseFileName, fileName);
 				if (batch != null)
 				{
@@ -154,6 +154,7 @@ public class InvestmentManager : MonoBehaviourSingleton<InvestmentManager>
 				else
 				{
 					Debug.LogError($"unable to load cost coefficient config file {fileName}");
+					costCoefficients.AddRange(new BigInteger[config.investmentCostCoefficientsPerFile]);
 				}
 
 				// One frame is given up per file so a long load is spread across frames.
