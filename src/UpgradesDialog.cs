@@ -103,8 +103,12 @@ public class UpgradesDialog : BaseDialog, IEnumeratorPopulate
 
     private void OnDestroy()
     {
-        // Cleared so the static instance does not point at a destroyed dialog.
-        instance = null;
+        // Cleared so the static instance does not point at a destroyed dialog; a duplicate leaves
+        // the first dialog's instance in place.
+        if (instance == this)
+        {
+            instance = null;
+        }
 
         UpgradeManager.instance.upgradePurchasedCallbacks -= OnPurchaseUpgradeSuccess;
         CandidateManager.instance.onAlignmentUpdatedCallbacks -= OnAlignmentUpdated;
@@ -126,7 +130,7 @@ public class UpgradesDialog : BaseDialog, IEnumeratorPopulate
     public IEnumerator Populate()
     {
         // Wait for these managers to be initialized first so that it doesn't rely on yield returns
-        while (!UpgradeManager.instance.initialized && !TraitsManager.instance.initialized && !EndorsementManager.instance.initialized)
+        while (!UpgradeManager.instance.initialized || !TraitsManager.instance.initialized || !EndorsementManager.instance.initialized)
         {
             yield return null;
         }
@@ -534,7 +538,7 @@ public class UpgradesDialog : BaseDialog, IEnumeratorPopulate
                 // Sometimes we encounter the value reference not being null but the item being a null set. This should
                 // not happen since a null pointer exception would've been thrown if we attempt to access the att
                 // directly, but that doesn't seem to be the case.
-                Destroy(gridItem);
+                Destroy(gridItem.gameObject);
             }
         }
 
