@@ -43,7 +43,12 @@ namespace Alvedex
 		{
 			int w = Screen.width, h = Screen.height;
 
-			// Before the first window closes the frame count is 0, so this divides 0 by 0.
+			// Nothing is drawn before the first window closes, as there is no reading yet.
+			if (m_lastFrameCount == 0)
+			{
+				return;
+			}
+
 			float msec = m_lastDeltaTime / m_lastFrameCount;
 			float ms = msec * 1000.0f;
 			float fps = 1.0f / msec;

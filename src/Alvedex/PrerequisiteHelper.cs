@@ -357,7 +357,7 @@ namespace Alvedex
 				switch(type)
 				{
 					// These types have fixed text and need no replacements.
-					case "start": case "end": case "disabled": case "platform": case "flag": case "timer": case "statValue": 
+					case "start": case "end": case "disabled": case "platform": case "counter": case "flag": case "timer": case "statValue": 
 						break;
 
 					case "hasUpgrade":
