@@ -117,6 +117,12 @@ public class MetaTests : GameTest
 
 		Restart();
 		Assert.Equal(clickBonus * 2, GameplayStatManager.instance.GetGameplayStatValue("click_bonus"));
+
+		// an item whose config sets no limit (0) applies its effects for each one held
+		ItemManager.instance.GetItemConfig("megaphone").limit = 0;
+		Earn("Premium", 30);
+		Buy("megaphone");
+		Assert.Equal(clickBonus * 3, GameplayStatManager.instance.GetGameplayStatValue("click_bonus"));
 	}
 
 	[Fact]
@@ -131,6 +137,14 @@ public class MetaTests : GameTest
 
 		Assert.Single(PlatformBindings.unlockedAchievements, id => id == "achievement_pick_a_side");
 		Assert.Single(Debug.messages, m => m.Contains("Unlocking pick_a_side"));
+
+		// retiring with more prestige than an int holds sends the prestige achievement
+		ResourceManager.instance.ModifyResource("Points", new BigInteger("10000000000000000000000000"));
+		Run(1);
+		Tap(Find<MoreDialog>(), "m_retireButton");
+		Player.Step();
+		Tap(Find<FancyConfirmDialog>(), "cancelButton");
+		Assert.Contains("achievement_social_media_star", PlatformBindings.unlockedAchievements);
 	}
 
 	[Fact]
