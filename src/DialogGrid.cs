@@ -176,6 +176,12 @@ public class DialogGrid : MonoBehaviour
 			{
 				dialogGridItem.gameObject.SetActive(true);
 			}
+
+			// brings back the graphics DisableOffScreenDialogs turned off
+			foreach (Graphic graphic in dialogGridItem.GetComponentsInChildren<Graphic>())
+			{
+				graphic.enabled = true;
+			}
 		}
 	}
 }

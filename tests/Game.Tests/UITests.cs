@@ -120,6 +120,20 @@ public class UITests : GameTest
 		}
 	}
 
+	// the web player turns off the graphics of the pages out of sight; turning them on again shows every page
+	[Fact]
+	public void WebPagesOutOfSightShowAgainWhenTurnedOn()
+	{
+		StartGame("web");
+		SkipTutorials();
+		Tap(Tab(1), "button");
+		Run(0.5f);
+		Graphic[] graphics = DialogGrid.instance.GetComponentsInChildren<DialogGridItem>().SelectMany(i => i.GetComponentsInChildren<Graphic>()).ToArray();
+		Assert.Contains(graphics, g => !g.enabled);
+		DialogGrid.instance.EnableOffScreenDialogs();
+		Assert.All(graphics, g => Assert.True(g.enabled));
+	}
+
 	[Fact]
 	public void SettingsDialogTogglesNumberFormatMusicAndEffects()
 	{
