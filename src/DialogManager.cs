@@ -282,11 +282,14 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
 
     /// <summary>
     /// Destroys every stacked dialog except the given one, empties the stack and then removes all
-    /// children of the container.
+    /// children of the container but the given dialog's root; the given dialog stays current if it was.
     /// </summary>
     public void ClearDialogStack(BaseDialog exception = null)
     {
-        m_currentDialog = null;
+        if (m_currentDialog != exception)
+        {
+            m_currentDialog = null;
+        }
         if (m_dialogStack != null)
         {
             foreach (BaseDialog dialog in m_dialogStack)
@@ -312,8 +315,17 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
             m_dialogStack.Clear();
         }
 
-        // clear all UI prefabs from panel
+        // clear all UI prefabs from panel; the kept dialog's root is set aside meanwhile
+        Transform keptRoot = exception != null ? exception.dialogRoot.transform : null;
+        if (keptRoot != null)
+        {
+            keptRoot.SetParent(null, false);
+        }
         GameObjectUtil.DestroyChildren(m_dialogContainer);
+        if (keptRoot != null)
+        {
+            keptRoot.SetParent(m_dialogContainer.transform, false);
+        }
     }
 
     /// <summary>

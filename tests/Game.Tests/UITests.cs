@@ -200,6 +200,17 @@ public class UITests : GameTest
 			Close(info);
 			Player.Step();
 		}
+
+		// clearing the stack but the help page keeps it open, and closing it then frees the screen
+		Tap(handler, "settingsButton");
+		Tap(handler, "helpButton");
+		help = Find<GameHelpDialog>();
+		DialogManager.instance.ClearDialogStack(help);
+		Player.Step();
+		Assert.False(Find<GameSettingsDialog>());
+		Close(help);
+		Player.Step();
+		Assert.False(DialogManager.instance.HasActiveDialog() || DialogManager.instance.transform.Find("m_dialogPanel").gameObject.activeSelf);
 	}
 
 	// (The inventory and trophies dialogs are MetaTests' item and trophy tests; confirms are the exit confirm below.)
