@@ -204,6 +204,7 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
                     else
                     {
                         Debug.LogWarning("Dialog resource was loaded but does not have a " + windowType.ToString() + " component.");
+                        Destroy(go);
                     }
                 }
             }
@@ -215,6 +216,12 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
         else
         {
             Debug.LogWarning("Dialog container is null.");
+        }
+
+        // a dialog that could not be shown leaves no backdrop without a dialog
+        if (dialog == null && m_currentDialog == null)
+        {
+            SetDialogPanelActive(false);
         }
 
         // detect quality settings
@@ -237,7 +244,8 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
         BaseDialog dialog = null;
 
         // store current window if we had one
-        if (m_currentDialog != null)
+        bool stacked = (m_currentDialog != null);
+        if (stacked)
         {
             m_dialogStack.Add(m_currentDialog);
 
@@ -249,8 +257,12 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
             m_currentDialog = null;
         }
 
-        // display new window
+        // display new window; if it cannot be shown, the stored one comes back
         dialog = DisplayDialog(windowType);
+        if (dialog == null && stacked)
+        {
+            UnstackDialog();
+        }
         return dialog;
     }
 
