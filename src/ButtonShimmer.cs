@@ -68,7 +68,7 @@ public class ButtonShimmer : MonoBehaviour
 	public void OnEnable()
 	{
 		StopCoroutine ("Initialize");
-		StartCoroutine (Initialize ());
+		StartCoroutine ("Initialize");
 	}
 
 	public void Update()
