@@ -115,9 +115,11 @@ public class CandidateDialog : BaseDialog
 
     private void OnDestroy()
     {
-        // Clears instance unconditionally, even if this object was a duplicate that never owned
-        // it.
-        instance = null;
+        // Only the dialog that is the instance clears it; a destroyed duplicate leaves it.
+        if (instance == this)
+        {
+            instance = null;
+        }
         IdleManager.instance.onStaffersClickCallbacks -= OnStaffersClick;
         CandidateManager.instance.onCandidateElectedCallbacks -= StartCandidateElectedSequence;
         CandidateManager.instance.onCandidateGettingReadyCallbacks -= StartCandidateGettingReadySequence;

@@ -45,9 +45,11 @@ public class InvestmentsDialog : BaseDialog, IEnumeratorPopulate
 
     private void OnDestroy()
     {
-        // Clears the static reference on destroy, which also happens when a non-primary duplicate
-        // is destroyed.
-        instance = null;
+        // Only the dialog that is the instance clears it; a destroyed duplicate leaves it.
+        if (instance == this)
+        {
+            instance = null;
+        }
     }
 
     public override void OnUnstack(bool refreshDialog = false)
