@@ -61,7 +61,7 @@ public class GameHelpManager : MonoBehaviourSingleton<GameHelpManager> {
 		string firstPageName = string.Empty;
 		if (m_config != null && m_config.pages != null) {
 			// for preventing null or out of index errors from the UI
-			if (m_config.pages.Count > 1) {
+			if (m_config.pages.Count > 0) {
 				firstPageName = m_config.pages[0];
 			}
 		}
