@@ -37,8 +37,7 @@ public class Gradient : BaseMeshEffect
 			}
 		}
 
-		// A mesh of zero height makes this zero, so the divide below gives a non-finite blend
-		// factor.
+		// A mesh of zero height makes this zero; it then takes bottomColor.
 		float uiElementHeight = topY - bottomY;
 		UIVertex vertex = new UIVertex();
 		for (int i = 0; i < helper.currentVertCount; i++)
@@ -46,7 +45,7 @@ public class Gradient : BaseMeshEffect
 			helper.PopulateUIVertex(ref vertex, i);
 			// Blend factor is the vertex's height in the range: y=15 in a 0 to 20 range gives 0.75
 			// toward topColor.
-			vertex.color = Color32.Lerp(bottomColor, topColor, (vertex.position.y - bottomY) / uiElementHeight);
+			vertex.color = Color32.Lerp(bottomColor, topColor, uiElementHeight > 0f ? (vertex.position.y - bottomY) / uiElementHeight : 0f);
 			helper.SetUIVertex(vertex, i);
 		}
 	}
