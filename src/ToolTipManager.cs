@@ -92,9 +92,8 @@ public class ToolTipManager : MonoBehaviourSingleton<ToolTipManager> {
     // tooltips.
     public void ShowToolTip(GameObject sourceGO, string tooltip, ToolTipAlignment alignment) {
         // hide any other tooltip that is active.
-        StopCoroutine("InternalShowToolTip");
-        // StopCoroutine by name only stops coroutines started by name, so this call does not
-        // cancel the instance started here with an IEnumerator.
+        // InternalShowToolTip is this manager's only coroutine.
+        StopAllCoroutines();
         StartCoroutine(InternalShowToolTip(sourceGO, tooltip, alignment));
     }
     
