@@ -351,8 +351,8 @@ public class BasicFTUE : BaseFTUE
 	{
 		get
 		{
-			// This is a strict comparison, so 16 clicks are needed when TAP_CANDIDATE_COUNT is 15.
-			return UserManager.instance.GetSavedStatAllValue ("clicks") > TAP_CANDIDATE_COUNT;
+			// The count shown in the tutorial's dialog is enough.
+			return UserManager.instance.GetSavedStatAllValue ("clicks") >= TAP_CANDIDATE_COUNT;
 		}
 	}
 
