@@ -405,6 +405,10 @@ public class InvestmentGridItem : MonoBehaviour {
 		if (investmentRankLabel != null) {
 			investmentRankLabel.text = "RANK " + currentRank;
 		}
+		// The bar is optional, as Populate and the refresh treat it.
+		if (investmentRankProgressBar == null) {
+			return;
+		}
 
 		if (currentRank >= InvestmentManager.instance.GetMaxRank(investmentConfig)) {
 			// At max rank the bar is filled to its maximum.
