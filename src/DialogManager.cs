@@ -204,6 +204,7 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
                     else
                     {
                         Debug.LogWarning("Dialog resource was loaded but does not have a " + windowType.ToString() + " component.");
+                        Destroy(go);
                     }
                 }
             }
@@ -215,6 +216,12 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
         else
         {
             Debug.LogWarning("Dialog container is null.");
+        }
+
+        // a dialog that could not be shown leaves no backdrop without a dialog
+        if (dialog == null && m_currentDialog == null)
+        {
+            SetDialogPanelActive(false);
         }
 
         // detect quality settings
@@ -237,7 +244,8 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
         BaseDialog dialog = null;
 
         // store current window if we had one
-        if (m_currentDialog != null)
+        bool stacked = (m_currentDialog != null);
+        if (stacked)
         {
             m_dialogStack.Add(m_currentDialog);
 
@@ -249,8 +257,12 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
             m_currentDialog = null;
         }
 
-        // display new window
+        // display new window; if it cannot be shown, the stored one comes back
         dialog = DisplayDialog(windowType);
+        if (dialog == null && stacked)
+        {
+            UnstackDialog();
+        }
         return dialog;
     }
 
@@ -282,11 +294,14 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
 
     /// <summary>
     /// Destroys every stacked dialog except the given one, empties the stack and then removes all
-    /// children of the container.
+    /// children of the container but the given dialog's root; the given dialog stays current if it was.
     /// </summary>
     public void ClearDialogStack(BaseDialog exception = null)
     {
-        m_currentDialog = null;
+        if (m_currentDialog != exception)
+        {
+            m_currentDialog = null;
+        }
         if (m_dialogStack != null)
         {
             foreach (BaseDialog dialog in m_dialogStack)
@@ -312,8 +327,17 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>
             m_dialogStack.Clear();
         }
 
-        // clear all UI prefabs from panel
+        // clear all UI prefabs from panel; the kept dialog's root is set aside meanwhile
+        Transform keptRoot = exception != null ? exception.dialogRoot.transform : null;
+        if (keptRoot != null)
+        {
+            keptRoot.SetParent(null, false);
+        }
         GameObjectUtil.DestroyChildren(m_dialogContainer);
+        if (keptRoot != null)
+        {
+            keptRoot.SetParent(m_dialogContainer.transform, false);
+        }
     }
 
     /// <summary>

@@ -120,6 +120,20 @@ public class UITests : GameTest
 		}
 	}
 
+	// the web player turns off the graphics of the pages out of sight; turning them on again shows every page
+	[Fact]
+	public void WebPagesOutOfSightShowAgainWhenTurnedOn()
+	{
+		StartGame("web");
+		SkipTutorials();
+		Tap(Tab(1), "button");
+		Run(0.5f);
+		Graphic[] graphics = DialogGrid.instance.GetComponentsInChildren<DialogGridItem>().SelectMany(i => i.GetComponentsInChildren<Graphic>()).ToArray();
+		Assert.Contains(graphics, g => !g.enabled);
+		DialogGrid.instance.EnableOffScreenDialogs();
+		Assert.All(graphics, g => Assert.True(g.enabled));
+	}
+
 	[Fact]
 	public void SettingsDialogTogglesNumberFormatMusicAndEffects()
 	{
@@ -186,6 +200,17 @@ public class UITests : GameTest
 			Close(info);
 			Player.Step();
 		}
+
+		// clearing the stack but the help page keeps it open, and closing it then frees the screen
+		Tap(handler, "settingsButton");
+		Tap(handler, "helpButton");
+		help = Find<GameHelpDialog>();
+		DialogManager.instance.ClearDialogStack(help);
+		Player.Step();
+		Assert.False(Find<GameSettingsDialog>());
+		Close(help);
+		Player.Step();
+		Assert.False(DialogManager.instance.HasActiveDialog() || DialogManager.instance.transform.Find("m_dialogPanel").gameObject.activeSelf);
 	}
 
 	// (The inventory and trophies dialogs are MetaTests' item and trophy tests; confirms are the exit confirm below.)
