@@ -229,8 +229,9 @@ public class KongregateManager : MonoBehaviourSingleton<KongregateManager>
                 }
                 else
                 {
-                    // On timeout the user fields keep whatever values they had, and initialization
-                    // still completes.
+                    // On timeout the user is unknown, so the player counts as a guest, and
+                    // initialization still completes.
+                    isGuest = true;
                     Debug.LogError("Kongregate API connection timed out after waiting for " + timeoutPeriod.ToString() + " seconds.");
                 }
             }
@@ -239,6 +240,10 @@ public class KongregateManager : MonoBehaviourSingleton<KongregateManager>
             initialized = true;
             initializing = false;
             SetDirty();
+
+            // Auth changes during initialization were ignored, so the user read above may be owed
+            // the bonus.
+            TryGrantLoginBonusItem();
         }
         yield return null;
     }
@@ -339,7 +344,7 @@ public class KongregateManager : MonoBehaviourSingleton<KongregateManager>
     private void OnGameAuthChanged()
     {
         // Auth changes before Initialize finishes are ignored. Initialize reads the user itself
-        // once the SDK is ready.
+        // once the SDK is ready, and tries the bonus grant.
         if (initialized)
         {
             var kongregate = KongregateAPI.GetAPI();
@@ -452,8 +457,8 @@ public class KongregateManager : MonoBehaviourSingleton<KongregateManager>
         bool granted = false;
 
         // Both managers must be initialized, and guests never get the bonus. Holding the item
-        // already blocks a second grant. Both ItemManager.Initialize and auth changes call this,
-        // so whichever comes last makes the grant.
+        // already blocks a second grant. ItemManager.Initialize, this Initialize and auth changes
+        // call this, so whichever comes last makes the grant.
         if (initialized &&
             MonoBehaviourSingleton<ItemManager>.instance.initialized &&
             !isGuest &&

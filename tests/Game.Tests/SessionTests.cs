@@ -169,6 +169,25 @@ public class SessionTests : GameTest
 	}
 
 	[Fact]
+	public void LoginBonusGoesOnlyToAPlayerKongregateSignedIn()
+	{
+		KongregateAPI.reachable = false;
+		StartGame("android");
+		SkipTutorials();
+		KongregateManager kongregate = KongregateManager.instance;
+		Assert.True(kongregate.timedOut);
+		Assert.Equal(0, ItemManager.instance.GetItemCount("kongregate_login_bonus"));
+
+		// Kongregate starts again once it can be reached, and the player signs in before it is ready
+		KongregateAPI.reachable = true;
+		kongregate.Reset();
+		kongregate.StartCoroutine(kongregate.Initialize());
+		Tap(Object.FindObjectOfType<MoreDialog>(), "m_kongregateButton");
+		RunUntil(() => kongregate.initialized, "Kongregate did not start");
+		Assert.Equal(1, ItemManager.instance.GetItemCount("kongregate_login_bonus"));
+	}
+
+	[Fact]
 	public void WithKongregateDownTheSignedInPlayerKeepsTheirProgress()
 	{
 		StartGame();
