@@ -421,9 +421,8 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
 	}
 
     /// <summary>
-    /// Log in with the custom id and retry retryable errors. The wait loop ends when playFabId
-    /// becomes non-empty, so if a playFabId is still set from an earlier login, the loop does not
-    /// wait for this call's result.
+    /// Log in with the custom id and retry retryable errors. playFabId is cleared first, so the
+    /// wait loop ends on this call's result.
     /// </summary>
     public IEnumerator LoginWithCustomId(string customId, bool createAccount = true)
     {
@@ -434,14 +433,13 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
 
         if (initialized)
         {
-            // A second concurrent login stops all coroutines on this object, which also aborts the
-            // login already in progress.
             if (!isLoginRequestPending)
             {
                 isLoginRequestPending = true;
 
                 authContext = AuthContext.CustomId;
                 this.customId = customId;
+                playFabId = null;
 
                 SetDirty();
 
@@ -480,7 +478,6 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
             else
             {
                 Debug.LogError("Login request is already pending.");
-                StopAllCoroutines();
                 yield return null;
             }
         }
@@ -508,6 +505,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
                 isLoginRequestPending = true;
 
                 authContext = AuthContext.Kongregate;
+                playFabId = null;
 
                 loginAttempt = 0;
                 do
@@ -545,7 +543,6 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
             else
             {
                 Debug.LogError("Login request is already pending.");
-                StopAllCoroutines();
                 yield return null;
             }
         }
@@ -1003,10 +1000,6 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
         SetDirty();
     }
 
-    /// <summary>
-    /// The wait ends when userData is non-null, so a repeat call after a successful load sees the
-    /// earlier data and stops waiting without a new result.
-    /// </summary>
     public IEnumerator GetUserData()
     {
         if (!PlatformUtil.isEditor)
@@ -1019,6 +1012,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
             if (!isGetUserDataRequestPending)
             {
                 isGetUserDataRequestPending = true;
+                userData = null;
 
                 getUserDataAttempt = 0;
                 do

@@ -188,6 +188,27 @@ public class SessionTests : GameTest
 	}
 
 	[Fact]
+	public void PlayFabRequestsMadeAgainWaitForTheirOwnAnswers()
+	{
+		StartGame();
+		SkipTutorials();
+		BuyFirstInvestment();
+		Run(6);
+		PlayFabManager playFab = PlayFabManager.instance;
+		playFab.StartCoroutine(playFab.GetUserData());
+		RunUntil(() => !playFab.isGetUserDataRequestPending, "the user data did not load");
+		Assert.Equal(SavedUser().Value, playFab.userData["user"].Value);
+
+		// another player's login, and a second one while it is pending, which is refused
+		string first = playFab.playFabId;
+		playFab.StartCoroutine(playFab.LoginWithCustomId("another-device"));
+		playFab.StartCoroutine(playFab.LoginWithCustomId("another-device"));
+		RunUntil(() => !playFab.isLoginRequestPending, "the first login did not finish");
+		Assert.NotEqual(first, playFab.playFabId);
+		Assert.True(playFab.newlyCreated);
+	}
+
+	[Fact]
 	public void WithKongregateDownTheSignedInPlayerKeepsTheirProgress()
 	{
 		StartGame();
