@@ -896,18 +896,27 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
         RunCloudScriptRequest request = new RunCloudScriptRequest();
         request.ActionId = actionId;
         request.Params = parameters;
-        PlayFabClientAPI.RunCloudScript(request, (RunCloudScriptResult result) => OnRunCloudScriptResult(result, successCallback), (PlayFabError error) => OnRunCloudScriptError(error, errorCallback));
+        PlayFabClientAPI.RunCloudScript(request, (RunCloudScriptResult result) => OnRunCloudScriptResult(result, successCallback, errorCallback), (PlayFabError error) => OnRunCloudScriptError(error, errorCallback));
     }
 
     /// <summary>
     /// The encoded results are expected to be a JSON object; the assertion and the deserializer run
-    /// before the success callback, so a malformed payload stops before the callback is reached.
+    /// before the success callback, so a missing or malformed payload goes to the error callback.
     /// </summary>
-    void OnRunCloudScriptResult(RunCloudScriptResult result, UnityEngine.Events.UnityAction<Dictionary<string, object>> successCallback)
+    void OnRunCloudScriptResult(RunCloudScriptResult result, UnityEngine.Events.UnityAction<Dictionary<string, object>> successCallback, UnityEngine.Events.UnityAction<PlayFabError> errorCallback)
     {
-        UUnitAssert.NotNull(result.ResultsEncoded, null);
+        Dictionary<string, object> deserializedResultsEncoded;
+        try
+        {
+            UUnitAssert.NotNull(result.ResultsEncoded, null);
 
-        Dictionary<string, object> deserializedResultsEncoded = JsonConvert.DeserializeObject<Dictionary<string, object>>(result.ResultsEncoded);
+            deserializedResultsEncoded = JsonConvert.DeserializeObject<Dictionary<string, object>>(result.ResultsEncoded);
+        }
+        catch (Exception e)
+        {
+            OnRunCloudScriptError(new PlayFabError { Error = PlayFabErrorCode.ServiceUnavailable, ErrorMessage = e.Message }, errorCallback);
+            return;
+        }
         if (successCallback != null)
 		{
             successCallback(deserializedResultsEncoded);
@@ -926,7 +935,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
 
     /// <summary>
     /// Zero is the "not yet received" marker, so it is cleared before the first request. A response
-    /// that lacks serverTime, or carries 0, leaves the wait loop polling with no timeout.
+    /// with no usable serverTime ends the attempt as an error.
     /// </summary>
     public IEnumerator GetServerTime()
     {
@@ -984,10 +993,20 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
             object timeObject = null;
             if (result.TryGetValue("serverTime", out timeObject))
             {
-                // Convert.ToInt32 accepts the boxed long or double Json.NET produces, and throws
-                // if the value is outside the int range.
-                serverTime = Convert.ToInt32(timeObject);
+                // Convert.ToInt32 accepts the boxed long or double Json.NET produces; a value
+                // outside the int range leaves serverTime at 0.
+                try
+                {
+                    serverTime = Convert.ToInt32(timeObject);
+                }
+                catch (OverflowException)
+                {
+                }
             }
+        }
+        if (serverTime == 0)
+        {
+            getServerTimeError = new PlayFabError { Error = PlayFabErrorCode.ServiceUnavailable, ErrorMessage = "The result holds no server time." };
         }
         SetDirty();
     }
