@@ -581,9 +581,8 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
     }
 
     /// <summary>
-    /// Link retries wait until authContext becomes Kongregate. If the player is already in the
-    /// Kongregate context, the wait ends at once, and success is reported even when the link call
-    /// has not yet answered.
+    /// Each attempt waits for its own answer, so success is reported only once the link call has
+    /// answered, even when the player is already in the Kongregate context.
     /// </summary>
     public IEnumerator LinkKongregate(string kongregateId, string authTicket, UnityEngine.Events.UnityAction successCallback = null, UnityEngine.Events.UnityAction<PlayFabError> errorCallback = null)
     {
@@ -615,9 +614,10 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
                     request.KongregateId = kongregateId;
                     request.AuthTicket = authTicket;
                     
-                    PlayFabClientAPI.LinkKongregate(request, OnLinkKongregateResult, OnLinkError);
+                    bool linked = false;
+                    PlayFabClientAPI.LinkKongregate(request, (LinkKongregateAccountResult result) => { linked = true; OnLinkKongregateResult(result); }, OnLinkError);
                     
-                    while (authContext != AuthContext.Kongregate && linkError == null)
+                    while (!linked && linkError == null)
                     {
                         yield return null;
                     }
@@ -677,8 +677,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
     }
 
     /// <summary>
-    /// Completion is detected by this.customId being cleared, not by the parameter. If no custom id
-    /// is held, the wait ends immediately.
+    /// Each attempt waits for its own answer, also when no custom id is held.
     /// </summary>
     public IEnumerator UnlinkCustomId(string customId = null)
     {
@@ -709,9 +708,10 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
                     UnlinkCustomIDRequest request = new UnlinkCustomIDRequest();
                     request.CustomId = customId;
 
-                    PlayFabClientAPI.UnlinkCustomID(request, OnUnlinkCustomIdResult, OnUnlinkError);
+                    bool unlinked = false;
+                    PlayFabClientAPI.UnlinkCustomID(request, (UnlinkCustomIDResult result) => { unlinked = true; OnUnlinkCustomIdResult(result); }, OnUnlinkError);
 
-                    while (!string.IsNullOrEmpty(this.customId) && unlinkError == null)
+                    while (!unlinked && unlinkError == null)
                     {
                         yield return null;
                     }
@@ -754,9 +754,8 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
     }
 
     /// <summary>
-    /// Unlike the other requests, this does not check initialized. Because it waits for titleData
-    /// to be non-null, data from an earlier fetch makes later calls return without waiting; Reset
-    /// clears it.
+    /// Unlike the other requests, this does not check initialized. titleData is cleared first, so
+    /// the wait is for this call's result.
     /// </summary>
     public IEnumerator GetTitleData()
     {
@@ -768,6 +767,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
         if (!isGetTitleDataRequestPending)
         {
             isGetTitleDataRequestPending = true;
+            titleData = null;
 
             getTitleDataAttempt = 0;
             do
@@ -817,10 +817,6 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
         SetDirty();
     }
 
-    /// <summary>
-    /// The wait ends when cloudScriptUrl is non-empty, so a URL kept from an earlier fetch ends the
-    /// wait for a new request at once.
-    /// </summary>
     public IEnumerator GetCloudScriptUrl()
     {
         if (!PlatformUtil.isEditor)
@@ -833,6 +829,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
             if (!isGetCloudScriptUrlRequestPending)
             {
                 isGetCloudScriptUrlRequestPending = true;
+                cloudScriptUrl = null;
 
                 getCloudScriptUrlAttempt = 0;
                 do
