@@ -73,7 +73,7 @@ public class KongregateProductTypeConverter : TypeConverter{
 				identifier = dict["identifier"] as string,
 				image_url = dict["image_url"] as string,
 				price = Convert.ToInt32(dict["price"]),
-				tags = dict["tags"] as List<string>
+				tags = dict["tags"] is JArray ? ((JArray)dict["tags"]).ToObject<List<string>>() : dict["tags"] as List<string>
 			};
 
 			return product;
@@ -147,8 +147,10 @@ public class KongregateKredsManager : MonoBehaviourSingleton<KongregateKredsMana
 		if(!PlatformUtil.isEditor
 			|| (PlatformUtil.isEditor && !MonoBehaviourSingleton<KongregateManager>.instance.isGuest))
 			MonoBehaviourSingleton<PlayFabManager>.instance.RunCloudScript("getWebProducts", GetCloudScriptParameters(), OnRequestProductDataResult, OnRequestProductDataError);
-		else
+		else {
 			productListReceivedEvent(new List<KongregateProduct>());
+			m_KongProductsReceived = true;
+		}
 	}
 
 	private void OnRequestProductDataResult(Dictionary<string, object> results){
