@@ -421,9 +421,8 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
 	}
 
     /// <summary>
-    /// Log in with the custom id and retry retryable errors. The wait loop ends when playFabId
-    /// becomes non-empty, so if a playFabId is still set from an earlier login, the loop does not
-    /// wait for this call's result.
+    /// Log in with the custom id and retry retryable errors. playFabId is cleared first, so the
+    /// wait loop ends on this call's result.
     /// </summary>
     public IEnumerator LoginWithCustomId(string customId, bool createAccount = true)
     {
@@ -434,14 +433,13 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
 
         if (initialized)
         {
-            // A second concurrent login stops all coroutines on this object, which also aborts the
-            // login already in progress.
             if (!isLoginRequestPending)
             {
                 isLoginRequestPending = true;
 
                 authContext = AuthContext.CustomId;
                 this.customId = customId;
+                playFabId = null;
 
                 SetDirty();
 
@@ -480,7 +478,6 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
             else
             {
                 Debug.LogError("Login request is already pending.");
-                StopAllCoroutines();
                 yield return null;
             }
         }
@@ -508,6 +505,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
                 isLoginRequestPending = true;
 
                 authContext = AuthContext.Kongregate;
+                playFabId = null;
 
                 loginAttempt = 0;
                 do
@@ -545,7 +543,6 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
             else
             {
                 Debug.LogError("Login request is already pending.");
-                StopAllCoroutines();
                 yield return null;
             }
         }
@@ -584,9 +581,8 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
     }
 
     /// <summary>
-    /// Link retries wait until authContext becomes Kongregate. If the player is already in the
-    /// Kongregate context, the wait ends at once, and success is reported even when the link call
-    /// has not yet answered.
+    /// Each attempt waits for its own answer, so success is reported only once the link call has
+    /// answered, even when the player is already in the Kongregate context.
     /// </summary>
     public IEnumerator LinkKongregate(string kongregateId, string authTicket, UnityEngine.Events.UnityAction successCallback = null, UnityEngine.Events.UnityAction<PlayFabError> errorCallback = null)
     {
@@ -618,9 +614,10 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
                     request.KongregateId = kongregateId;
                     request.AuthTicket = authTicket;
                     
-                    PlayFabClientAPI.LinkKongregate(request, OnLinkKongregateResult, OnLinkError);
+                    bool linked = false;
+                    PlayFabClientAPI.LinkKongregate(request, (LinkKongregateAccountResult result) => { linked = true; OnLinkKongregateResult(result); }, OnLinkError);
                     
-                    while (authContext != AuthContext.Kongregate && linkError == null)
+                    while (!linked && linkError == null)
                     {
                         yield return null;
                     }
@@ -680,8 +677,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
     }
 
     /// <summary>
-    /// Completion is detected by this.customId being cleared, not by the parameter. If no custom id
-    /// is held, the wait ends immediately.
+    /// Each attempt waits for its own answer, also when no custom id is held.
     /// </summary>
     public IEnumerator UnlinkCustomId(string customId = null)
     {
@@ -712,9 +708,10 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
                     UnlinkCustomIDRequest request = new UnlinkCustomIDRequest();
                     request.CustomId = customId;
 
-                    PlayFabClientAPI.UnlinkCustomID(request, OnUnlinkCustomIdResult, OnUnlinkError);
+                    bool unlinked = false;
+                    PlayFabClientAPI.UnlinkCustomID(request, (UnlinkCustomIDResult result) => { unlinked = true; OnUnlinkCustomIdResult(result); }, OnUnlinkError);
 
-                    while (!string.IsNullOrEmpty(this.customId) && unlinkError == null)
+                    while (!unlinked && unlinkError == null)
                     {
                         yield return null;
                     }
@@ -757,9 +754,8 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
     }
 
     /// <summary>
-    /// Unlike the other requests, this does not check initialized. Because it waits for titleData
-    /// to be non-null, data from an earlier fetch makes later calls return without waiting; Reset
-    /// clears it.
+    /// Unlike the other requests, this does not check initialized. titleData is cleared first, so
+    /// the wait is for this call's result.
     /// </summary>
     public IEnumerator GetTitleData()
     {
@@ -771,6 +767,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
         if (!isGetTitleDataRequestPending)
         {
             isGetTitleDataRequestPending = true;
+            titleData = null;
 
             getTitleDataAttempt = 0;
             do
@@ -820,10 +817,6 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
         SetDirty();
     }
 
-    /// <summary>
-    /// The wait ends when cloudScriptUrl is non-empty, so a URL kept from an earlier fetch ends the
-    /// wait for a new request at once.
-    /// </summary>
     public IEnumerator GetCloudScriptUrl()
     {
         if (!PlatformUtil.isEditor)
@@ -836,6 +829,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
             if (!isGetCloudScriptUrlRequestPending)
             {
                 isGetCloudScriptUrlRequestPending = true;
+                cloudScriptUrl = null;
 
                 getCloudScriptUrlAttempt = 0;
                 do
@@ -899,18 +893,27 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
         RunCloudScriptRequest request = new RunCloudScriptRequest();
         request.ActionId = actionId;
         request.Params = parameters;
-        PlayFabClientAPI.RunCloudScript(request, (RunCloudScriptResult result) => OnRunCloudScriptResult(result, successCallback), (PlayFabError error) => OnRunCloudScriptError(error, errorCallback));
+        PlayFabClientAPI.RunCloudScript(request, (RunCloudScriptResult result) => OnRunCloudScriptResult(result, successCallback, errorCallback), (PlayFabError error) => OnRunCloudScriptError(error, errorCallback));
     }
 
     /// <summary>
     /// The encoded results are expected to be a JSON object; the assertion and the deserializer run
-    /// before the success callback, so a malformed payload stops before the callback is reached.
+    /// before the success callback, so a missing or malformed payload goes to the error callback.
     /// </summary>
-    void OnRunCloudScriptResult(RunCloudScriptResult result, UnityEngine.Events.UnityAction<Dictionary<string, object>> successCallback)
+    void OnRunCloudScriptResult(RunCloudScriptResult result, UnityEngine.Events.UnityAction<Dictionary<string, object>> successCallback, UnityEngine.Events.UnityAction<PlayFabError> errorCallback)
     {
-        UUnitAssert.NotNull(result.ResultsEncoded, null);
+        Dictionary<string, object> deserializedResultsEncoded;
+        try
+        {
+            UUnitAssert.NotNull(result.ResultsEncoded, null);
 
-        Dictionary<string, object> deserializedResultsEncoded = JsonConvert.DeserializeObject<Dictionary<string, object>>(result.ResultsEncoded);
+            deserializedResultsEncoded = JsonConvert.DeserializeObject<Dictionary<string, object>>(result.ResultsEncoded);
+        }
+        catch (Exception e)
+        {
+            OnRunCloudScriptError(new PlayFabError { Error = PlayFabErrorCode.ServiceUnavailable, ErrorMessage = e.Message }, errorCallback);
+            return;
+        }
         if (successCallback != null)
 		{
             successCallback(deserializedResultsEncoded);
@@ -929,7 +932,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
 
     /// <summary>
     /// Zero is the "not yet received" marker, so it is cleared before the first request. A response
-    /// that lacks serverTime, or carries 0, leaves the wait loop polling with no timeout.
+    /// with no usable serverTime ends the attempt as an error.
     /// </summary>
     public IEnumerator GetServerTime()
     {
@@ -987,10 +990,20 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
             object timeObject = null;
             if (result.TryGetValue("serverTime", out timeObject))
             {
-                // Convert.ToInt32 accepts the boxed long or double Json.NET produces, and throws
-                // if the value is outside the int range.
-                serverTime = Convert.ToInt32(timeObject);
+                // Convert.ToInt32 accepts the boxed long or double Json.NET produces; a value
+                // outside the int range leaves serverTime at 0.
+                try
+                {
+                    serverTime = Convert.ToInt32(timeObject);
+                }
+                catch (OverflowException)
+                {
+                }
             }
+        }
+        if (serverTime == 0)
+        {
+            getServerTimeError = new PlayFabError { Error = PlayFabErrorCode.ServiceUnavailable, ErrorMessage = "The result holds no server time." };
         }
         SetDirty();
     }
@@ -1003,10 +1016,6 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
         SetDirty();
     }
 
-    /// <summary>
-    /// The wait ends when userData is non-null, so a repeat call after a successful load sees the
-    /// earlier data and stops waiting without a new result.
-    /// </summary>
     public IEnumerator GetUserData()
     {
         if (!PlatformUtil.isEditor)
@@ -1019,6 +1028,7 @@ public class PlayFabManager : MonoBehaviourSingleton<PlayFabManager>
             if (!isGetUserDataRequestPending)
             {
                 isGetUserDataRequestPending = true;
+                userData = null;
 
                 getUserDataAttempt = 0;
                 do

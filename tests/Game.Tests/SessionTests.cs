@@ -169,6 +169,46 @@ public class SessionTests : GameTest
 	}
 
 	[Fact]
+	public void LoginBonusGoesOnlyToAPlayerKongregateSignedIn()
+	{
+		KongregateAPI.reachable = false;
+		StartGame("android");
+		SkipTutorials();
+		KongregateManager kongregate = KongregateManager.instance;
+		Assert.True(kongregate.timedOut);
+		Assert.Equal(0, ItemManager.instance.GetItemCount("kongregate_login_bonus"));
+
+		// Kongregate starts again once it can be reached, and the player signs in before it is ready
+		KongregateAPI.reachable = true;
+		kongregate.Reset();
+		kongregate.StartCoroutine(kongregate.Initialize());
+		Tap(Object.FindObjectOfType<MoreDialog>(), "m_kongregateButton");
+		RunUntil(() => kongregate.initialized, "Kongregate did not start");
+		Assert.Equal(1, ItemManager.instance.GetItemCount("kongregate_login_bonus"));
+	}
+
+	[Fact]
+	public void PlayFabRequestsMadeAgainWaitForTheirOwnAnswers()
+	{
+		StartGame();
+		SkipTutorials();
+		BuyFirstInvestment();
+		Run(6);
+		PlayFabManager playFab = PlayFabManager.instance;
+		playFab.StartCoroutine(playFab.GetUserData());
+		RunUntil(() => !playFab.isGetUserDataRequestPending, "the user data did not load");
+		Assert.Equal(SavedUser().Value, playFab.userData["user"].Value);
+
+		// another player's login, and a second one while it is pending, which is refused
+		string first = playFab.playFabId;
+		playFab.StartCoroutine(playFab.LoginWithCustomId("another-device"));
+		playFab.StartCoroutine(playFab.LoginWithCustomId("another-device"));
+		RunUntil(() => !playFab.isLoginRequestPending, "the first login did not finish");
+		Assert.NotEqual(first, playFab.playFabId);
+		Assert.True(playFab.newlyCreated);
+	}
+
+	[Fact]
 	public void WithKongregateDownTheSignedInPlayerKeepsTheirProgress()
 	{
 		StartGame();
