@@ -134,7 +134,6 @@ public class AssetBundleManager : MonoBehaviourSingleton<AssetBundleManager>
 			FinishInit();
 		}
 		
-		m_initializing = false;
 		yield return null;
 	}
 	
@@ -145,6 +144,7 @@ public class AssetBundleManager : MonoBehaviourSingleton<AssetBundleManager>
 	private void FinishInit()
 	{
 		m_initialized = true;
+		m_initializing = false;
 			
 		// look for callbacks while initialize was still in process
 		foreach(UnityAction act in m_initCallbacks)
@@ -355,8 +355,8 @@ public class AssetBundleManager : MonoBehaviourSingleton<AssetBundleManager>
 		// remove extension and lowercase
 		path = FormatAssetName(path);
 		// Manifest keys are lowercased file names without extension, so the path is compared by
-		// file name only.
-		return assetManifest.ContainsKey(Path.GetFileName(path));
+		// file name only, its extension dropped.
+		return assetManifest.ContainsKey(Path.GetFileNameWithoutExtension(path));
 	}
 		
 	public UnityEngine.Object GetResource(string path)

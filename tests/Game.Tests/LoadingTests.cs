@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Kongregate.Api.Analytics;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -53,7 +54,11 @@ public class LoadingTests : GameTest, IDisposable
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
 		Player.Boot();
 		RunUntil(() => GameObject.Find("SceneLoader") != null && Texts(SceneLoader()).Any(t => t.EndsWith("%")), "the loading screen shows the download");
+		// a second Init while the data bundles load (as a GameManager's Start makes) waits for the same load
+		AssetBundleManager.instance.Init();
 		RunUntil(() => GameManager.IsReady() && AssetBundleManager.instance.BackgroundDLCComplete, "the game starts with its bundles");
+		Run(3);
+		Assert.Single(AnalyticsServices.events, e => e.name == "loading_ends" && (string)e.fields["loading_type"] == "asset_download_complete");
 		Assert.False(SceneLoader().activeSelf);
 		Assert.True(AssetBundleManager.instance.GameDataInitialized);
 
