@@ -61,6 +61,7 @@ public class AudioManager : MonoBehaviourSingleton<AudioManager>
 		if (config != null)
 		{
 			m_audioClipConfigsByName.Clear();
+			m_audioClipsByName.Clear();
 			m_audioClipResourceByName.Clear();
 				
 			float lastYieldTime = Time.realtimeSinceStartup;

@@ -431,6 +431,12 @@ public class UITests : GameTest
 			Run(0.2f);
 		}
 		Assert.Equal(sources, AudioManager.instance.GetComponents<AudioSource>().Length);
+
+		// audio loaded again (its Initialize run once more): every sound still plays
+		AudioManager.instance.StartCoroutine(AudioManager.instance.Initialize());
+		Run(1);
+		Tap(Tab(1), "button");
+		Assert.Contains(AudioManager.instance.GetComponents<AudioSource>(), a => a.isPlaying && a.clip.name == "sfx_screen_slide");
 	}
 
 	// An announcement pauses the game through TimeScaleManager under its own id; the newest id wins, and
