@@ -49,8 +49,8 @@ public class IAPManager : MonoBehaviourSingleton<IAPManager>
 
 			RequestProductData();
 
-			// Initialization finishes only when the product request succeeds or all retries fail;
-			// both paths set initialized.
+			// Initialization finishes when the product request succeeds, all retries fail or the
+			// config lists no bundles; each path sets initialized.
 			while (!initialized)
 			{
 				yield return new WaitForSeconds(0.2f);
@@ -84,6 +84,11 @@ public class IAPManager : MonoBehaviourSingleton<IAPManager>
 			// Started on every request attempt, so a retry starts another waiter and
 			// ActivateBundles(true) may run more than once.
 			StartCoroutine(WaitForApplicationInstallData());
+		}
+		else
+		{
+			// no bundles to request: initialize with no product list
+			initialized = true;
 		}
 	}
 
