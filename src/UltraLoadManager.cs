@@ -104,9 +104,9 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
 		// the loader widget shown.
 		m_frameQueued++;
 
-		// These two scenes take one fewer step of the progress bar. The decrement repeats on every
-		// call until NotifySceneReady resets the count to 2.
-		if( sceneName.Equals( "user_city" ) || sceneName.Equals( "level_editor" ) )
+		// These two scenes take one fewer step of the progress bar. Further calls before
+		// NotifySceneReady resets the count to 2 take it no lower than one step.
+		if( ( sceneName.Equals( "user_city" ) || sceneName.Equals( "level_editor" ) ) && ( m_loadingSteps > 1 ) )
 		{
 			m_loadingSteps--;
 		}

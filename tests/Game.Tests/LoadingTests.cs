@@ -94,6 +94,15 @@ public class LoadingTests : GameTest, IDisposable
 		Player.Step();
 		Assert.False(SceneLoader().activeSelf);
 		Assert.Equal("{\"headline\": \"version 2\"}", AssetBundleManager.LoadConfig("campaign_news").text);
+
+		// a scene that takes one step fewer, asked for twice before it is ready, loads, and so does the next
+		before = GameManager.instance;
+		UltraLoadManager.LoadLevel("user_city");
+		UltraLoadManager.LoadLevel("user_city");
+		RunUntil(() => GameManager.instance != before && GameManager.IsReady(), "the scene loads");
+		before = GameManager.instance;
+		UltraLoadManager.LoadLevel("Main");
+		RunUntil(() => GameManager.instance != before && GameManager.IsReady(), "the next level loads");
 	}
 
 	[Fact]
