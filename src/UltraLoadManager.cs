@@ -221,32 +221,43 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
         // is false.
         while (loadAsyncOperation.progress < 0.9f)
         {
-            progressBar.currentValue = GetLoadPercentage(loadAsyncOperation.progress, levels, loadPosition);
+            if (progressBar != null)
+            {
+                progressBar.currentValue = GetLoadPercentage(loadAsyncOperation.progress, levels, loadPosition);
+            }
             yield return null;
         }
         // Activation is deferred one frame so the bar can draw its last value before the scene
         // switch.
         yield return new WaitForEndOfFrame();
         loadAsyncOperation.allowSceneActivation = true;
-        // The bar shows the step's full share for the main scene, even when additives remain,
-        // because GetLoadPercentage divides by the level count only for partial progress.
-        progressBar.currentValue = (float)Math.Floor(GetLoadPercentage(1, levels, loadPosition));
+        // The main scene fills its share of the step, one level out of the level count.
+        if (progressBar != null)
+        {
+            progressBar.currentValue = (float)Math.Floor(GetLoadPercentage(1, levels, loadPosition));
+        }
         
-        // Each additive's share is added on top of the value reached so far, so the bar keeps
-        // growing across additive loads.
-        float currentProgress = progressBar.currentValue;
+        // Counts the levels loaded so far; each additive's progress is added to it, so the bar keeps
+        // growing across additive loads and the completed steps are counted once.
+        float currentProgress = 1f;
         foreach (string scene in additives)
         {
             AsyncOperation additiveAsync = SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
             while (!additiveAsync.isDone)
             {
-                progressBar.currentValue = GetLoadPercentage(additiveAsync.progress, levels, loadPosition) + currentProgress;
+                if (progressBar != null)
+                {
+                    progressBar.currentValue = GetLoadPercentage(currentProgress + additiveAsync.progress, levels, loadPosition);
+                }
                 yield return null;
             }
-            progressBar.currentValue = GetLoadPercentage(1.0f, levels, loadPosition) + currentProgress;
+            if (progressBar != null)
+            {
+                progressBar.currentValue = GetLoadPercentage(currentProgress + 1.0f, levels, loadPosition);
+            }
 
             yield return new WaitForEndOfFrame();
-            currentProgress = progressBar.currentValue;
+            currentProgress++;
         }
 
         if (resources != null && resources.Length > 0)
