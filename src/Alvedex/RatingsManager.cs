@@ -30,8 +30,8 @@ namespace Alvedex
         }
 
         /// <summary>
-        /// Silently does nothing without an origin or a loaded config, and the origin is not passed
-        /// to the dialog.
+        /// Silently does nothing without an origin or a loaded config. The origin is passed to the
+        /// dialog.
         /// </summary>
         public void RequestRatingFlow(string origin)
         {
@@ -46,7 +46,7 @@ namespace Alvedex
             	RatingsSuggestDialog ratingDialog = MonoBehaviourSingleton<DialogManager>.instance.DisplayDialog<RatingsSuggestDialog>();
                 if (ratingDialog != null)
                 {
-                    ratingDialog.Populate("RatingsManager", m_ratingConfig);
+                    ratingDialog.Populate(origin, m_ratingConfig);
                 }
             }
         }
