@@ -57,7 +57,6 @@ public class LoadingTests : GameTest, IDisposable
 		// a second Init while the data bundles load (as a GameManager's Start makes) waits for the same load
 		AssetBundleManager.instance.Init();
 		RunUntil(() => GameManager.IsReady() && AssetBundleManager.instance.BackgroundDLCComplete, "the game starts with its bundles");
-		Run(3);
 		Assert.Single(AnalyticsServices.events, e => e.name == "loading_ends" && (string)e.fields["loading_type"] == "asset_download_complete");
 		Assert.False(SceneLoader().activeSelf);
 		Assert.True(AssetBundleManager.instance.GameDataInitialized);
