@@ -27,6 +27,7 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
     private int m_loadingSteps = 2;
     static readonly string[] DEFAULT_ADDITIVES = new string[0];
     private GameObject m_sceneLoader;
+    private Coroutine m_dlcProgressBarRoutine;
 
     private class LoaderAction
 	{
@@ -360,10 +361,13 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
 		MonoBehaviourSingleton<DownloadManager>.instance.DownloadingInBackground = false;
 		GameObject downloadWidget = DisplayLoaderWidget();
 		ProgressBarBehaviour progressBar = downloadWidget.GetComponentInChildren<ProgressBarBehaviour>();
-		// StopCoroutine by name stops only coroutines started by name, so it does not stop the one
-		// started on the next line with an IEnumerator.
+		// The poller started by an earlier call is stopped, so one poller runs the bar.
 		StopCoroutine( "UpdateDLCProgressBar" );
-		StartCoroutine( UpdateDLCProgressBar( progressBar, MonoBehaviourSingleton<DownloadManager>.instance.BundlesInBuild ) );
+		if( m_dlcProgressBarRoutine != null )
+		{
+			StopCoroutine( m_dlcProgressBarRoutine );
+		}
+		m_dlcProgressBarRoutine = StartCoroutine( UpdateDLCProgressBar( progressBar, MonoBehaviourSingleton<DownloadManager>.instance.BundlesInBuild ) );
 	}
 
 

@@ -183,6 +183,14 @@ namespace UnityEngine
 			}
 		}
 
+		internal static void Stop(Coroutine co)
+		{
+			if(co != null && !co.m_done)
+			{
+				End(co, false);
+			}
+		}
+
 		internal static void StopAll(MonoBehaviour owner)
 		{
 			foreach(Coroutine co in s_running.ToArray())

@@ -39,6 +39,11 @@ namespace UnityEngine
 			Coroutines.Stop(this, methodName);
 		}
 
+		public void StopCoroutine(Coroutine routine)
+		{
+			Coroutines.Stop(routine);
+		}
+
 		public void StopAllCoroutines()
 		{
 			Coroutines.StopAll(this);
