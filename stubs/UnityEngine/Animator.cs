@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator (headless): keeps its parameters (triggers, bools, ints, floats) by name hash; no animation runs.
+// Stand-in for Unity's Animator (headless): keeps its parameters (triggers, bools, ints) by name hash; no animation runs.
 using System.Collections.Generic;
 
 namespace UnityEngine

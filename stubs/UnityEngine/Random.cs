@@ -1,4 +1,4 @@
-// Stand-in for Unity's Random (headless): a seeded generator (Random.InitState), Unity's ranges (float max inclusive, int max exclusive).
+// Stand-in for Unity's Random (headless): Unity's ranges (float max inclusive, int max exclusive).
 namespace UnityEngine
 {
 	public static class Random
