@@ -28,9 +28,8 @@ namespace UnityEngine.Events
 		public void Invoke()
 		{
 			List<Action> calls = new List<Action>();
-			foreach(PersistentCall call in m_persistentCalls)
+			foreach(PersistentCall persistent in m_persistentCalls)
 			{
-				PersistentCall persistent = call;
 				if(persistent.target)
 				{
 					calls.Add(() => persistent.method.Invoke(persistent.target, persistent.arguments));
