@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using BigInteger = Alvedex.BigInteger;
 
-// Economy (issue 5): investments earn and are bought from their rows, staffers pay, offline time and
+// Economy: investments earn and are bought from their rows, staffers pay, offline time and
 // time warps pay, through the game's own start and UI.
 public class EconomyTests : GameTest
 {

@@ -5,7 +5,7 @@ using Xunit;
 using BigInteger = Alvedex.BigInteger;
 using Object = UnityEngine.Object;
 
-// Candidates, elections and spells (issue 6); upgrades, endorsements and traits (issue 7): played
+// Candidates, elections and spells; upgrades, endorsements and traits: played
 // from the game's start by tapping the screens' buttons.
 public class GameplayTests : GameTest
 {
@@ -102,7 +102,7 @@ public class GameplayTests : GameTest
 		Run(1);
 	}
 
-	// ---- issue 6: candidates, elections and spells ----
+	// ---- candidates, elections and spells ----
 
 	[Fact]
 	public void PickingACandidateSavesTheAlignmentAndOpensItsLobbies()
@@ -212,7 +212,7 @@ public class GameplayTests : GameTest
 		Assert.Equal(bonus * 2, ClickBonus);
 	}
 
-	// ---- issue 7: upgrades, endorsements and traits ----
+	// ---- upgrades, endorsements and traits ----
 
 	[Fact]
 	public void BoughtUpgradesArePaidAppliedAndLeaveTheList()
@@ -318,7 +318,7 @@ public class GameplayTests : GameTest
 		Assert.Equal(TraitsGridItem.TraitState.Selected, Object.FindObjectsOfType<TraitsGridItem>().Single(t => t.traitConfig.name == "trailblazer").traitState);
 	}
 
-	// ---- rules the jobs rest on ----
+	// ---- rules the play rests on ----
 
 	// Retiring drops the upgrades, traits, spells and candidate with their effects; the endorsement
 	// skills stay saved and return once a candidate of their alignment is picked.

@@ -6,8 +6,8 @@ using Xunit;
 using BigInteger = Alvedex.BigInteger;
 using Object = UnityEngine.Object;
 
-// Retirement (retiring itself: StartTests' soft restart test), trophies, items, platform achievements (issue 8);
-// shop, in-app purchases and ads (issue 9).
+// Retirement (retiring itself: StartTests' soft restart test), trophies, items, platform achievements;
+// shop, in-app purchases and ads.
 public class MetaTests : GameTest
 {
 	static T Find<T>() where T : Object

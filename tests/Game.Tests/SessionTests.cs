@@ -11,7 +11,7 @@ using Kongregate.Api.Statistics;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Issue 4: the player's save, sign-in and backend, from the game's own start.
+// The player's save, sign-in and backend, from the game's own start.
 public class SessionTests : GameTest
 {
 	// Buys the first investment on the investments page through its buy button; returns its name.
@@ -142,7 +142,7 @@ public class SessionTests : GameTest
 		Assert.Equal("0", skipped.fields["hard_currency_balance"]);
 	}
 
-	// Rules the jobs rest on.
+	// Rules the save and sign-in rest on.
 
 	[Fact]
 	public void KongregateAccountOfAnotherPlayerLoadsThatPlayer()
