@@ -33,22 +33,22 @@ public class TimeManager : MonoBehaviourSingleton<TimeManager>
 	{
 		get
 		{
-			int time_ms = 0;
+			int time = 0;
 			// A value of zero or below counts as never set, so the getter logs an error and
 			// returns 0.
 			if ( m_serverTime > 0 )
 			{
 				// Adds device time elapsed since the last set, so the estimate advances between
 				// server updates; assumes GetDeviceTime uses the same unit as the server value.
-				int deviceTimeBeenSinceServerTimeWasSet = TimeUtil.GetDeviceTime() - m_deviceTimeWhenServerTimeWasSet;
-				time_ms = m_serverTime + deviceTimeBeenSinceServerTimeWasSet;
+				int deviceTimeSinceServerTimeWasSet = TimeUtil.GetDeviceTime() - m_deviceTimeWhenServerTimeWasSet;
+				time = m_serverTime + deviceTimeSinceServerTimeWasSet;
 			}
 			else
 			{
 				Debug.LogError("Server time has not been set yet.");
 			}
 			
-			return time_ms;
+			return time;
 		}
 		set
 		{
