@@ -42,7 +42,7 @@ public class ToasterManager : MonoBehaviourSingleton<ToasterManager> {
 
         // Only one window is ever created; later toasters reuse it, which is what keeps a single
         // toaster on screen.
-        var toasterWindowGO = Instantiate(toasterWindowPrefab) as GameObject;
+        var toasterWindowGO = Instantiate(toasterWindowPrefab);
         
         m_toasterWindow = toasterWindowGO.GetComponent<ToasterWindow>();
         // Without the component the instance stays unattached and m_toasterWindow remains null, so

@@ -57,7 +57,7 @@ public class ToolTipManager : MonoBehaviourSingleton<ToolTipManager> {
             return;
         }
 
-        var toolTipWindowGo = Instantiate(toolTipWindowPrefab) as GameObject;
+        var toolTipWindowGo = Instantiate(toolTipWindowPrefab);
         
         m_toolTipWindow = toolTipWindowGo.GetComponent<ToolTipWindow>();
         if (m_toolTipWindow == null) {
