@@ -157,8 +157,7 @@ public class TrophiesGridItem : MonoBehaviour
             //
             // Play the collect sound
             //
-            AudioManager audioManager = MonoBehaviourSingleton<AudioManager>.instance;
-            audioManager.Play("gain_money", false);
+            MonoBehaviourSingleton<AudioManager>.instance.Play("gain_money", false);
         }
     }
 } // class TrophiesGridItem
