@@ -203,14 +203,14 @@ namespace Alvedex
 			int amount = DictParserUtil.ParseInt(prereq);
 			bool pos   = DictParserUtil.ParseBool(prereq);
 
-			int end    = UserManager.instance.GetTimer(id);
-			// The variable named start is actually the stored timer value plus the amount. A
+			int timer  = UserManager.instance.GetTimer(id);
+			// dueTime is the stored timer value plus the amount. A
 			// positive prerequisite needs a timer that is set (above zero) and whose value plus
 			// the amount has been reached. For example, a timer of 1000 and an amount of 60 pass
 			// once the server time is 1060 or later.
-			int start  = end + amount;
+			int dueTime = timer + amount;
 			int date   = TimeManager.instance.serverTime;
-			pass       = pos ? ((end > 0) && !(start > date)) : ((end == 0) || (start > date));
+			pass       = pos ? ((timer > 0) && !(dueTime > date)) : ((timer == 0) || (dueTime > date));
 
 			return pass;
 		}
