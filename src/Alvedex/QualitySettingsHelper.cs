@@ -7,12 +7,12 @@ namespace Alvedex
     {
         private static QualitySettingsConfig m_config = null;
 
-        public static QualitySettingsConfig GetQualitySettingsConfig(bool cached = false)
+        public static QualitySettingsConfig GetQualitySettingsConfig(bool reload = false)
         {
-            // Passing cached=true forces a reload from ConfigManager rather than reusing the
-            // stored config, so the flag name reads backwards. A null result is stored too and
+            // Passing reload=true forces a reload from ConfigManager rather than reusing the
+            // stored config. A null result is stored too and
             // retried on the next call.
-            if (cached || (m_config == null))
+            if (reload || (m_config == null))
             {
                 m_config = MonoBehaviourSingleton<ConfigManager>.instance.GetConfig<QualitySettingsConfig>("quality", "quality_settings");
             }
