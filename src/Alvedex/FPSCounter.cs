@@ -49,9 +49,9 @@ namespace Alvedex
 				return;
 			}
 
-			float msec = m_lastDeltaTime / m_lastFrameCount;
-			float ms = msec * 1000.0f;
-			float fps = 1.0f / msec;
+			float frameTime = m_lastDeltaTime / m_lastFrameCount;
+			float ms = frameTime * 1000.0f;
+			float fps = 1.0f / frameTime;
 
 			GUIStyle style = new GUIStyle ();
 
