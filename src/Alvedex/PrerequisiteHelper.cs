@@ -387,8 +387,8 @@ namespace Alvedex
 						break;
 
 					case "alignmentInvestmentAmount":
-                        string invAllianceKey = DictParserUtil.ParseString(prereq);						int alignmentInvAmount = DictParserUtil.ParseInt(prereq);
-						if (invAllianceKey == "all")
+                        string invAlignmentKey = DictParserUtil.ParseString(prereq);						int alignmentInvAmount = DictParserUtil.ParseInt(prereq);
+						if (invAlignmentKey == "all")
 						{
 							// The "all" case uses its own "_all" key, which has no alignment
 							// placeholder.
@@ -396,7 +396,7 @@ namespace Alvedex
 						}
 						else
 						{
-							replacements.Add("alignment", AlignmentUtil.GetLocalizedAlignmentName(invAllianceKey));
+							replacements.Add("alignment", AlignmentUtil.GetLocalizedAlignmentName(invAlignmentKey));
 						}
 						replacements.Add("amount", alignmentInvAmount.ToString("#,###,###"));
 						break;
