@@ -203,14 +203,14 @@ namespace Alvedex
 			int amount = DictParserUtil.ParseInt(prereq);
 			bool pos   = DictParserUtil.ParseBool(prereq);
 
-			int end    = UserManager.instance.GetTimer(id);
-			// The variable named start is actually the stored timer value plus the amount. A
+			int timer  = UserManager.instance.GetTimer(id);
+			// dueTime is the stored timer value plus the amount. A
 			// positive prerequisite needs a timer that is set (above zero) and whose value plus
 			// the amount has been reached. For example, a timer of 1000 and an amount of 60 pass
 			// once the server time is 1060 or later.
-			int start  = end + amount;
+			int dueTime = timer + amount;
 			int date   = TimeManager.instance.serverTime;
-			pass       = pos ? ((end > 0) && !(start > date)) : ((end == 0) || (start > date));
+			pass       = pos ? ((timer > 0) && !(dueTime > date)) : ((timer == 0) || (dueTime > date));
 
 			return pass;
 		}
@@ -387,8 +387,8 @@ namespace Alvedex
 						break;
 
 					case "alignmentInvestmentAmount":
-                        string invAllianceKey = DictParserUtil.ParseString(prereq);						int alignmentInvAmount = DictParserUtil.ParseInt(prereq);
-						if (invAllianceKey == "all")
+                        string invAlignmentKey = DictParserUtil.ParseString(prereq);						int alignmentInvAmount = DictParserUtil.ParseInt(prereq);
+						if (invAlignmentKey == "all")
 						{
 							// The "all" case uses its own "_all" key, which has no alignment
 							// placeholder.
@@ -396,7 +396,7 @@ namespace Alvedex
 						}
 						else
 						{
-							replacements.Add("alignment", AlignmentUtil.GetLocalizedAlignmentName(invAllianceKey));
+							replacements.Add("alignment", AlignmentUtil.GetLocalizedAlignmentName(invAlignmentKey));
 						}
 						replacements.Add("amount", alignmentInvAmount.ToString("#,###,###"));
 						break;
