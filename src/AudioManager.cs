@@ -70,7 +70,7 @@ public class AudioManager : MonoBehaviourSingleton<AudioManager>
 			// earlier one.
 			foreach (AudioClip audioClip in m_audioClips)
 			{
-				m_audioClipResourceByName[audioClip.name] = audioClip as AudioClip;
+				m_audioClipResourceByName[audioClip.name] = audioClip;
 				float currentTime = Time.realtimeSinceStartup;
 				if (currentTime - lastYieldTime > m_yieldPeriod)
 				{

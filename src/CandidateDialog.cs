@@ -250,7 +250,7 @@ public class CandidateDialog : BaseDialog
                     {
                         int nextLevel = CandidateManager.instance.GetCandidateLevel() + 1;
                         BigInteger maxLevelCompleted = UserManager.instance.GetSavedStatAllMaxValue("candidate_elected");
-                        if((BigInteger)nextLevel <= maxLevelCompleted)
+                        if(nextLevel <= maxLevelCompleted)
                         {
                             SimulateElectClick();
                         }
@@ -509,7 +509,7 @@ public class CandidateDialog : BaseDialog
     {
         BigInteger clickBonus = GameplayStatManager.instance.GetClickBonus();
         MonoBehaviourSingleton<ResourceManager>.instance.ModifyResource("Points", clickBonus, CLICK_STAT_SUFFIXES);
-        MonoBehaviourSingleton<UserManager>.instance.ModifySavedStat("clicks", (BigInteger)1);
+        MonoBehaviourSingleton<UserManager>.instance.ModifySavedStat("clicks", 1);
 
         // Fly-up text uses the same 3-digit abbreviation as the other money displays.
         string bonusShown = "+$" + BigIntegerUtil.Abbreviate(clickBonus, 3, true);
@@ -553,7 +553,7 @@ public class CandidateDialog : BaseDialog
         }
 
         // show flybonus if gain points
-        if(pointsDelta > (BigInteger)0)
+        if(pointsDelta > 0)
         {
             string bonusShown = "+$" + BigIntegerUtil.Abbreviate(pointsDelta, 3, true);
             Sprite itemIcon = SpriteManager.instance.GetSprite("StafferIcon");
