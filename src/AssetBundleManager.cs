@@ -42,8 +42,7 @@ public class AssetBundleManager : MonoBehaviourSingleton<AssetBundleManager>
 	/// </summary>
 	public bool IsUniqueResource(string resource)
 	{
-		bool found = assetManifest.ContainsKey(resource);
-		return found;
+		return assetManifest.ContainsKey(resource);
 	}
 	
 	/// <summary>
@@ -639,8 +638,7 @@ public class AssetBundleManager : MonoBehaviourSingleton<AssetBundleManager>
 	private string FormatAssetName(string name)
 	{
 		// Lookups depend on every stored and queried name passing through this one lowercase step.
-		string result = name.ToLower();
-		return result;
+		return name.ToLower();
 	}
 	
 	// like Resources.Load, but from AssetBundleManager

@@ -94,8 +94,7 @@ public class BaseEffect
 
 	protected BigInteger GetOptionBigInteger(string key)
 	{
-		string text = GetOptionString(key);
-		return new BigInteger(text);
+		return new BigInteger(GetOptionString(key));
 	}
 
 	/// <summary>
