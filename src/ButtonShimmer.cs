@@ -76,10 +76,10 @@ public class ButtonShimmer : MonoBehaviour
 		if (!m_initialized)
 			return;
 
-		float currentMin = Mathf.FloorToInt(Time.realtimeSinceStartup);
+		float currentSecond = Mathf.FloorToInt(Time.realtimeSinceStartup);
 		// Runs at most once per whole second; the modulo check then fires only when the elapsed
 		// whole seconds are a multiple of shimmerInterval, e.g. 8, 16, 24 with the default of 8.
-		if (currentMin != m_lastShimmer)
+		if (currentSecond != m_lastShimmer)
 		{
 			if ((Mathf.Floor(Time.realtimeSinceStartup) - m_lastShimmer) % shimmerInterval == 0)
 				Shimmer();
