@@ -266,8 +266,8 @@ public class EndorsementManager : MonoBehaviourSingleton<EndorsementManager> {
 
 			List<EndorsementItemConfig> endorsementItemConfigs = GetEndorsementItemConfigsByAlignment(candidateAlignment);
 			if (endorsementItemConfigs != null) {
-				foreach (EndorsementItemConfig title in endorsementItemConfigs) {
-					totalAmount += GetEndorsementAmount(title);
+				foreach (EndorsementItemConfig itemConfig in endorsementItemConfigs) {
+					totalAmount += GetEndorsementAmount(itemConfig);
 				}
 			}
 		}
@@ -327,8 +327,8 @@ public class EndorsementManager : MonoBehaviourSingleton<EndorsementManager> {
 
 			List<EndorsementItemConfig> endorsementItemConfigs = GetEndorsementItemConfigsByAlignment(candidateAlignment);
 			if (endorsementItemConfigs != null) {
-				foreach (EndorsementItemConfig title in endorsementItemConfigs) {
-					if (CanSkillUpEndorsement(title)) {
+				foreach (EndorsementItemConfig itemConfig in endorsementItemConfigs) {
+					if (CanSkillUpEndorsement(itemConfig)) {
 						return true;
 					}
 				}
