@@ -169,13 +169,13 @@ public class GameManager : MonoBehaviourSingleton<GameManager>
 			// The method must be public, take no parameters and return an IEnumerator, because it
 			// is invoked with no arguments and its result is run as a coroutine. It is started on
 			// the manager's own instance, so destroying that object stops the step.
-			MethodInfo preInitializeMethod = instanceType.GetMethod(methodName);
-			if(preInitializeMethod != null)
+			MethodInfo managerMethod = instanceType.GetMethod(methodName);
+			if(managerMethod != null)
 			{
 				MonoBehaviour instance = instanceProperty.GetValue(null, null) as MonoBehaviour;
 				if(instance != null)
 				{
-					yield return instance.StartCoroutine(preInitializeMethod.Invoke(instance, null) as IEnumerator);
+					yield return instance.StartCoroutine(managerMethod.Invoke(instance, null) as IEnumerator);
 				}
 				else
 				{
