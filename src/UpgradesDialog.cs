@@ -284,8 +284,8 @@ public class UpgradesDialog : BaseDialog, IEnumeratorPopulate
 
                 // Exactly one potential point picks the singular text; 0 and above 1 use the
                 // plural.
-                string text = EndorsementManager.instance.potentialPoints == 1 ? "endorsements_info_singular" : "endorsements_info_plural";
-                endorsementsInfo.text = LocalizationManager.instance.GetText(text, args);
+                string localizationKey = EndorsementManager.instance.potentialPoints == 1 ? "endorsements_info_singular" : "endorsements_info_plural";
+                endorsementsInfo.text = LocalizationManager.instance.GetText(localizationKey, args);
             }
         }
     }
