@@ -520,12 +520,12 @@ public class UltraLoadManager : MonoBehaviourSingleton<UltraLoadManager>
 	}
 	
 	
-	private float GetLoadPercentage( float progress, int numAdditives, int loadPosition )
+	private float GetLoadPercentage( float progress, int levels, int loadPosition )
 	{
 		// Example: with 2 steps and 1 step completed, progress 0.5 over one level gives 50 + 25 =
 		// 75. The integer division 100/m_loadingSteps truncates, so with 3 steps each completed
 		// step adds 33, not 33.33.
-		return ( (100/m_loadingSteps) * m_stepsCompleted ) + ( (100 * progress / numAdditives) / m_loadingSteps );
+		return ( (100/m_loadingSteps) * m_stepsCompleted ) + ( (100 * progress / levels) / m_loadingSteps );
 	}
 
 
