@@ -18,13 +18,13 @@ public class UIFlyUp : MonoBehaviour, IObjectPoolable
 
     private Vector3 m_initialOffset;
 
-    private Vector3 m_startPositionLabel;
+    private Vector3 m_startPosition;
 
     private void Awake()
     {
         // Capture the layout position once, before any offset is applied. Reset and every
         // animation frame are measured from it.
-        m_startPositionLabel = containerTransform.localPosition;
+        m_startPosition = containerTransform.localPosition;
     }
 
     //
@@ -70,7 +70,7 @@ public class UIFlyUp : MonoBehaviour, IObjectPoolable
         //
         if (!!containerTransform)
         {
-            containerTransform.localPosition = m_startPositionLabel;
+            containerTransform.localPosition = m_startPosition;
         }
 
         //
@@ -109,7 +109,7 @@ public class UIFlyUp : MonoBehaviour, IObjectPoolable
         if (!!containerTransform)
         {
             // Move to the offset right away, so the label sits there during any delay.
-            containerTransform.localPosition = m_startPositionLabel + m_initialOffset;
+            containerTransform.localPosition = m_startPosition + m_initialOffset;
         }
 
         LeanTween.value(gameObject, UpdateAnimation, 0f, 1f, animationTime)
@@ -123,7 +123,7 @@ public class UIFlyUp : MonoBehaviour, IObjectPoolable
         {
             // With delta (0,100,0) and percent 0.25, the label sits 25 units above its start plus
             // offset.
-            containerTransform.localPosition = m_startPositionLabel + m_initialOffset + (percent * delta);
+            containerTransform.localPosition = m_startPosition + m_initialOffset + (percent * delta);
         }
 
         if (!!alphaCanvasGroup)
