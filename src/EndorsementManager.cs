@@ -213,7 +213,7 @@ public class EndorsementManager : MonoBehaviourSingleton<EndorsementManager> {
 		ResetAppliedEndorsementSkills(true);
 
 		// record stat in user profile then save after analytic event is sent
-		UserManager.instance.ModifySavedStat("endorsement_reclaims", (BigInteger)1);
+		UserManager.instance.ModifySavedStat("endorsement_reclaims", 1);
 
 		AnalyticsHelper.TrackEvent(analyticsEvent);
 

@@ -82,7 +82,7 @@ public class FTUEManager : MonoBehaviourSingleton<FTUEManager> {
 		// Starts only if the tutorial is neither finished nor already running, so repeated calls
 		// create at most one component per tutorial.
 		if (!isBasicFTUEFinished && !isBasicFTUEActive) {
-			BaseFTUE ftue = FTUEManager.instance.gameObject.AddComponent<BasicFTUE>() as BaseFTUE;
+			BaseFTUE ftue = FTUEManager.instance.gameObject.AddComponent<BasicFTUE>();
 			activeFTUEs.Add(ftue);
 		}
 	}
@@ -92,7 +92,7 @@ public class FTUEManager : MonoBehaviourSingleton<FTUEManager> {
 	public bool isUpgradesFTUEFinished { get { return IsFTUEFinished("ftue_upgrades"); } }
 	public void TryTriggerUpgradesFTUE() {
 		if (!isUpgradesFTUEFinished && !isUpgradesFTUEActive) {
-			BaseFTUE ftue = FTUEManager.instance.gameObject.AddComponent<UpgradesFTUE>() as BaseFTUE;
+			BaseFTUE ftue = FTUEManager.instance.gameObject.AddComponent<UpgradesFTUE>();
 			activeFTUEs.Add(ftue);
 		}
 	}
@@ -102,7 +102,7 @@ public class FTUEManager : MonoBehaviourSingleton<FTUEManager> {
 	public bool isElectionsFTUEFinished { get { return IsFTUEFinished("ftue_elections"); } }
 	public void TryTriggerElectionsFTUE() {
 		if (!isElectionsFTUEFinished && !isElectionsFTUEActive) {
-			BaseFTUE ftue = FTUEManager.instance.gameObject.AddComponent<ElectionsFTUE>() as BaseFTUE;
+			BaseFTUE ftue = FTUEManager.instance.gameObject.AddComponent<ElectionsFTUE>();
 			activeFTUEs.Add(ftue);
 		}
 	}
@@ -112,7 +112,7 @@ public class FTUEManager : MonoBehaviourSingleton<FTUEManager> {
 	public bool isRetirementFTUEFinished { get { return IsFTUEFinished("ftue_retirement"); } }
 	public void TryTriggerRetirementFTUE() {
 		if (!isRetirementFTUEFinished && !isRetirementFTUEActive) {
-			BaseFTUE ftue = MonoBehaviourSingleton<FTUEManager>.instance.gameObject.AddComponent<RetirementFTUE>() as BaseFTUE;
+			BaseFTUE ftue = MonoBehaviourSingleton<FTUEManager>.instance.gameObject.AddComponent<RetirementFTUE>();
 			activeFTUEs.Add(ftue);
 		}
 	}
@@ -122,7 +122,7 @@ public class FTUEManager : MonoBehaviourSingleton<FTUEManager> {
 	public bool isTraitsFTUEFinished { get { return IsFTUEFinished("ftue_traits"); } }
 	public void TryTriggerTraitsFTUE() {
 		if (!isTraitsFTUEFinished && !isTraitsFTUEActive) {
-			BaseFTUE ftue = FTUEManager.instance.gameObject.AddComponent<TraitsFTUE>() as BaseFTUE;
+			BaseFTUE ftue = FTUEManager.instance.gameObject.AddComponent<TraitsFTUE>();
 			activeFTUEs.Add(ftue);
 		}
 	}
@@ -132,7 +132,7 @@ public class FTUEManager : MonoBehaviourSingleton<FTUEManager> {
 	public bool isEndorsementsFTUEFinished { get { return IsFTUEFinished("ftue_endorsements"); } }
 	public void TryTriggerEndorsementsFTUE() {
 		if (!isEndorsementsFTUEFinished && !isEndorsementsFTUEActive) {
-			BaseFTUE ftue = FTUEManager.instance.gameObject.AddComponent<EndorsementsFTUE>() as BaseFTUE;
+			BaseFTUE ftue = FTUEManager.instance.gameObject.AddComponent<EndorsementsFTUE>();
 			activeFTUEs.Add(ftue);
 		}
 	}
@@ -146,7 +146,7 @@ public class FTUEManager : MonoBehaviourSingleton<FTUEManager> {
 	public bool TryTriggerKongregateFTUE() {
 		bool result = false;
 		if (!isKongregateFTUEFinished && !isKongregateFTUEActive) {
-			BaseFTUE ftue = FTUEManager.instance.gameObject.AddComponent<KongregateFTUE>() as BaseFTUE;
+			BaseFTUE ftue = FTUEManager.instance.gameObject.AddComponent<KongregateFTUE>();
 			activeFTUEs.Add(ftue);
 
 			result = true;

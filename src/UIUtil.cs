@@ -6,7 +6,7 @@ public static class UIUtil
 	// Instantiates prefab as the last child of parent.
 	public static GameObject AddChild(GameObject parent, GameObject prefab, bool worldPositionStays = true)
 	{
-		GameObject child = Object.Instantiate(prefab) as GameObject;
+		GameObject child = Object.Instantiate(prefab);
 		AttachChild(parent, child, worldPositionStays);
 		return child;
 	}

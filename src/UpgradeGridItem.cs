@@ -59,7 +59,7 @@ public class UpgradeGridItem : PurchasableGridItem
         {
             // Check on amount.
             costAmount = upgradeConfig.cost[key];
-            if (costAmount > (BigInteger)0)
+            if (costAmount > 0)
             {
                 costType = key;
                 break;
