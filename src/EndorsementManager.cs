@@ -213,7 +213,7 @@ public class EndorsementManager : MonoBehaviourSingleton<EndorsementManager> {
 		ResetAppliedEndorsementSkills(true);
 
 		// record stat in user profile then save after analytic event is sent
-		UserManager.instance.ModifySavedStat("endorsement_reclaims", (BigInteger)1);
+		UserManager.instance.ModifySavedStat("endorsement_reclaims", 1);
 
 		AnalyticsHelper.TrackEvent(analyticsEvent);
 
@@ -266,8 +266,8 @@ public class EndorsementManager : MonoBehaviourSingleton<EndorsementManager> {
 
 			List<EndorsementItemConfig> endorsementItemConfigs = GetEndorsementItemConfigsByAlignment(candidateAlignment);
 			if (endorsementItemConfigs != null) {
-				foreach (EndorsementItemConfig title in endorsementItemConfigs) {
-					totalAmount += GetEndorsementAmount(title);
+				foreach (EndorsementItemConfig itemConfig in endorsementItemConfigs) {
+					totalAmount += GetEndorsementAmount(itemConfig);
 				}
 			}
 		}
@@ -327,8 +327,8 @@ public class EndorsementManager : MonoBehaviourSingleton<EndorsementManager> {
 
 			List<EndorsementItemConfig> endorsementItemConfigs = GetEndorsementItemConfigsByAlignment(candidateAlignment);
 			if (endorsementItemConfigs != null) {
-				foreach (EndorsementItemConfig title in endorsementItemConfigs) {
-					if (CanSkillUpEndorsement(title)) {
+				foreach (EndorsementItemConfig itemConfig in endorsementItemConfigs) {
+					if (CanSkillUpEndorsement(itemConfig)) {
 						return true;
 					}
 				}
