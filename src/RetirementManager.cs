@@ -157,14 +157,14 @@ public class RetirementManager : MonoBehaviourSingleton<RetirementManager>
             bx = new BigInteger( 0 );
         }
 
-        BigInteger num = MathBigInteger.Sqrt( m_cachedPrestigePlusOneSq + bx );
-        BigInteger num2 = (num - m_cachedPrestigePlusOne) / 2;
+        BigInteger root = MathBigInteger.Sqrt( m_cachedPrestigePlusOneSq + bx );
+        BigInteger maxPrestige = (root - m_cachedPrestigePlusOne) / 2;
 
         // Get the prestige gained since retirement
         BigInteger prestigeGainedSinceRetirement = UserManager.instance.GetSavedStatGameValue( STAT_PRESTIGE_GAINED );
 
         // prestigeInBank = maximum prestige - prestige gained since retirement
-        prestigeInBank = prestigeGainedSinceRetirement.IsZero ? num2 : num2 - prestigeGainedSinceRetirement;
+        prestigeInBank = prestigeGainedSinceRetirement.IsZero ? maxPrestige : maxPrestige - prestigeGainedSinceRetirement;
 
         // Sanity check
         if( prestigeInBank.IsNegative )
