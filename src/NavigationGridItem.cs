@@ -58,7 +58,7 @@ public class NavigationGridItem : MonoBehaviour {
 			// moving the icon.
 			LeanTween.cancel(icon.gameObject);
 
-			var offsetY = (int) UIManager.instance.uiType == (int) UIType.Web
+			var offsetY = UIManager.instance.uiType == UIType.Web
 				? TWEEN_OFFSET_Y_WEB
 				: TWEEN_OFFSET_Y_MOBILE;
 			LeanTween.moveLocalY(icon.gameObject, m_iconOriginalLocalPosition.y + offsetY, TWEEN_TIME)

@@ -232,7 +232,7 @@ public class RetirementManager : MonoBehaviourSingleton<RetirementManager>
             EndorsementManager.instance.OnRetire();
 
             // Save a "retire" stat.
-            UserManager.instance.ModifySavedStat( "retire", (BigInteger)1 );
+            UserManager.instance.ModifySavedStat( "retire", 1 );
 
             // Apply the banked prestige
             ResourceManager.instance.ModifyResource( "Prestige", prestigeInBank, null );
