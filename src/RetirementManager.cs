@@ -33,8 +33,8 @@ public class RetirementManager : MonoBehaviourSingleton<RetirementManager>
     private BigInteger m_prestigeRedDotMultiplier = new BigInteger( 1 );
     private BigInteger m_prestigeGainRate = new BigInteger( 0 );
     private BigInteger m_cachedPrestigeCount = new BigInteger( 0 );
-    private BigInteger m_cachedPrestigePlusOne = new BigInteger( 1 );
-    private BigInteger m_cachedPrestigePlusOneSq = new BigInteger( 1 );
+    private BigInteger m_cachedTwicePrestigePlusOne = new BigInteger( 1 );
+    private BigInteger m_cachedTwicePrestigePlusOneSq = new BigInteger( 1 );
 
     private float m_intervalTimer = UPDATE_INTERVAL;
 
@@ -137,8 +137,8 @@ public class RetirementManager : MonoBehaviourSingleton<RetirementManager>
         {
             // Bank formula: with p held prestige, n = (sqrt((2p+1)^2 + 8*points/rate) - (2p+1)) /
             // 2. Example: p=1, rate=100, points=500 gives bx=40, sqrt(9+40)=7, (7-3)/2=2.
-            m_cachedPrestigePlusOne = 2 * prestigeCount + 1;
-            m_cachedPrestigePlusOneSq = MathBigInteger.Pow( m_cachedPrestigePlusOne, 2 );
+            m_cachedTwicePrestigePlusOne = 2 * prestigeCount + 1;
+            m_cachedTwicePrestigePlusOneSq = MathBigInteger.Pow( m_cachedTwicePrestigePlusOne, 2 );
             m_cachedPrestigeCount = prestigeCount.Clone();
         }
 
@@ -157,8 +157,8 @@ public class RetirementManager : MonoBehaviourSingleton<RetirementManager>
             bx = new BigInteger( 0 );
         }
 
-        BigInteger root = MathBigInteger.Sqrt( m_cachedPrestigePlusOneSq + bx );
-        BigInteger maxPrestige = (root - m_cachedPrestigePlusOne) / 2;
+        BigInteger root = MathBigInteger.Sqrt( m_cachedTwicePrestigePlusOneSq + bx );
+        BigInteger maxPrestige = (root - m_cachedTwicePrestigePlusOne) / 2;
 
         // Get the prestige gained since retirement
         BigInteger prestigeGainedSinceRetirement = UserManager.instance.GetSavedStatGameValue( STAT_PRESTIGE_GAINED );
