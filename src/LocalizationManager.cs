@@ -54,11 +54,11 @@ public class LocalizationManager : MonoBehaviourSingleton<LocalizationManager>
                     {
                         foreach (KeyValuePair<string, string> replacement in replacements)
                         {
-                            string key_ = "{{" + replacement.Key + "}}";
+                            string placeholder = "{{" + replacement.Key + "}}";
                             // Placeholders have the form {{name}}. For example, "Level {{n}}" with
                             // n = "3" gives "Level 3". Replacements run in dictionary order, so a
                             // value holding another placeholder can be replaced again.
-                            result = result.Replace(key_, replacement.Value);
+                            result = result.Replace(placeholder, replacement.Value);
                         }
                     }
                 }
