@@ -7,8 +7,7 @@ public static class MathBigInteger
 	// baseValue^exponent, computed in floating point and truncated to a whole number.
 	public static BigInteger Pow(float baseValue, int exponent)
 	{
-		double result = Math.Pow(baseValue, exponent);
-		return new BigInteger(new System.Numerics.BigInteger(result));
+		return new BigInteger(new System.Numerics.BigInteger(Math.Pow(baseValue, exponent)));
 	}
 
 	public static BigInteger Pow(BigInteger value, int exponent)

@@ -229,8 +229,7 @@ public class ResourceManager : MonoBehaviourSingleton<ResourceManager>
 	{
 		if( resources != null && delta != null )
 		{
-			Dictionary<string, BigInteger>.KeyCollection deltaKeys = delta.Keys;
-			foreach( string resourceType in deltaKeys )
+			foreach( string resourceType in delta.Keys )
 			{
                 if( resources.ContainsKey( resourceType ) )
                 {
