@@ -73,11 +73,11 @@ public class ItemManager : MonoBehaviourSingleton<ItemManager>
         {
             foreach (KeyValuePair<string, List<BaseEffect>> keyValue in appliedEffects)
             {
-                foreach (BaseEffect effek in keyValue.Value)
+                foreach (BaseEffect effect in keyValue.Value)
                 {
-                    if (effek != null)
+                    if (effect != null)
                     {
-                        MonoBehaviourSingleton<EffectManager>.instance.RemoveEffect(effek);
+                        MonoBehaviourSingleton<EffectManager>.instance.RemoveEffect(effect);
                     }
                 }
             }
@@ -114,13 +114,13 @@ public class ItemManager : MonoBehaviourSingleton<ItemManager>
             List<ItemConfig> itemConfigs = GetItemConfigs();
             if (itemConfigs != null)
             {
-                foreach (ItemConfig obj in itemConfigs)
+                foreach (ItemConfig config in itemConfigs)
                 {
                     // The first config with a matching name wins. Returns null when no config
                     // matches.
-                    if ((obj != null) && (obj.name == itemName))
+                    if ((config != null) && (config.name == itemName))
                     {
-                        itemConfig = obj;
+                        itemConfig = config;
                         break;
                     }
                 }
