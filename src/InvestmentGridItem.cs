@@ -202,7 +202,7 @@ public class InvestmentGridItem : MonoBehaviour {
 		string investmentBonusStatName = StatUtil.GetInvestmentBonusStatName(investmentConfig.name);
 		InvestmentBonusStat statBonus =
 			GameplayStatManager.instance.GetGameplayStat(investmentBonusStatName) as InvestmentBonusStat;
-		float secondsUntilProduces = InvestmentManager.instance.GetInvestmentProductionTime(investmentConfig.name);
+		float productionTime = InvestmentManager.instance.GetInvestmentProductionTime(investmentConfig.name);
 		float productionInterval = InvestmentManager.instance.GetProductionInterval(investmentConfig);
 
 		// Don't show drillmaster progress if investment produces less than every 200 ms.
@@ -228,14 +228,14 @@ public class InvestmentGridItem : MonoBehaviour {
 						BigIntegerUtil.Abbreviate(statBonus.perSecStatValue, 3);
 				}
 
-				string perSecReplacements = appendPerSec ? LocalizationManager.instance.GetText(
+				string perSecondText = appendPerSec ? LocalizationManager.instance.GetText(
 					"investment_production",
 					m_cachedPerSecondReplacements) : string.Empty;
 				// In per-second mode only the rate is shown; otherwise the per-cycle amount, with
 				// the rate appended in smaller text when requested.
 				string progressText = showPerSecond
-					? perSecReplacements
-					: "$" + BigIntegerUtil.Abbreviate(statBonus.statValue, 3) + (appendPerSec ? " <size=25>(" + perSecReplacements + ")</size>" : string.Empty);
+					? perSecondText
+					: "$" + BigIntegerUtil.Abbreviate(statBonus.statValue, 3) + (appendPerSec ? " <size=25>(" + perSecondText + ")</size>" : string.Empty);
 				m_progressBarLabel.text = progressText;
 			}
 		}
@@ -248,7 +248,7 @@ public class InvestmentGridItem : MonoBehaviour {
 			else {
 				// Bar values are in milliseconds; e.g. a 1.5 s interval gives a maximum of 1500.
 				investmentProductionProgressBar.maxValue = productionInterval * 1000;
-				investmentProductionProgressBar.currentValue = (secondsUntilProduces * 1000);
+				investmentProductionProgressBar.currentValue = (productionTime * 1000);
 			}
 
 			if (m_progressBarAnimator) {
@@ -273,7 +273,7 @@ public class InvestmentGridItem : MonoBehaviour {
 			else {
 				// Time left in the cycle; above 10 seconds it is shown as formatted time,
 				// otherwise with one decimal, e.g. "3.4s".
-				float diff = productionInterval - secondsUntilProduces;
+				float diff = productionInterval - productionTime;
 				if (diff > 10) {
 					investmentTimerLabel.text = TimeUtil.FormatTime((int) (diff));
 				}
