@@ -335,7 +335,7 @@ public class IdleManager : MonoBehaviourSingleton<IdleManager>
 	// Returns the amount of points that would be earned for a time warp of the specified duration.
 	public BigInteger CalculateTimeWarpPoints(int timeWarpDuration)
 	{
-		BigInteger totalInvestmentPointsDelta = new BigInteger();
+		BigInteger totalPointsDelta = new BigInteger();
 
 		if (timeWarpDuration > 0)
 		{
@@ -353,7 +353,7 @@ public class IdleManager : MonoBehaviourSingleton<IdleManager>
 						BigInteger pointsDelta = stat.CalculateInvestmentBonus(timeWarpDuration);
 						if (pointsDelta != null)
 						{
-							totalInvestmentPointsDelta += pointsDelta;
+							totalPointsDelta += pointsDelta;
 						}
 					}
 				}
@@ -366,12 +366,12 @@ public class IdleManager : MonoBehaviourSingleton<IdleManager>
 				BigInteger pointsDelta = stafferStat.CalculateStafferBonus(timeWarpDuration);
 				if (pointsDelta != null)
 				{
-					totalInvestmentPointsDelta += pointsDelta;
+					totalPointsDelta += pointsDelta;
 				}
 			}
 		}
 
-		return totalInvestmentPointsDelta;
+		return totalPointsDelta;
 	}
 
 	// Awards offline time to the player.
