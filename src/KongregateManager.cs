@@ -52,8 +52,7 @@ public class KongregateManager : MonoBehaviourSingleton<KongregateManager>
         // a period of 10 times out after 22.0 s.
         if (initializing && timeOutStartTime > 0 && !timedOut)
         {
-            float timeEllapsed = Time.realtimeSinceStartup;
-            if (timeEllapsed > timeOutStartTime + timeoutPeriod)
+            if (Time.realtimeSinceStartup > timeOutStartTime + timeoutPeriod)
             {
                 timedOut = true;
             }
