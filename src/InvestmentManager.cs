@@ -348,10 +348,10 @@ public class InvestmentManager : MonoBehaviourSingleton<InvestmentManager>
 	{
 		int amount = 0;
 
-		Dictionary<string, InvestmentModel> configs = GetInvestments();
-		if (configs != null)
+		Dictionary<string, InvestmentModel> investments = GetInvestments();
+		if (investments != null)
 		{
-			foreach (InvestmentModel investment in configs.Values)
+			foreach (InvestmentModel investment in investments.Values)
 			{
 				amount += investment.amount;
 			}
@@ -486,8 +486,7 @@ public class InvestmentManager : MonoBehaviourSingleton<InvestmentManager>
 	public List<string> GetAllInvestmentNames()
 	{
 		// Returns a new copy, so callers can change it without touching the config dictionary.
-		List<string> investmentNames = new List<string>(investmentConfigsByName.Keys);
-		return investmentNames;
+		return new List<string>(investmentConfigsByName.Keys);
 	}
 
 	// Returns a list of all currently unlocked investment configs.
@@ -709,30 +708,30 @@ public class InvestmentManager : MonoBehaviourSingleton<InvestmentManager>
 	// Calculates the bonus modifier for the specified investment type.
 	public float GetBonusPercentForRank(InvestmentItemConfig investmentConfig, int investmentRank)
 	{
-		float totalBonusPercent = 0.0f;
+		float bonusPercent = 0.0f;
 
 		if (investmentRank > 0 && investmentConfig.ranks != null)
 		{
 			investmentRank = Mathf.Min(investmentRank, investmentConfig.ranks.Count);
 			// Returns that one rank's percent, not a sum over the ranks below it.
-			totalBonusPercent = investmentConfig.ranks[investmentRank - 1].bonusPercent;
+			bonusPercent = investmentConfig.ranks[investmentRank - 1].bonusPercent;
 		}
 
-		return totalBonusPercent;
+		return bonusPercent;
 	}
 
 	// Calculates the time decrease for the specified investment type.
 	public float GetTimePercentForRank(InvestmentItemConfig investmentConfig, int investmentRank)
 	{
-		float totalTimePercent = 0.0f;
+		float timePercent = 0.0f;
 
 		if (investmentRank > 0 && investmentConfig.ranks != null)
 		{
 			investmentRank = Mathf.Min(investmentRank, investmentConfig.ranks.Count);
-			totalTimePercent = investmentConfig.ranks[investmentRank - 1].timePercent;
+			timePercent = investmentConfig.ranks[investmentRank - 1].timePercent;
 		}
 
-		return totalTimePercent;
+		return timePercent;
 	}
 
 	// Returns the localized name of the specified investment.
